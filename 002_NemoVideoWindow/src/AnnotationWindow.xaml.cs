@@ -433,11 +433,11 @@ namespace NemoVideoWindow
                         erasePoints.Add(new Point(0, 10));
                         erasePoints.Add(new Point(0, 15));
 
-                        NemoManager.Instance.StartAnnotationDrawing("#0", 2, erasePoints);
+                        NemoManager.Instance.StartAnnotationDrawing("#0", 2, erasePoints, string.Empty);
 
                         List<Point> eraseCompleteP = new List<Point>();
                         eraseCompleteP.Add(new Point(5, 15));
-                        NemoManager.Instance.ContinueAnnotationDrawing(eraseCompleteP, true);
+                        NemoManager.Instance.ContinueAnnotationDrawing(eraseCompleteP, true, generateCurLineUUID());
                     }
                     clearButton_Click(this, null);
                     break;
@@ -698,12 +698,12 @@ namespace NemoVideoWindow
                                 colorRGBAString = WhiteboardToolbar.ColorType2ColorData[WhiteboardColorType.White].RgbaStr;
                             }
                             Int32 width = inkCanvas.EditingMode == InkCanvasEditingMode.EraseByPoint ? (int)WhiteboardToolbar.ERASER_WIDTH : m_toolbar.CurrentThickness;
-                            NemoManager.Instance.StartAnnotationDrawing(colorRGBAString, (int)width, _drawingPointList);
+                            NemoManager.Instance.StartAnnotationDrawing(colorRGBAString, (int)width, _drawingPointList, string.Empty);
                             m_firstSended = true;
                         }
                         else
                         {
-                            NemoManager.Instance.ContinueAnnotationDrawing(_drawingPointList);
+                            NemoManager.Instance.ContinueAnnotationDrawing(_drawingPointList, false, string.Empty);
                         }
 
                         m_ignoreSelfLine = true;
@@ -727,7 +727,7 @@ namespace NemoVideoWindow
                 var curPoint = e.GetPosition(this.inkCanvas);
                 Point curPointRatio = ConvertToRatioPoint(curPoint);
                 drawingPointList.Add(curPointRatio);
-                NemoManager.Instance.ContinueAnnotationDrawing(drawingPointList, true);
+                NemoManager.Instance.ContinueAnnotationDrawing(drawingPointList, true, generateCurLineUUID());
                 m_drawingPointList.Clear();
                 this.m_firstSended = false;
             }
@@ -800,7 +800,7 @@ namespace NemoVideoWindow
                 // width here changes the entry in m_lines as well.
                 DrawingAttributes drawingAtt = m_lines[lineId];
                 double ratio = 1;
-                VideoControl videoControl = GlobalControl.G_MeetingWindow.GetVideoControl(InfomationCollector.Content.ContentSenderPid);
+                VideoControl videoControl = GlobalControl.G_MeetingWindow.GetVideoControl(InfomationCollector.Content.ContentSenderPid, null);
                 if (videoControl != null)
                 {
                    double originWidth = InfomationCollector.G_AnnotationWidth;

@@ -67,14 +67,9 @@ namespace NemoVideoWindow
         {
             LogHelper.Info("FloatingControl:recovery_Click");
 
-            // The meeting window takes precedence when both windows exist.
             if(GlobalControl.G_MeetingWindow != null)
             {
                 GlobalControl.G_MeetingWindow.showNormal();
-            }
-            else if(GlobalControl.G_VideoWindow != null)
-            {
-                GlobalControl.G_VideoWindow.showNormal();
             }
         }
 

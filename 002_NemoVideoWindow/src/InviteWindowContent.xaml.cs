@@ -240,8 +240,9 @@ namespace NemoVideoWindow
                 return;
             }
 
-            videoUnmute.Visibility = InviteVideoStatus == BtnStatus.Status_Open ? Visibility.Hidden : Visibility.Visible;
-            videoMute.Visibility = InviteVideoStatus == BtnStatus.Status_Open ? Visibility.Visible : Visibility.Hidden;
+            // The unmuted button shows while the camera is chosen open; clicking it closes it.
+            videoUnmute.Visibility = InviteVideoStatus == BtnStatus.Status_Open ? Visibility.Visible : Visibility.Hidden;
+            videoMute.Visibility = InviteVideoStatus == BtnStatus.Status_Open ? Visibility.Hidden : Visibility.Visible;
             // m_guid identifies this window's video request. OnClosing releases it by passing
             // false with the same id.
             NemoManager.Instance.CheckAndSetVideoState(m_guid, InviteVideoStatus == BtnStatus.Status_Open);
@@ -250,8 +251,9 @@ namespace NemoVideoWindow
 
         public void micStateChanged()
         {
-            micUnmute.Visibility = InviteMicStatus == BtnStatus.Status_Open? Visibility.Hidden : Visibility.Visible;
-            micMute.Visibility = InviteMicStatus == BtnStatus.Status_Open ? Visibility.Visible : Visibility.Hidden;
+            // The unmuted button shows while the mic is chosen open; clicking it mutes.
+            micUnmute.Visibility = InviteMicStatus == BtnStatus.Status_Open? Visibility.Visible : Visibility.Hidden;
+            micMute.Visibility = InviteMicStatus == BtnStatus.Status_Open ? Visibility.Hidden : Visibility.Visible;
         }
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace NemoVideoWindow
             {
                 nickname = NameTbxPlaceHolder.Text;
             }
-            NemoSDK.InfomationCollector.G_MySetTempNickName = nickname;
+            InfomationCollector.G_MySetTempNickName = nickname;
             GlobalControl.Instance.JoinMeeting(m_parent.AInfo, nickname);
         }    
 

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Nemo.Sdk;
 using log4net;
 using log4net.Config;
 using log4net.Appender;

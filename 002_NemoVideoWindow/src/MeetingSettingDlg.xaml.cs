@@ -1,7 +1,4 @@
 using log4net;
-using MeetingConsole.Modules;
-using Nemo.Models;
-using Nemo.Models.Value;
 using NemoSDK;
 using NemoVideoWindow.Util;
 using System;
@@ -620,8 +617,7 @@ namespace NemoVideoWindow
 
         /// <summary>
         /// Values that are not defined in FilterEffectType still set selectedFilterEffectType but
-        /// check no radio, so the XAML default "None" stays checked. Radios without a Tag (Filter 4
-        /// and up) never match.
+        /// check no radio, so the XAML default "None" stays checked.
         /// </summary>
         private void InitFilterMode(int value)
         {
@@ -1468,8 +1464,7 @@ namespace NemoVideoWindow
         {
             LogHelper.Info("set float window checked");
             InfomationCollector.ShowFloatingWindow = true;
-            if ((GlobalControl.G_VideoWindow != null && GlobalControl.G_VideoWindow.WindowState == WindowState.Minimized)
-                || (GlobalControl.G_MeetingWindow != null && GlobalControl.G_MeetingWindow.WindowState == WindowState.Minimized))
+            if (GlobalControl.G_MeetingWindow != null && GlobalControl.G_MeetingWindow.WindowState == WindowState.Minimized)
             {
                 GlobalControl.Instance.ShowVideoFloatingWindow(true);
             }
@@ -1825,7 +1820,7 @@ namespace NemoVideoWindow
                         NemoManager.Instance.SetVideoEffect(selectedBeaEffectType.ToString(), 0);
                         break;
                     case VirBgBeautyFilterMode.Filter:
-                        if (selectedFilterEffectType != FilterEffectType.None)
+                        if (selectedFilterEffectType != FilterEffectType.FilterNone)
                         {
                             NemoManager.Instance.SetVideoEffect(selectedFilterEffectType.ToString(), 0);
                         }
@@ -1868,7 +1863,7 @@ namespace NemoVideoWindow
                     }
                     break;
                 case VirBgBeautyFilterMode.Filter:
-                    if (selectedFilterEffectType != FilterEffectType.None)
+                    if (selectedFilterEffectType != FilterEffectType.FilterNone)
                     {
                         NemoManager.Instance.SetVideoEffect(selectedFilterEffectType.ToString(), 0);
                         settingInfo.FilterEffectValues[settingInfo.FilterMode] = 50;
@@ -1939,7 +1934,7 @@ namespace NemoVideoWindow
                     }
                     break;
                 case VirBgBeautyFilterMode.Filter:
-                    if (selectedFilterEffectType != FilterEffectType.None)
+                    if (selectedFilterEffectType != FilterEffectType.FilterNone)
                     {
                         NemoManager.Instance.SetVideoEffect(selectedFilterEffectType.ToString(), value);
                         settingInfo.FilterEffectValues[settingInfo.FilterMode] = value;
@@ -2236,14 +2231,14 @@ namespace NemoVideoWindow
             if (radioTag is FilterEffectType)
             {
                 FilterEffectType type = (FilterEffectType)radioTag;
-                if (selectedFilterEffectType != FilterEffectType.None)
+                if (selectedFilterEffectType != FilterEffectType.FilterNone)
                 {
                     NemoManager.Instance.SetVideoEffect(selectedFilterEffectType.ToString(), 0);
                 }
 
                 settingInfo.FilterMode = (int)type;
                 selectedFilterEffectType = type;
-                if (type != FilterEffectType.None)
+                if (type != FilterEffectType.FilterNone)
                 {
                     OpenEffectValueSetWin(type.ToString(), (uint)settingInfo.FilterEffectValues[settingInfo.FilterMode]);
                 }

@@ -663,6 +663,7 @@ namespace NemoVideoWindow
                     if (InfomationCollector.G_IsInLocalRecord)
                     {
                         NemoManager.Instance.StopLocalRecord();
+                        showLocalRecordStatus(false);
                         GlobalControl.Instance.ShowMsg(CommonFunc.GetLanguageText("LocalRecordNoLimitTips"), this, CommonFunc.GetLanguageText("LocalRecordLimitChange"));
                     }
                     else if(tipFlag && oldType != RoleType.RoleAdmin && oldType != RoleType.RoleJoinhost)
@@ -789,7 +790,7 @@ namespace NemoVideoWindow
         {
         }
 
-        public VideoControl GetVideoControl(uint pid,System.Windows.Controls.Border border)
+        public VideoControl GetVideoControl(uint pid,System.Windows.Controls.Border border = null)
         {
             return this.Factory.GetVideoControl(pid, border);
         }
@@ -1327,11 +1328,12 @@ namespace NemoVideoWindow
             {
                 ConferenceDetailRecordLimit detailLimit = m_confinfo.cLocalRecordLimit;
                 LocalRecordLimit limit = GlobalControl.Instance.GetLocalRecordLimit(m_appinfo, m_confinfo.conferenceid);
-                if (ConferenceDetailRecordLimit.HostLocalRecordLimit == detailLimit || (ConferenceDetailRecordLimit.PartLocalRecordLimit == detailLimit && LocalRecordLimit.NoLimit == limit))
+                if (ConferenceDetailRecordLimit.HostLocalRecordLimit == detailLimit || (ConferenceDetailRecordLimit.PartLocalRecordLimit == detailLimit && LocalRecordLimit.NotHaveLimit == limit))
                 {
                     tips = CommonFunc.GetLanguageText("SomeoneApplyFroHostAndStopLocalRecord");//字符串格式与后面参数对应“%s 申请主持人，原主持人已退出会议，并停止本地录制。”
                     m_haveLocalRecordLimit = 0;
                     NemoManager.Instance.StopLocalRecord();
+                    showLocalRecordStatus(false);
                 }
             }
             
@@ -1450,11 +1452,11 @@ namespace NemoVideoWindow
             }
             if (System.Windows.Forms.Screen.FromHandle(CommonFunc.getWndHandle(this)).Bounds.Height < 1080)
             {
-                resolution = ResolutionType.HD;
+                resolution = ResolutionType.Type_720P;
             }
             else
             {
-                resolution = ResolutionType.FHD;
+                resolution = ResolutionType.Type_1080P;
             }
             if (resolution != GlobalControl.Instance.CurrentResolution)
             {
@@ -1517,6 +1519,7 @@ namespace NemoVideoWindow
                 role = RoleType.RoleAdmin;
             }
             UpdateRole(role);
+            UpdateLocalRecordLimit(role, role);
             // One tick runs now, so the clock shows right away instead of after the first timer
             // second.
             DispatcherTimerCallBack(null);
@@ -1675,6 +1678,7 @@ namespace NemoVideoWindow
                 m_watermark.Close();
                 m_watermark = null;
             }
+            GlobalControl.Instance.ShowVideoFloatingWindow(false);
 
             // The host process is told about the close with the final conference info.
             GlobalControl.Instance.WriteToPipe(m_appinfo, (int)m_confinfo.mode, EmVideoConfPipeMsgType.type_onWindowClosed, m_confinfo, "videowindow");

@@ -857,6 +857,8 @@ namespace NemoVideoWindow
 
         public void SetVideoEffect(string effectType, int effectLevel)
         {
+            LogHelper.Info(string.Format("NemoSDK.SetVideoEffect type:{0}, level:{1}", effectType, effectLevel));
+            NemoSdk_inst.SetVideoEffect(effectType, effectLevel);
         }
 
         public List<NemoSDK.SDKUserUploadImgInfo> GetUserUploadVirBgImgs(string userid)
@@ -1674,10 +1676,6 @@ namespace NemoVideoWindow
             // decides whether all-see-one is active.
             if (allSeePid >= 0 && allSeePid < InfomationCollector.MIN_INVALID_PID)
             {
-                if (GlobalControl.G_VideoWindow != null)
-                {
-                    GlobalControl.G_VideoWindow.SwitchLayoutMode(LayoutMode.AllSeeOneMode);
-                }
                 if (GlobalControl.G_MeetingWindow != null)
                 {
                     GlobalControl.G_MeetingWindow.SwitchLayoutMode(LayoutMode.AllSeeOneMode);
@@ -2285,7 +2283,7 @@ namespace NemoVideoWindow
             catch(UnauthorizedAccessException ex)
             {
                 LogHelper.Warning(ex.ToString());
-                GlobalControl.Instance.ShowMsg(CommonFunc.GetLanguageText("LocalRecordHaveNoAccess"), GlobalControl.G_VideoWindow == null ? (Window)GlobalControl.G_MeetingWindow : GlobalControl.G_VideoWindow, CommonFunc.GetLanguageText("LocalRecordHaveNoAccessTitle"));
+                GlobalControl.Instance.ShowMsg(CommonFunc.GetLanguageText("LocalRecordHaveNoAccess"), GlobalControl.G_MeetingWindow, CommonFunc.GetLanguageText("LocalRecordHaveNoAccessTitle"));
             }
             catch (Exception ex)
             {

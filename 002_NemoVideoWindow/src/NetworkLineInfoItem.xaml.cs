@@ -8,10 +8,6 @@ using System.Windows.Media.Animation;
 namespace NemoVideoWindow
 {
     /// <summary>
-    /// Raised with no arguments; the handler has to find out which row was clicked.
-    /// </summary>
-    public delegate void NetworkLineSelected();
-    /// <summary>
     /// NetworkLineInfoItem.xaml 的交互逻辑
     /// </summary>
     public partial class NetworkLineInfoItem : UserControl

@@ -15,6 +15,6 @@ namespace NemoVideoWindow
         /// </summary>
         /// <param name="stuNemoSDKJsonDefine"></param>
         /// <param name="stuVideoWindow"></param>
-        void OnPipeDataComingImp(NemoSDKJsonDefine stuNemoSDKJsonDefine, VideoWindow stuVideoWindow);
+        void OnPipeDataComingImp(NemoSDKJsonDefine stuNemoSDKJsonDefine, MeetingWindow stuVideoWindow);
     }
 }

@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Forms;
 using System.Windows.Controls;
-using EasyHook;
-using Inject2Process;
 using System.Windows.Threading;
 using log4net;
 using System.Windows.Media.Animation;

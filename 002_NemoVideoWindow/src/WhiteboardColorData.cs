@@ -37,6 +37,33 @@ namespace NemoVideoWindow
             this.mColor = color;
         }
     }
+    public enum WhiteboardColorType
+    {
+        None,
+        White,
+        Black,
+        Red,
+        Yellow,
+        Green,
+        Blue,
+        HighlighterBlack,
+        HighlighterRed,
+        HighlighterYellow,
+        HighlighterGreen,
+        HighlighterBlue
+    }
+
+    public enum CommandType
+    {
+        Pencil,
+        Highlighter,
+        Eraser,
+        Laser,
+        Mouse,
+        Clear,
+        Save
+    }
+
     #region event EventArgs subclass
     public class ButtonClickEventArgs : EventArgs
     {

@@ -46,7 +46,7 @@ namespace NemoVideoWindow
         {
         }
         //麦克风
-        private void mic_BtnClick(object sender, RoutedEventArgs e)
+        protected void mic_BtnClick(object sender, RoutedEventArgs e)
         {
             if (InfomationCollector.CurrentMicStatus != BtnStatus.Status_Disable)
             {
@@ -63,7 +63,7 @@ namespace NemoVideoWindow
             else
                 showToast(CommonFunc.GetLanguageText("HaveNoMicDev"));
         }
-        private void mic_SelectClick(object sender, RoutedEventArgs e)
+        protected void mic_SelectClick(object sender, RoutedEventArgs e)
         {
             System.Windows.Controls.CheckBox thischk = e.OriginalSource as System.Windows.Controls.CheckBox;
             // The popup is positioned from this checkbox and unchecks it on close, so clicks that
@@ -160,7 +160,7 @@ namespace NemoVideoWindow
             NemoManager.Instance.CheckAndSetVideoState(m_guid, status == BtnStatus.Status_Open, m_parent.CInfo.mode != StartUpMode.JoinWithNumMode && cInfo.meetingtype != MeetingType.Audio);
         }
         //摄像头
-        private void video_BtnClick(object sender, RoutedEventArgs e)
+        protected void video_BtnClick(object sender, RoutedEventArgs e)
         {
             if (InfomationCollector.CurrentVideoStatus != BtnStatus.Status_Disable)
             {
@@ -171,7 +171,7 @@ namespace NemoVideoWindow
             else
                 showToast(CommonFunc.GetLanguageText("HaveNoCameraDev"));
         }
-        private void video_SelectClick(object sender, RoutedEventArgs e)
+        protected void video_SelectClick(object sender, RoutedEventArgs e)
         {
             System.Windows.Controls.CheckBox thischk = e.OriginalSource as System.Windows.Controls.CheckBox;
             if (InfomationCollector.CurrentVideoStatus == BtnStatus.Status_Disable)

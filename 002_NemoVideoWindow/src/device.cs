@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Windows;
 using NemoSDK;
-using EasyHook;
 using log4net;
 using System.Security.Cryptography;
 using System.Windows.Controls;

@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Newtonsoft.Json;
-using av_render;
 namespace NemoVideoWindow
 {
     /// <summary>

@@ -10,6 +10,11 @@ namespace NemoVideoWindow
     /// </summary>
     public partial class NetworkVeakTipWindow : Window
     {      
+        /// <summary>
+        /// Set by "do not remind": no more weak-network tips while the program runs.
+        /// </summary>
+        public static bool DoNotTip { get; private set; }
+
         public NetworkVeakTipWindow()
         {
             InitializeComponent();
@@ -21,6 +26,21 @@ namespace NemoVideoWindow
         private void close_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        private void doNotTip_Click(object sender, RoutedEventArgs e)
+        {
+            DoNotTip = true;
+            Close();
+        }
+
+        /// <summary>
+        /// Opens the network tab of the settings dialog, where the line test runs.
+        /// </summary>
+        private void goToTest_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+            GlobalControl.Instance.showMeetingSetting(SettingTab.Setting_Network, true, true);
         }
     }
 }

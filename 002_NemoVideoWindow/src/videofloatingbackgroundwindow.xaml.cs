@@ -36,6 +36,7 @@ namespace NemoVideoWindow
             // exists to be its owner.
             m_content = new VideoFloatingWindow(isVoice);
             m_content.UpdateAppinfo(m_appinfo);
+            m_content.UpdateMode(NemoManager.Instance.GetCallConferenceInfo().mode);
 
             SetVideoElement();
         }

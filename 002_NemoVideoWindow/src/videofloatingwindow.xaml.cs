@@ -64,9 +64,9 @@ namespace NemoVideoWindow
             subHostIdentity.Visibility = (type == RoleType.RoleJoinhost) ? Visibility.Visible : Visibility.Collapsed;
 
 
-            // The mute icon is shown when IsLocalMicMute reports Status_Open. The speaking
+            // The mute icon is shown when IsLocalMicMute reports 0 (muted). The speaking
             // animation runs only when the icon is hidden.
-            bool micmute = NemoManager.Instance.IsLocalMicMute(tmpPid) == BtnStatus.Status_Open;
+            bool micmute = NemoManager.Instance.IsLocalMicMute(tmpPid) == 0;
             micMute.Visibility = (micmute) ? Visibility.Visible : Visibility.Collapsed;
             bool activeIn = (InfomationCollector.ActiveSpeakerPid == tmpPid && !micmute);
             activeSpeaker.Visibility = (activeIn) ? Visibility.Visible : Visibility.Collapsed;

@@ -6,17 +6,6 @@ using System.Drawing;
 
 using Microsoft.Win32;
 using NemoSDK;
-using NemoUtrity;
-
-using WFVertialLayoutContainerNS;
-using WFWrapLayoutContainerNS;
-
-using Nimble;
-
-using NemoCommon;
-
-
-using Video;
 
 namespace NemoVideoWindow
 {
@@ -72,7 +61,7 @@ namespace NemoVideoWindow
 
             // The mute label only replaces the status text while the member is online; every other
             // state falls through to the plain status string.
-            if (MemberStatus.Online == memberInfo.m_emStatus)
+            if (MemberStatus.MemberStatusOnline == memberInfo.m_emStatus)
             {
                 // In live-out mode only the local mute flag is checked, and the member's own audio
                 // state is ignored.
@@ -90,25 +79,25 @@ namespace NemoVideoWindow
             {
                 // In live-out mode, any state that is neither connecting, online nor leaved shows
                 // the camera preview label.
-                case MemberStatus.Invalid:
+                case MemberStatus.MemberStatusNotJoined:
                     return "摄像头画面预览";
-                case MemberStatus.Calling:
+                case MemberStatus.MemberStatusCalling:
                     return "连接中";
-                case MemberStatus.Connecting:
+                case MemberStatus.MemberStatusConnecting:
                     return "连接中";
-                case MemberStatus.NotResponse:
+                case MemberStatus.MemberStatusNotResponse:
                     return "摄像头画面预览";
-                case MemberStatus.Rejected:
+                case MemberStatus.MemberStatusRejected:
                     return "摄像头画面预览";
-                case MemberStatus.RingOff:
+                case MemberStatus.MemberStatusRingOff:
                     return "摄像头画面预览";
-                case MemberStatus.Online:
+                case MemberStatus.MemberStatusOnline:
                     return "直播中";
-                case MemberStatus.Leaved:
+                case MemberStatus.MemberStatusLeaved:
                     return "已退出";
-                case MemberStatus.Remove:
+                case MemberStatus.MemberStatusRemove:
                     return "摄像头画面预览";
-                case MemberStatus.Ended:
+                case MemberStatus.MemberStatusEnded:
                     return "摄像头画面预览";
                 default:
                     return "";
@@ -122,7 +111,7 @@ namespace NemoVideoWindow
                 return "";
             }
  
-            if (MemberStatus.Online == memberInfo.m_emStatus)
+            if (MemberStatus.MemberStatusOnline == memberInfo.m_emStatus)
             {
                 // Any of these three audio states counts as muted for an online member, whatever
                 // the local flag says.
@@ -135,7 +124,7 @@ namespace NemoVideoWindow
 
                 // A member who is unmuted remotely still shows as muted when the local mute flag
                 // is set, so the label follows the local microphone too.
-                if ((memberInfo.m_emAudioStatus == MemberAudioStatus.AudioOn) && localVAStatus.m_bAudioMute == true)
+                if ((memberInfo.m_emAudioStatus == MemberAudioStatus.AudioOpen) && localVAStatus.m_bAudioMute == true)
                 {
                     return "已静音";
                 }
@@ -149,23 +138,23 @@ namespace NemoVideoWindow
             {
                 // Calling and Connecting share one label, as do the three no-answer states and the
                 // three exit states.
-                case MemberStatus.Calling:
+                case MemberStatus.MemberStatusCalling:
                     return "呼叫中";
-                case MemberStatus.Connecting:
+                case MemberStatus.MemberStatusConnecting:
                     return "呼叫中";
-                case MemberStatus.NotResponse:
+                case MemberStatus.MemberStatusNotResponse:
                     return "未接通";
-                case MemberStatus.Rejected:
+                case MemberStatus.MemberStatusRejected:
                     return "未接通";
-                case MemberStatus.RingOff:
+                case MemberStatus.MemberStatusRingOff:
                     return "未接通";
-                case MemberStatus.Online:
+                case MemberStatus.MemberStatusOnline:
                     return "已接通";
-                case MemberStatus.Leaved:
+                case MemberStatus.MemberStatusLeaved:
                     return "已退出";
-                case MemberStatus.Remove:
+                case MemberStatus.MemberStatusRemove:
                     return "已退出";
-                case MemberStatus.Ended:
+                case MemberStatus.MemberStatusEnded:
                     return "已退出";
                 default:
                     return "";
@@ -222,8 +211,8 @@ namespace NemoVideoWindow
     public partial class ContentSharePanel : Window
     {
    
-        private VideoWindow m_videoWnd = null;
-        public ContentSharePanel(VideoWindow videoWnd)
+        private MeetingWindow m_videoWnd = null;
+        public ContentSharePanel(MeetingWindow videoWnd)
         {
             InitializeComponent();
 
@@ -237,7 +226,7 @@ namespace NemoVideoWindow
             // never lets the exception escape.
             try
             {
-                m_videoWnd.StopContentSharing();    
+                GlobalControl.Instance.stopShare();
             }
             catch (System.Exception ex)
             {

@@ -1,5 +1,4 @@
 using System;
-using VellaLix.Module.Common.SelfCheck;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service.Types;

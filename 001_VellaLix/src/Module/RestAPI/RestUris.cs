@@ -3,13 +3,11 @@ using WinXYSDK;
 using System.Reflection;
 using log4net;
 using System.Data;
-using VellaLix.Service.Constant;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
 using System.Text;
 using VellaLix.Utils;
 using System.Collections.Generic;
-using VellaLix.Component.PM.Service;
 using VellaLix.Utils.http;
 
 namespace VellaLix.Module.RestAPI

@@ -303,11 +303,12 @@ namespace VellaLix.Module.WebSocket
         }
 
         /// <summary>
-        /// Reports the loss with an empty IP. mLastDisconnectCode and mLastDisconnectMessage are
-        /// not updated here.
+        /// Reports the loss with an empty IP, and keeps its code and message for the next register.
         /// </summary>
         protected override void onWSDisconnectedHandle(WSError code, string reason)
         {
+            mLastDisconnectCode = code;
+            mLastDisconnectMessage = reason;
             WSConnectionStatus status = new WSConnectionStatus(false,code, string.Empty);
             mCallbacks.onAccessServerConnChanged(status);
         }

@@ -21,6 +21,7 @@ namespace VellaLix.Service.RestAPI.Rx
 
         public IObservable<RxHttpResult<string>> GetZoneDomain(Dictionary<string, object> paramMap)
         {
+            paramMap = paramMap ?? new Dictionary<string, object>();
             var uri = uris.GetZoneDomainUrl(
                 paramMap.ContainsKey("Type") ? (WinDeviceType)paramMap["Type"] : WinDeviceType.PC_CLIENT,
                 paramMap.ContainsKey("sn") ? (string)paramMap["sn"] : "",
@@ -105,6 +106,8 @@ namespace VellaLix.Service.RestAPI.Rx
 
             if (encryptLogin && loginRequest != null)
             {
+                // The cipher goes into a copy, so the shared request keeps the plain password for a plain retry.
+                loginRequest = JsonUtil.toObject<LoginRequest>(JsonUtil.toJson(loginRequest));
                 loginRequest.password = PasswordProtection.GetEncryptPwd(loginRequest.password, loginRequest.pubKey);
             }
 

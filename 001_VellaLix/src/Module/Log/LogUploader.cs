@@ -1,0 +1,9 @@
+namespace VellaLix.Module.Log
+{
+    /// <summary>
+    /// Uploader of the client's logs, handed to the access manager's notification handling.
+    /// </summary>
+    public class LogUploader
+    {
+    }
+}

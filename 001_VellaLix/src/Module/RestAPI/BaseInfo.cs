@@ -1,0 +1,10 @@
+namespace VellaLix.Module.RestAPI
+{
+    /// <summary>
+    /// Client base info.
+    /// </summary>
+    public class BaseInfo
+    {
+        public bool virtualCellPhone;
+    }
+}

@@ -1,0 +1,10 @@
+namespace VellaLix.Module.RestAPI
+{
+    /// <summary>
+    /// Client configs of an account.
+    /// </summary>
+    public class MultiConfig
+    {
+        public string userId;
+    }
+}

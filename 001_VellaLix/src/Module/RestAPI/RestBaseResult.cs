@@ -1,0 +1,10 @@
+namespace VellaLix.Module.RestAPI
+{
+    /// <summary>
+    /// An answer that wraps its payload in "data".
+    /// </summary>
+    public class RestBaseResult<T>
+    {
+        public T data;
+    }
+}

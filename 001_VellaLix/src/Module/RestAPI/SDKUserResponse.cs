@@ -1,0 +1,6 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class SDKUserResponse
+    {
+    }
+}

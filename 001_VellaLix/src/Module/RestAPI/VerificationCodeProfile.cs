@@ -1,0 +1,11 @@
+namespace VellaLix.Module.RestAPI
+{
+    /// <summary>
+    /// SMS verification-code request body.
+    /// </summary>
+    public class VerificationCodeProfile
+    {
+        public string phone;
+        public string deviceSn;
+    }
+}

@@ -1,0 +1,9 @@
+namespace VellaLix.Module.WebSocket
+{
+    /// <summary>
+    /// The answer to a line this client drew on a drawing board.
+    /// </summary>
+    public class DrawLineResponseData
+    {
+    }
+}

@@ -1,0 +1,22 @@
+using VellaLix.Service.Types;
+
+namespace VellaLix.Module.WebSocket
+{
+    /// <summary>
+    /// Events of the annotation drawing board.
+    /// </summary>
+    public interface IAnnotationMgrCallbacks
+    {
+        void onAnnotationServerConnChanged(WSConnectionStatus status);
+
+        void onAnnotationOpened(int width, int height);
+
+        void onAnnotationClosed();
+
+        void onAnnotationLineDrawed(DrawLineResponseData data);
+
+        void onAnnotationAllLinesCleared();
+
+        void onAnnotationNotifyLineRecved(NotifyRecvedCommandMetaData data);
+    }
+}

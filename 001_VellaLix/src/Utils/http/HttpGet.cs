@@ -1,0 +1,11 @@
+using System;
+
+namespace VellaLix.Utils.http
+{
+    public class HttpGet : HttpRequest
+    {
+        public HttpGet(Uri uri) : base(uri, "GET")
+        {
+        }
+    }
+}

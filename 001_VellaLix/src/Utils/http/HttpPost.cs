@@ -1,0 +1,11 @@
+using System;
+
+namespace VellaLix.Utils.http
+{
+    public class HttpPost : HttpRequest
+    {
+        public HttpPost(Uri uri) : base(uri, "POST")
+        {
+        }
+    }
+}

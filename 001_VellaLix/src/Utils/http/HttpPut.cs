@@ -1,0 +1,11 @@
+using System;
+
+namespace VellaLix.Utils.http
+{
+    public class HttpPut : HttpRequest
+    {
+        public HttpPut(Uri uri) : base(uri, "PUT")
+        {
+        }
+    }
+}

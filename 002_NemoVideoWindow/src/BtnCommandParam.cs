@@ -1,0 +1,8 @@
+namespace NemoVideoWindow
+{
+    public class BtnCommandParam
+    {
+        public BtnType btn;
+        public BtnStatus btnStatus;
+    }
+}

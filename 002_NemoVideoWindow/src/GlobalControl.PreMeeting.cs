@@ -1,0 +1,275 @@
+using System;
+using System.Windows;
+using NemoSDK;
+
+namespace NemoVideoWindow
+{
+    /// <summary>
+    /// The pre-meeting part of GlobalControl: invitations, join and start, reached from the content
+    /// windows of BackgroundWindow.
+    /// </summary>
+    internal partial class GlobalControl
+    {
+        /// <summary>
+        /// Raised when a member's header url arrives in InfomationCollector.G_Uniqid2Header.
+        /// </summary>
+        public event MemberHeaderChanged HeaderChangedEvent;
+
+        /// <summary>
+        /// The background window of this app; there is one per app, shown again for each new mode.
+        /// </summary>
+        private BackgroundWindow GetBackgroundWindow(AppInfo appinfo)
+        {
+            foreach (Window window in Application.Current.Windows)
+            {
+                BackgroundWindow background = window as BackgroundWindow;
+                if (background != null && background.AInfo == appinfo)
+                {
+                    return background;
+                }
+            }
+            return null;
+        }
+
+        public void GetInviteMicAndVideoStatus(AppInfo appinfo, int confid, ref BtnStatus micStatus, ref BtnStatus videoStatus)
+        {
+            BackgroundWindow background = GetBackgroundWindow(appinfo);
+            if (background != null && background.CInfo != null && background.CInfo.conferenceid == confid)
+            {
+                background.GetInviteMicAndVideoStatus(ref micStatus, ref videoStatus);
+            }
+        }
+
+        public bool IsInviteAlive(AppInfo appinfo, int confid)
+        {
+            BackgroundWindow background = GetBackgroundWindow(appinfo);
+            return background != null && background.IsShowing() && background.CInfo != null && background.CInfo.conferenceid == confid;
+        }
+
+        /// <summary>
+        /// Ends an invite that was not answered: the parent gets err as the invite response and the
+        /// window is hidden.
+        /// </summary>
+        public void CloseInvite(AppInfo appinfo, int confid, ConfErr err)
+        {
+            if (!IsInviteAlive(appinfo, confid))
+            {
+                return;
+            }
+            BackgroundWindow background = GetBackgroundWindow(appinfo);
+            LogHelper.Info(string.Format("close invite {0} : {1}", confid, err));
+            WriteToPipe(appinfo, (int)background.CInfo.mode, EmVideoConfPipeMsgType.type_onInviteResponse, confid, ((int)err).ToString());
+            background.HideWindow();
+        }
+
+        /// <summary>
+        /// The user dragged the invite away from its place; where it was dropped becomes its place.
+        /// </summary>
+        public void MoveInvite(BackgroundWindow parent)
+        {
+            if (parent.ContentWin != null)
+            {
+                parent.UpdateLocation(parent.ContentWin.Top, parent.ContentWin.Left);
+            }
+        }
+
+        public void PlayInviteMusic(BackgroundWindow parent)
+        {
+            if (parent.IsShowing())
+            {
+                NemoManager.Instance.PlayRing(true);
+            }
+        }
+
+        /// <summary>
+        /// ext "1" accepts with the chosen mic and camera, "2" with audio only. The parent gets the
+        /// answer and the call is made.
+        /// </summary>
+        public bool SendAcceptInviteEvent(BackgroundWindow parent, string ext)
+        {
+            if (parent == null || parent.CInfo == null)
+            {
+                return false;
+            }
+            ConferenceInfo info = parent.CInfo;
+            LogHelper.Info(string.Format("accept invite {0} : {1}", info.conferenceid, ext));
+            WriteToPipe(parent.AInfo, (int)info.mode, EmVideoConfPipeMsgType.type_onInviteResponse, info.conferenceid, ext);
+
+            BtnStatus micStatus = InfomationCollector.CurrentMicStatus;
+            BtnStatus videoStatus = InfomationCollector.CurrentVideoStatus;
+            parent.GetInviteMicAndVideoStatus(ref micStatus, ref videoStatus);
+            if (ext == "2")
+            {
+                videoStatus = BtnStatus.Status_Close;
+            }
+            // A disabled device keeps its state; SetMicMute and SetVideoMute ignore it at LowLevel.
+            NemoManager.Instance.SetMicMute(micStatus, StateChangeLevel.LowLevel);
+            NemoManager.Instance.SetVideoMute(videoStatus, StateChangeLevel.LowLevel);
+            NemoManager.Instance.MakeCall(parent.AInfo, info);
+            return true;
+        }
+
+        /// <summary>
+        /// The nickname typed in the pre-meeting window is the one the call is made with.
+        /// </summary>
+        private void SetCallNickName(AppInfo appinfo, string nick)
+        {
+            ConfigInfo config = GetConfigInfoByAppinfo(appinfo);
+            if (config != null && !string.IsNullOrEmpty(nick))
+            {
+                config.displayNickname = nick;
+            }
+        }
+
+        public void JoinMeeting(string confNum, string pwd, AppInfo appinfo, string nick)
+        {
+            BackgroundWindow background = GetBackgroundWindow(appinfo);
+            if (background == null || background.CInfo == null)
+            {
+                LogHelper.Error("join meeting without conference info");
+                return;
+            }
+            ConferenceInfo info = background.CInfo;
+            LogHelper.Info(string.Format("join meeting {0}", confNum));
+            info.conferenceNum = confNum;
+            info.conferencePwd = pwd;
+            SetCallNickName(appinfo, nick);
+            background.showMask();
+            NemoManager.Instance.MakeCall(appinfo, info);
+        }
+
+        /// <summary>
+        /// Joins the meeting whose number came with the window.
+        /// </summary>
+        public void JoinMeeting(AppInfo appinfo, string nick)
+        {
+            BackgroundWindow background = GetBackgroundWindow(appinfo);
+            if (background == null || background.CInfo == null)
+            {
+                LogHelper.Error("join meeting without conference info");
+                return;
+            }
+            JoinMeeting(background.CInfo.conferenceNum, background.CInfo.conferencePwd, appinfo, nick);
+        }
+
+        /// <summary>
+        /// A password is needed to go on with the call of the showing pre-meeting window: a new
+        /// meeting asks for one to be set, a join asks for it and calls again with it.
+        /// </summary>
+        public void AskMeetingPassword(bool wrongPwd)
+        {
+            BackgroundWindow background = null;
+            foreach (Window window in Application.Current.Windows)
+            {
+                if (window is BackgroundWindow && ((BackgroundWindow)window).IsShowing())
+                {
+                    background = (BackgroundWindow)window;
+                }
+            }
+            if (background == null || background.ContentWin == null)
+            {
+                return;
+            }
+            StartMeetingWindowContent start = background.ContentWin as StartMeetingWindowContent;
+            if (start != null)
+            {
+                start.ForcePassword();
+                return;
+            }
+            InputPasswordDlg dlg = new InputPasswordDlg(wrongPwd, false);
+            dlg.Owner = background.ContentWin;
+            dlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            if (dlg.ShowDialog() == true)
+            {
+                background.showMask();
+                NemoManager.Instance.MakeCall(dlg.pwd.Password);
+            }
+        }
+
+        /// <summary>
+        /// Call states for the pre-meeting windows: a connected call hides them, an ended one takes
+        /// their masks away so the user can try again.
+        /// </summary>
+        public void OnPreMeetingCallState(SDKCallStateInfo info)
+        {
+            foreach (Window window in Application.Current.Windows)
+            {
+                BackgroundWindow background = window as BackgroundWindow;
+                if (background == null || !background.IsShowing())
+                {
+                    continue;
+                }
+                if (info.callState == SDKCallState.SDKCallAcked)
+                {
+                    background.HideWindow();
+                }
+                else if (info.callState == SDKCallState.SDKCallDisconnected)
+                {
+                    background.closeMask();
+                    background.StopMask();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The parent gets the meeting settings; the call is made to the number that came with the
+        /// window, with the chosen title, password and type.
+        /// </summary>
+        public void StartMeeting(AppInfo appinfo, StartConferenceParam param)
+        {
+            BackgroundWindow background = GetBackgroundWindow(appinfo);
+            if (background == null || background.CInfo == null)
+            {
+                LogHelper.Error("start meeting without conference info");
+                return;
+            }
+            ConferenceInfo info = background.CInfo;
+            LogHelper.Info(string.Format("start meeting {0}", info.conferenceNum));
+            WriteToPipe(appinfo, (int)info.mode, EmVideoConfPipeMsgType.type_onStartMeeting, param);
+            info.conferenceTitle = param.conferenceSubject;
+            info.conferencePwd = param.meetingPwd;
+            info.masktype = param.type;
+            info.bmLevel = param.bmLevel;
+            SetCallNickName(appinfo, param.conferencenickName);
+            background.showMask();
+            NemoManager.Instance.MakeCall(appinfo, info);
+        }
+
+        /// <summary>
+        /// Called when a window of mode is hidden or closed: the ring stops when no invite shows, and
+        /// the parent is told when nothing of this app is open any more.
+        /// </summary>
+        public void CheckSomeVideoWindowAlive(AppInfo appinfo, StartUpMode mode)
+        {
+            bool inviteShowing = false;
+            bool alive = G_MeetingWindow != null;
+            foreach (Window window in Application.Current.Windows)
+            {
+                BackgroundWindow background = window as BackgroundWindow;
+                if (background != null)
+                {
+                    if (background.IsShowing())
+                    {
+                        alive = true;
+                        inviteShowing |= background.ContentWin is InviteWindowContent || background.ContentWin is Meeting1v1ActiveInvite
+                            || background.ContentWin is Meeting1v1UnactiveInvite;
+                    }
+                }
+                else if ((window is MeetingSettingDlg || window is WaitForMeetingStartWindow) && window.IsVisible)
+                {
+                    alive = true;
+                }
+            }
+            if (!inviteShowing)
+            {
+                NemoManager.Instance.PlayRing(false);
+            }
+            LogHelper.Info(string.Format("check video window alive {0} : {1}", mode, alive));
+            if (!alive)
+            {
+                BackgroundWindow background = GetBackgroundWindow(appinfo);
+                WriteToPipe(appinfo, (int)mode, EmVideoConfPipeMsgType.type_onWindowClosed, background != null ? background.CInfo : null, "");
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace NemoVideoWindow
+{
+    public class LocalVAStatus
+    {
+        public bool m_bAudioMute;
+    }
+}

@@ -1,0 +1,7 @@
+namespace NemoVideoWindow
+{
+    public class ModifyConferenceNicknameData
+    {
+        public string nickName;
+    }
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace NemoVideoWindow
+{
+    /// <summary>
+    /// 视频画面控件工厂：每个 pid 一个 VideoControl，布局刷新时复用，不再显示的控件在刷新结束后移除
+    /// </summary>
+    public partial class VideoControlFactory
+    {
+        /// <summary>
+        /// The startup mode of the meeting the controls belong to.
+        /// </summary>
+        private StartUpMode m_mode;
+        private Dictionary<uint, VideoControl> m_controls = new Dictionary<uint, VideoControl>();
+
+        public VideoControlFactory(StartUpMode mode)
+        {
+            m_mode = mode;
+        }
+
+        /// <summary>
+        /// The control is made on first request. When a parent is given and the control sits in
+        /// another one, it is taken out of the old parent so the caller can place it.
+        /// </summary>
+        public VideoControl GetVideoControl(uint pid, FrameworkElement parent = null)
+        {
+            VideoControl control = null;
+            if (!m_controls.TryGetValue(pid, out control))
+            {
+                control = new VideoControl(pid);
+                m_controls[pid] = control;
+            }
+            if (parent != null && control.Parent != null && control.Parent != parent)
+            {
+                RemoveFromParent(control);
+            }
+            return control;
+        }
+
+        public void ResetAllVideoControl()
+        {
+            foreach (VideoControl control in m_controls.Values)
+            {
+                control.Index = -1;
+            }
+        }
+
+        /// <summary>
+        /// Controls that got no index in the last refresh are taken off the screen and dropped,
+        /// together with their video element.
+        /// </summary>
+        public void RemoveInvalidControl()
+        {
+            foreach (KeyValuePair<uint, VideoControl> kv in m_controls.ToList())
+            {
+                if (kv.Value.Index < 0)
+                {
+                    kv.Value.SetElement(null, null);
+                    RemoveFromParent(kv.Value);
+                    m_controls.Remove(kv.Key);
+                }
+            }
+        }
+
+        public void UpdateAllVideoControl()
+        {
+            foreach (VideoControl control in m_controls.Values)
+            {
+                control.UpdateVideoStatus();
+                control.UpdateAudioStatus();
+                control.UpdateHeader(false);
+            }
+        }
+
+        public static void RemoveFromParent(FrameworkElement element)
+        {
+            if (element == null)
+            {
+                return;
+            }
+            if (element.Parent is Panel)
+            {
+                ((Panel)element.Parent).Children.Remove(element);
+            }
+            else if (element.Parent is Decorator)
+            {
+                ((Decorator)element.Parent).Child = null;
+            }
+            else if (element.Parent is ContentControl)
+            {
+                ((ContentControl)element.Parent).Content = null;
+            }
+        }
+    }
+}

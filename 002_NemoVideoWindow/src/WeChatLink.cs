@@ -1,0 +1,8 @@
+namespace NemoVideoWindow
+{
+    public class WeChatLink
+    {
+        public string wechatLink;
+        public string wechatAppName;
+    }
+}
