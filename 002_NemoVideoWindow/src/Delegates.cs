@@ -2,6 +2,14 @@ using NemoSDK;
 
 namespace NemoVideoWindow
 {
+    public delegate void AnnotationLineClearedHandler();
+
+    public delegate void AnnotationLineDrawedHandler(SDKDrawLineResponseData data);
+
+    public delegate void AnnotationLineRecvedHandler(SDKNotifyRecvedCommandMetaData data);
+
+    public delegate void CallStateEventHandler(SDKCallStateInfo info);
+
     /// <summary>
     /// The parameter is named routeOptions but carries a net-tool server response.
     /// </summary>
@@ -23,6 +31,9 @@ namespace NemoVideoWindow
 
     public delegate void NetworkImageHandler(byte[] buffer);
 
+    /// <summary>
+    /// Raised with no arguments; the handler has to find out which row was clicked.
+    /// </summary>
     public delegate void NetworkLineSelected();
 
     /// <summary>

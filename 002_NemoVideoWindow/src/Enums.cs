@@ -192,6 +192,13 @@ namespace NemoVideoWindow
         WaitForStartMode = 8,
         JssdkStartMode = 9,
         JssdkJoinMode = 10,
+        /// <summary>
+        /// Modes from StartUpByPlugin on do not restore the saved media settings; modes above
+        /// StartUpByUrlStart are not taken over by a new conference.
+        /// </summary>
+        StartUpByPlugin = 11,
+        StartUpByChat = 12,
+        StartUpByUrlStart = 13,
         LiveDirectorMode = 10000,
         LiveOutMode = 10001,
         LiveSubDirectorMode = 10002
@@ -248,5 +255,147 @@ namespace NemoVideoWindow
         NORMAL = 0,
         SMALL = 1,
         LARGE = 2
+    }
+
+    public enum AllowTalkFlag
+    {
+        NotUse = 0,
+        AllowAll = 1,
+        AllowPart = 2
+    }
+
+    public enum AnimationStep
+    {
+        Step_None = 0,
+        Step_Showing = 1,
+        Step_Hiding = 2
+    }
+
+    public enum BtnStatus
+    {
+        /// <summary>
+        /// Sent to the parent by number. Status_Forbid is the older spelling of Status_Forbidden.
+        /// </summary>
+        Status_Open = 0,
+        Status_Close = 1,
+        Status_Disable = 2,
+        Status_Hidden = 3,
+        Status_ForceClose = 4,
+        Status_Warning = 5,
+        Status_Forbidden = 6,
+        Status_Forbid = Status_Forbidden
+    }
+
+    public enum BtnType
+    {
+        micBtn = 0,
+        videoBtn = 1,
+        meetingControlBtn = 2,
+        exitMeetingBtn = 3,
+        endMeetingBtn = 4,
+        recordingBtn = 5,
+        customLayoutBtn = 6
+    }
+
+    public enum ConfErr
+    {
+        ConfErrNotUse = 0
+    }
+
+    public enum ConferenceDetailRecordFlag
+    {
+        ConferenceDetailRecordClose = 0,
+        ConferenceDetailRecordOpen = 1
+    }
+
+    public enum ConferenceDetailRecordLimit
+    {
+        PartLocalRecordLimit = 0,
+        HostLocalRecordLimit = 1,
+        AllLocalRecordLimit = 2
+    }
+
+    public enum ConferenceType
+    {
+        Changeless = 0,
+        Instant = 1,
+        One2One = 2,
+        Ordered = 3
+    }
+
+    public enum ConfMaskType
+    {
+        /// <summary>
+        /// Same numbers as MeetingType; ConfMaskType_Audio is the older spelling of Audio.
+        /// </summary>
+        NotUse = 0,
+        Video = 1,
+        Audio = 2,
+        VideoAndAudio = 3,
+        ConfMaskType_Audio = Audio
+    }
+
+    public enum ConverMeetingFlag
+    {
+        Allow = 0,
+        NotAllow = 1
+    }
+
+    public enum EmGlobalErrorCode
+    {
+        none = 0
+    }
+
+    /// <summary>
+    /// Messages to the parent client; sent by number.
+    /// </summary>
+    public enum EmVideoConfPipeMsgType
+    {
+        type_onGetBtnStatus = 0,
+        type_onLayoutModeChanged = 1,
+        type_onHangup = 2,
+        type_onWindowClosed = 3,
+        type_onInviteResponse = 4,
+        type_onChooseContacts = 5,
+        type_onOpenGroupChat = 6,
+        type_onAgreeApplyAudio = 7,
+        type_onFetchGroupDisbandment = 8,
+        type_onGetLocalRecordMembers = 9,
+        type_onLocalRecordLimitChange = 10,
+        type_shareConference = 11,
+        type_updateBmLevel = 12,
+        type_ModifyConferenceNickName = 13,
+        type_callAllPart = 14,
+        type_onBtnEvent = 15,
+        type_onExitConference = 16,
+        type_onJoinMeeting = 17,
+        type_onStartMeeting = 18,
+        type_onDeviceInfo = 19
+    }
+
+    public enum MemberExopectVideo
+    {
+        MEEV_WatchVideo = 0,
+        MEEV_DoNotWatchVideo = 1
+    }
+
+    public enum MirrorModeType
+    {
+        MIRROR_MODE_NONE = 0,
+        MIRROR_MODE_FLIPPING = 1
+    }
+
+    public enum NemoVideoWindowAppRunMode
+    {
+        VideoConfMode = 0,
+        LiveOutMode = 1,
+        LiveInMode = 2
+    }
+
+    public enum ShareType
+    {
+        Share_Desktop = 0,
+        Share_App = 1,
+        Share_Regional = 2
     }
 }

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Forms;
 using log4net;
-using System.Management;
 using Application = System.Windows.Application;
 using UserControl = System.Windows.Controls.UserControl;
 using DataFormats = System.Windows.DataFormats;

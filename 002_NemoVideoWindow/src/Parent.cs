@@ -40,6 +40,8 @@ namespace NemoVideoWindow
         public void StartMonit()
         {
             m_thMonit = new Thread(new ParameterizedThreadStart(MonitThread));
+            // A background thread, so the program ends on Application.Shutdown without waiting for the parent.
+            m_thMonit.IsBackground = true;
             m_thMonit.Start(this);
         }
 

@@ -212,6 +212,8 @@ namespace NemoVideoWindow
 			    Top = (SystemParameters.PrimaryScreenHeight - Height)/2;
 			    Left = (SystemParameters.PrimaryScreenWidth - Width)/2;
 		    }
+		    // The local user (pid 0) shows behind the content until another pid is set.
+		    SetPid(0);
 	    }
 
 	    public void UpdateCallState(bool haveSiteConference, bool haveMeetingActive)

@@ -48,7 +48,13 @@ namespace CloudStub
             Session session = mStore.FindSession(context.Request.Query["securityKey"]);
             if (session == null)
             {
-                await socket.CloseAsync((WebSocketCloseStatus)InvalidSecurityKey, "invalid security key", CancellationToken.None);
+                try
+                {
+                    await socket.CloseAsync((WebSocketCloseStatus)InvalidSecurityKey, "invalid security key", CancellationToken.None);
+                }
+                catch (WebSocketException)
+                {
+                }
                 return;
             }
             var conn = new Connection { Socket = socket, UserId = session.Account.Id };

@@ -113,6 +113,7 @@ namespace NemoSDK
         List<SDKUserUploadImgInfo> GetUserUploadVirBgImgs(string userid);
         bool AddVirBgImgInfo(string userid, string path, string guid);
         bool DelUserVirBgImgInfo(string userid, string guid);
+        void SetVideoEffect(string effectType, int effectLevel);
 
         // sharing
         void EnableRegionalCapture(bool enable);

@@ -3,6 +3,7 @@
 // the callback handed to Startup, on that dispatcher, what a real engine reports for login, call, hangup and roster.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -19,7 +20,7 @@ namespace NemoSDK
         private INemoSDKCallback m_callback;
         private SDKConfig m_config;
         private SDKLoginInfo m_loginInfo;
-        private SDKCallState m_callState = SDKCallState.SDKCallIdle;
+        private SDKCallState m_callState = SDKCallState.SDKCallDisconnected;
         private string m_displayName;
         private bool m_videoMute;
         private bool m_micMute;
@@ -35,6 +36,7 @@ namespace NemoSDK
         private long m_mediaPosition;
         private readonly Dictionary<SDKMediaDevType, string> m_chosenDev = new Dictionary<SDKMediaDevType, string>();
         private readonly Dictionary<string, FrameworkElement> m_elements = new Dictionary<string, FrameworkElement>();
+        private readonly Dictionary<string, int> m_videoEffects = new Dictionary<string, int>();
         private readonly Dictionary<string, string> m_beautyFilterInfo = new Dictionary<string, string>();
         private readonly Dictionary<string, List<SDKUserUploadImgInfo>> m_uploadImgs = new Dictionary<string, List<SDKUserUploadImgInfo>>();
         private readonly Dictionary<string, string> m_recordPaths = new Dictionary<string, string>();
@@ -140,7 +142,7 @@ namespace NemoSDK
 
         public void Hangup(int reason)
         {
-            if (m_callState == SDKCallState.SDKCallIdle || m_callState == SDKCallState.SDKCallDisconnected)
+            if (m_callState == SDKCallState.SDKCallDisconnected)
             {
                 return;
             }
@@ -221,7 +223,28 @@ namespace NemoSDK
         }
 
         public void SelectMonitorToShare(string monitorName) { }
-        public SDKAppInfoManaged[] GetTopLevelAppList() { return new SDKAppInfoManaged[0]; }
+        /// <summary>
+        /// The programs that have a main window.
+        /// </summary>
+        public SDKAppInfoManaged[] GetTopLevelAppList()
+        {
+            List<SDKAppInfoManaged> apps = new List<SDKAppInfoManaged>();
+            foreach (Process process in Process.GetProcesses())
+            {
+                try
+                {
+                    if (process.MainWindowHandle != IntPtr.Zero && !string.IsNullOrEmpty(process.MainWindowTitle))
+                    {
+                        apps.Add(new SDKAppInfoManaged { appName = process.MainWindowTitle, hwnd = process.MainWindowHandle });
+                    }
+                }
+                catch (Exception)
+                {
+                    // the process ended or is not ours to read
+                }
+            }
+            return apps.ToArray();
+        }
         public bool SelectAppWindowToShare(IntPtr hwnd) { return hwnd != IntPtr.Zero; }
 
         // video elements: plain black views, one per source
@@ -275,6 +298,14 @@ namespace NemoSDK
         public bool DelUserVirBgImgInfo(string userid, string guid)
         {
             return userid != null && m_uploadImgs.ContainsKey(userid) && m_uploadImgs[userid].RemoveAll(i => i.imgGuid == guid) > 0;
+        }
+
+        public void SetVideoEffect(string effectType, int effectLevel)
+        {
+            if (effectType != null)
+            {
+                m_videoEffects[effectType] = effectLevel;
+            }
         }
 
         // sharing

@@ -16,12 +16,14 @@ namespace NemoSDK
         SDKLoginStateFailed = 3
     }
 
+    /// <summary>
+    /// The program keeps the call state as an int in which 0 means "in a call", so the connected state is 0.
+    /// </summary>
     public enum SDKCallState
     {
-        SDKCallIdle = 0,
+        SDKCallAcked = 0,
         SDKCallConnecting = 1,
-        SDKCallAcked = 2,
-        SDKCallDisconnected = 3
+        SDKCallDisconnected = 2
     }
 
     public enum SDKCallMode

@@ -1,5 +1,6 @@
 // Stand-in for the data classes of NemoSDK, the maker's managed wrapper of its native video engine, which cannot be had.
 // Only the members the program reads or writes.
+using System;
 using System.Collections.Generic;
 
 namespace NemoSDK
@@ -87,6 +88,8 @@ namespace NemoSDK
 
     public class SDKAppInfoManaged
     {
+        public string appName;
+        public IntPtr hwnd;
     }
 
     public class SDKLocalRecordBusinessInfo
@@ -98,10 +101,23 @@ namespace NemoSDK
 
     public class SDKRecordLayout
     {
+        public int layoutMode;
+        public List<uint> participantIds;
+        public bool localAudioMute;
+        public bool localVideoMute;
+    }
+
+    public class SDKCustomLayoutElement
+    {
+        public uint participantId;
+        public bool isContent;
+        public uint width;
+        public uint height;
     }
 
     public class SDKCustomLayoutInfo
     {
+        public List<SDKCustomLayoutElement> layoutElements;
     }
 
     public class SDKAnnotationStateInfo

@@ -1,0 +1,89 @@
+using Newtonsoft.Json;
+using System;
+using System.Windows;
+
+namespace NemoVideoWindow
+{
+    /// <summary>
+    /// The parent client starts the program with four arguments:
+    ///   NemoVideoWindow.exe &lt;pipe name&gt; &lt;StartUpMode number&gt; &lt;AppInfo JSON&gt; &lt;StartupParam JSON&gt;
+    /// Messages go back to the parent over the named pipe; the program ends when the parent does.
+    /// </summary>
+    public partial class App : Application
+    {
+        public NemoVideoWindowAppRunMode m_emAppRunMode = NemoVideoWindowAppRunMode.VideoConfMode;
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            LogHelper.Info("startup : " + string.Join(" ", e.Args));
+
+            string pipeName = e.Args[0];
+            StartUpMode mode = (StartUpMode)int.Parse(e.Args[1]);
+            AppInfo appinfo = JsonConvert.DeserializeObject<AppInfo>(e.Args[2]);
+            StartupParam param = JsonConvert.DeserializeObject<StartupParam>(e.Args[3]);
+
+            ConfigInfo config = new ConfigInfo
+            {
+                defaultRecord = param.defaultRecord,
+                forceRecord = param.forceRecord,
+                allowrecord = param.allowrecord,
+                hash323flag = param.hash323flag,
+                maxmembernumber = param.maxmembernumber,
+                domain = param.domain,
+                extUserId = param.extUserId,
+                displayName = param.displayName,
+                meetingtype = param.justaudio ? MeetingType.Audio : MeetingType.VideoAndAudio
+            };
+            ConferenceInfo info = new ConferenceInfo
+            {
+                mode = mode,
+                conferenceNum = param.meetingnum,
+                conferenceTitle = param.subject,
+                creatorDepartments = param.departments ?? "",
+                masktype = param.justaudio ? ConfMaskType.Audio : ConfMaskType.VideoAndAudio
+            };
+            GlobalControl.Instance.SetPipeName(pipeName);
+            GlobalControl.Instance.SetConfigInfo(appinfo, config);
+
+            switch (mode)
+            {
+                case StartUpMode.LiveOutMode:
+                    m_emAppRunMode = NemoVideoWindowAppRunMode.LiveOutMode;
+                    break;
+                case StartUpMode.LiveDirectorMode:
+                case StartUpMode.LiveSubDirectorMode:
+                    m_emAppRunMode = NemoVideoWindowAppRunMode.LiveInMode;
+                    break;
+                default:
+                    m_emAppRunMode = NemoVideoWindowAppRunMode.VideoConfMode;
+                    break;
+            }
+
+            new ApplicationMonitor().StartMonit();
+
+            NemoManager.Instance.InitNemo();
+            NemoManager.Instance.UpdateCallConferenceInfo(info);
+            NemoManager.Instance.Startup(appinfo, mode);
+            // The engine's external account is the app (appId) and the user in it.
+            NemoManager.Instance.Login(appinfo, new loginParam { extID = appinfo.appId, extUserId = param.extUserId, displayName = param.displayName }, mode);
+
+            switch (mode)
+            {
+                case StartUpMode.WaitForStartMode:
+                    WaitForMeetingStartWindow waitWindow = new WaitForMeetingStartWindow(appinfo);
+                    waitWindow.updateInfo(info, param.displayName);
+                    waitWindow.Show();
+                    break;
+                case StartUpMode.MeetingSetMode:
+                    GlobalControl.Instance.showMeetingSetting(SettingTab.Setting_Normal, true, false);
+                    break;
+                default:
+                    BackgroundWindow background = new BackgroundWindow(appinfo);
+                    background.CreateContentByMode(appinfo, info);
+                    background.Show();
+                    break;
+            }
+        }
+    }
+}
