@@ -23,7 +23,7 @@ namespace NemoVideoWindow
             foreach (Window window in Application.Current.Windows)
             {
                 BackgroundWindow background = window as BackgroundWindow;
-                if (background != null && background.AInfo == appinfo)
+                if (background != null && background.AInfo != null && appinfo != null && AppInfoKey(background.AInfo) == AppInfoKey(appinfo))
                 {
                     return background;
                 }
@@ -102,9 +102,15 @@ namespace NemoVideoWindow
             {
                 videoStatus = BtnStatus.Status_Close;
             }
-            // A disabled device keeps its state; SetMicMute and SetVideoMute ignore it at LowLevel.
-            NemoManager.Instance.SetMicMute(micStatus, StateChangeLevel.LowLevel);
-            NemoManager.Instance.SetVideoMute(videoStatus, StateChangeLevel.LowLevel);
+            // Disable means no device (or no choice made): the device state is left as it is.
+            if (micStatus != BtnStatus.Status_Disable)
+            {
+                NemoManager.Instance.SetMicMute(micStatus, StateChangeLevel.LowLevel);
+            }
+            if (videoStatus != BtnStatus.Status_Disable)
+            {
+                NemoManager.Instance.SetVideoMute(videoStatus, StateChangeLevel.LowLevel);
+            }
             NemoManager.Instance.MakeCall(parent.AInfo, info);
             return true;
         }
@@ -133,6 +139,7 @@ namespace NemoVideoWindow
             LogHelper.Info(string.Format("join meeting {0}", confNum));
             info.conferenceNum = confNum;
             info.conferencePwd = pwd;
+            WriteToPipe(appinfo, (int)info.mode, EmVideoConfPipeMsgType.type_onJoinMeeting, confNum, nick);
             SetCallNickName(appinfo, nick);
             background.showMask();
             NemoManager.Instance.MakeCall(appinfo, info);
@@ -187,23 +194,15 @@ namespace NemoVideoWindow
         }
 
         /// <summary>
-        /// Call states for the pre-meeting windows: a connected call hides them, an ended one takes
-        /// their masks away so the user can try again.
+        /// A call made from a pre-meeting window ended before it connected: the masks go so the user
+        /// can try again.
         /// </summary>
-        public void OnPreMeetingCallState(SDKCallStateInfo info)
+        public void OnPreMeetingCallFailed(SDKCallStateInfo info)
         {
             foreach (Window window in Application.Current.Windows)
             {
                 BackgroundWindow background = window as BackgroundWindow;
-                if (background == null || !background.IsShowing())
-                {
-                    continue;
-                }
-                if (info.callState == SDKCallState.SDKCallAcked)
-                {
-                    background.HideWindow();
-                }
-                else if (info.callState == SDKCallState.SDKCallDisconnected)
+                if (background != null && background.IsShowing())
                 {
                     background.closeMask();
                     background.StopMask();

@@ -165,8 +165,12 @@ namespace NemoVideoWindow
 
             if (sharing)
             {
-                // A stop button at the top of the screen, as the meeting window may be hidden
-                // behind what is shared.
+                if (InfomationCollector.G_AnnotationEnable)
+                {
+                    showAnnotationWindow();
+                }
+                // A stop button at the top of the screen (above the annotation window), as the
+                // meeting window may be hidden behind what is shared.
                 if (m_contentSharePanel == null)
                 {
                     m_contentSharePanel = new ContentSharePanel(G_MeetingWindow);
@@ -176,10 +180,6 @@ namespace NemoVideoWindow
                     };
                     m_contentSharePanel.Left = (System.Windows.SystemParameters.PrimaryScreenWidth - m_contentSharePanel.Width) / 2;
                     m_contentSharePanel.Show();
-                }
-                if (InfomationCollector.G_AnnotationEnable)
-                {
-                    showAnnotationWindow();
                 }
             }
             else
@@ -211,10 +211,17 @@ namespace NemoVideoWindow
             {
                 return;
             }
-            m_annotationWindow = new AnnotationWindow(G_MeetingWindow.AInfo);
+            AnnotationWindow annotationWindow = new AnnotationWindow(G_MeetingWindow.AInfo);
+            m_annotationWindow = annotationWindow;
             m_annotationWindow.Closed += (a, b) =>
             {
                 m_annotationWindow = null;
+            };
+            // The toolbar exists once the window has loaded; after the window's own first render it
+            // is reset, placed and shown with its hint.
+            m_annotationWindow.ContentRendered += (a, b) =>
+            {
+                annotationWindow.Dispatcher.BeginInvoke(new Action(() => annotationWindow.ShowToobar(true)));
             };
             if (InfomationCollector.G_ShareType == ShareType.Share_Regional && m_regionSelectWindow != null)
             {
@@ -226,7 +233,6 @@ namespace NemoVideoWindow
                 m_annotationWindow.SetWindowSize((screen ?? System.Windows.Forms.Screen.PrimaryScreen).Bounds);
             }
             m_annotationWindow.Show();
-            m_annotationWindow.ShowToobar(true);
             InfomationCollector.G_InAnnotation = true;
             NemoManager.Instance.SetStartAnnotationWithClear(true);
         }

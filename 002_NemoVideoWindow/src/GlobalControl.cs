@@ -121,7 +121,7 @@ namespace NemoVideoWindow
                     {
                         m_pipe?.Dispose();
                         m_pipe = new NamedPipeClientStream(".", m_pipeName, PipeDirection.Out);
-                        m_pipe.Connect(3000);
+                        m_pipe.Connect(1000);
                     }
                     byte[] bytes = Encoding.UTF8.GetBytes(msg + "\n");
                     m_pipe.Write(bytes, 0, bytes.Length);

@@ -145,8 +145,11 @@ namespace NemoVideoWindow
         public static Dictionary<uint, SpecifyPreviewInfo> Pid2PicPreviewInfo = new Dictionary<uint, SpecifyPreviewInfo>();
 
         // local media status
-        public static BtnStatus CurrentMicStatus = BtnStatus.Status_Close;
-        public static BtnStatus CurrentVideoStatus = BtnStatus.Status_Close;
+        /// <summary>
+        /// Open until the device checks and saved settings at start say otherwise.
+        /// </summary>
+        public static BtnStatus CurrentMicStatus = BtnStatus.Status_Open;
+        public static BtnStatus CurrentVideoStatus = BtnStatus.Status_Open;
         public static BtnStatus CurrentSpeakerStatus = BtnStatus.Status_Open;
         public static MemberAudioStatus CurrentMemberMicStatus = MemberAudioStatus.AudioOpen;
         public static MemberVideoStatus CurrentMemberVideoStatus = MemberVideoStatus.VideoOpen;

@@ -9,7 +9,7 @@ using log4net.Layout;
 namespace NemoVideoWindow
 {
     /// <summary>
-    /// The program's log (log4net, a rolling file next to the program's data), in both forms the files call: static
+    /// The program's log (log4net, a rolling file in the program's AppData folder), in both forms the files call: static
     /// Info/Error/Warning and Instance().WriteInfo/WriteError.
     /// </summary>
     public class LogHelper
@@ -26,7 +26,7 @@ namespace NemoVideoWindow
                 layout.ActivateOptions();
                 RollingFileAppender appender = new RollingFileAppender
                 {
-                    File = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", "videowindow.log"),
+                    File = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CommonFunc.GetAppdataInternalPathName(), "log", "videowindow.log"),
                     AppendToFile = true,
                     RollingStyle = RollingFileAppender.RollingMode.Size,
                     MaxSizeRollBackups = 10,

@@ -94,7 +94,7 @@ namespace NemoVideoWindow
             InitializeComponent();
             // CallState is read once here; the tab stays hidden even if the call ends while the
             // dialog is open.
-            if (InfomationCollector.CallState != CALL_STATE.STATE_NONE_CALL)
+            if (InfomationCollector.CallState != (int)SDKCallState.SDKCallDisconnected)
             {
                 this.networkSet.Visibility = Visibility.Collapsed;
             }
@@ -182,7 +182,7 @@ namespace NemoVideoWindow
         private void InitNormal()
         {
             LogHelper.Info("init normal setting");
-            if (InfomationCollector.CallState == CALL_STATE.STATE_NONE_CALL)
+            if (InfomationCollector.CallState == (int)SDKCallState.SDKCallDisconnected)
             {
                 micChk.IsChecked = CommonFunc.GetNormalSetting(m_appinfo, Normal_Set.Type_Mic);
                 videoChk.IsChecked = CommonFunc.GetNormalSetting(m_appinfo, Normal_Set.Type_Video);
@@ -725,6 +725,7 @@ namespace NemoVideoWindow
             else
             {
                 m_sitePath = sitePath;
+                CommonFunc.SetCurrentNetRoute(m_appinfo, sitePath);
             }
 
             foreach (var item in m_allRoutes)
@@ -1483,7 +1484,7 @@ namespace NemoVideoWindow
         {
             LogHelper.Info("set mic checked");
             CommonFunc.SetNormalSetting(m_appinfo, Normal_Set.Type_Mic, true);
-            if (InfomationCollector.CallState != CALL_STATE.STATE_NONE_CALL)
+            if (InfomationCollector.CallState != (int)SDKCallState.SDKCallDisconnected)
             {
                 if (InfomationCollector.CurrentMicStatus != BtnStatus.Status_Disable)
                 {
@@ -1500,7 +1501,7 @@ namespace NemoVideoWindow
         {
             LogHelper.Info("set mic unchecked");
             CommonFunc.SetNormalSetting(m_appinfo, Normal_Set.Type_Mic, false);
-            if (InfomationCollector.CallState != CALL_STATE.STATE_NONE_CALL)
+            if (InfomationCollector.CallState != (int)SDKCallState.SDKCallDisconnected)
             {
                 if (InfomationCollector.CurrentMicStatus != BtnStatus.Status_Disable)
                 {
@@ -1517,7 +1518,7 @@ namespace NemoVideoWindow
         {
             LogHelper.Info("set video checked");
             CommonFunc.SetNormalSetting(m_appinfo, Normal_Set.Type_Video, true);
-            if (InfomationCollector.CallState != CALL_STATE.STATE_NONE_CALL)
+            if (InfomationCollector.CallState != (int)SDKCallState.SDKCallDisconnected)
             {
                 if (InfomationCollector.CurrentVideoStatus != BtnStatus.Status_Disable)
                 {
@@ -1534,7 +1535,7 @@ namespace NemoVideoWindow
         {
             LogHelper.Info("set video unchecked");
             CommonFunc.SetNormalSetting(m_appinfo, Normal_Set.Type_Video, false);
-            if (InfomationCollector.CallState != CALL_STATE.STATE_NONE_CALL)
+            if (InfomationCollector.CallState != (int)SDKCallState.SDKCallDisconnected)
             {
                 if (InfomationCollector.CurrentVideoStatus != BtnStatus.Status_Disable)
                 {
@@ -2216,8 +2217,8 @@ namespace NemoVideoWindow
 
         /// <summary>
         /// The previous filter is zeroed before switching, so only one filter is active. The new
-        /// one is sent only after its popup reports a value. Radios without a FilterEffectType tag
-        /// are ignored entirely.
+        /// one is sent at its stored strength, and again when its popup reports a value. Radios
+        /// without a FilterEffectType tag are ignored entirely.
         /// </summary>
         private void ChangeFilterEffect(object sender, RoutedEventArgs e)
         {
@@ -2240,6 +2241,7 @@ namespace NemoVideoWindow
                 selectedFilterEffectType = type;
                 if (type != FilterEffectType.FilterNone)
                 {
+                    SetFilterEffect(settingInfo);
                     OpenEffectValueSetWin(type.ToString(), (uint)settingInfo.FilterEffectValues[settingInfo.FilterMode]);
                 }
                 else

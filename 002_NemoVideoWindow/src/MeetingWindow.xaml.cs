@@ -128,7 +128,7 @@ namespace NemoVideoWindow
         {
             try
             {
-                if(InfomationCollector.CallState != CallState.kCurrentCallStateConnected)
+                if(InfomationCollector.CallState != (int)SDKCallState.SDKCallAcked)
                 {
                     return;
                 }

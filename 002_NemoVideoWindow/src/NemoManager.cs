@@ -1478,9 +1478,8 @@ namespace NemoVideoWindow
                         videoStatus = BtnStatus.Status_Close;
                     }
 
-                    // Uses the appinfo argument, which is null when called through MakeCall(pwd);
-                    // the nickname then stays empty.
-                    ConfigInfo cfg = GlobalControl.Instance.GetConfigInfoByAppinfo(appinfo);
+                    // m_appinfo, so that a call again through MakeCall(pwd) keeps the nickname.
+                    ConfigInfo cfg = GlobalControl.Instance.GetConfigInfoByAppinfo(m_appinfo);
 
                     LogHelper.Info(string.Format("NemoSDK.MakeCall number : {0}, micstatus : {1}, videostatus : {2}", num, micStatus, videoStatus));
 

@@ -53,6 +53,12 @@ namespace NemoVideoWindow
             NemoManager.Instance.VideoFrameReady = true;
         }
 
+        public virtual void OnContentState(SDKShareState state)
+        {
+            InfomationCollector.G_ContentState = state;
+            GlobalControl.Instance.OnContentStateChanged(state);
+        }
+
         public virtual void OnAnnotationLineRecved(SDKNotifyRecvedCommandMetaData data)
         {
             AnnotationLineRecvedEvent?.Invoke(data);

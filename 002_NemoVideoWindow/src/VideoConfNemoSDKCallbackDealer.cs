@@ -17,6 +17,9 @@ namespace NemoVideoWindow
         {
             try
             {
+                // The base dealer hands the roster to NemoManager (tiles, content, active speaker).
+                base.OnRosterInfo(rosterArray);
+
                 InfomationCollector.Instance().OnNemoRosterInfoChanged(rosterArray);
 
                 InfomationCollector.Instance().OnRosterInfoUpdateMemberListForVideoConf(rosterArray);

@@ -169,6 +169,21 @@ namespace NemoVideoWindow
         {
             try
             {
+                string name = NemoManager.Instance.GetMemberName(m_pid, true);
+                if (NemoManager.Instance.IsAllSeeOneMember(m_pid))
+                {
+                    name = string.Format(CommonFunc.GetLanguageText("AllSeeOneing"), name);
+                }
+                else if (m_pid == 0)
+                {
+                    name += CommonFunc.GetLanguageText("Me");
+                }
+                else if (m_pid == InfomationCollector.Content.ContentSenderPid)
+                {
+                    name += string.Format("({0})", CommonFunc.GetLanguageText("ScreenShare"));
+                }
+                m_name.Text = name;
+
                 string url = null;
                 if (NemoManager.Instance.IsPictureMode(m_pid))
                 {
@@ -200,21 +215,6 @@ namespace NemoVideoWindow
                         m_header.Source = new BitmapImage(new Uri(DefaultHeader));
                     }
                 }
-
-                string name = NemoManager.Instance.GetMemberName(m_pid, true);
-                if (NemoManager.Instance.IsAllSeeOneMember(m_pid))
-                {
-                    name = string.Format(CommonFunc.GetLanguageText("AllSeeOneing"), name);
-                }
-                else if (m_pid == 0)
-                {
-                    name += CommonFunc.GetLanguageText("Me");
-                }
-                else if (m_pid == InfomationCollector.Content.ContentSenderPid)
-                {
-                    name += string.Format("({0})", CommonFunc.GetLanguageText("ScreenShare"));
-                }
-                m_name.Text = name;
             }
             catch (Exception ex)
             {

@@ -175,6 +175,8 @@ namespace NemoVideoWindow
 			    case StartUpMode.JoinWithNumMode:{
 				    JoinWithMeetingNumWindowContent content = new JoinWithMeetingNumWindowContent(this);
 				    m_content = content;
+				    // The number and title came with the mode, so the content shows them at once.
+				    content.UpdateContent(info);
 				    startupSucess += content.OnStartupSucess;
 				    m_content.Closed += (sender, args) => {
 					    startupSucess -= content.OnStartupSucess;
@@ -333,7 +335,7 @@ namespace NemoVideoWindow
             this.videoShow = bShow;
             // Once hidden, only AllwaysShow can change the flag again; other flags still record
             // bShow but leave the video unchanged.
-            if (this.showFlag == VideoElementShowFlag.Hide && flag != VideoElementShowFlag.AllwaysShow)
+            if (this.showFlag == VideoElementShowFlag.NeverShow && flag != VideoElementShowFlag.AllwaysShow)
             {
                 return;
             }
@@ -360,7 +362,7 @@ namespace NemoVideoWindow
         private void SetVideoElement()
         {
             FrameworkElement element = null;
-            if ((this.showFlag != VideoElementShowFlag.Hide) && this.videoShow)
+            if ((this.showFlag != VideoElementShowFlag.NeverShow) && this.videoShow)
             {
                 // Invite and one-to-one conferences show a duplicate of the local video instead of
                 // the member's stream.

@@ -32,6 +32,7 @@ namespace NemoSDK
         void OnRosterInfo(SDKRosterInfo rosterInfo);
         void OnVideoStreams(SDKVideoStreamInfo[] streams, int participantNumber);
         void OnLocalVideoFrameReady();
+        void OnContentState(SDKShareState state);
         void OnAnnotationLineRecved(SDKNotifyRecvedCommandMetaData data);
         void OnAnnotationLineDrawed(SDKDrawLineResponseData data);
         void OnAnnotationLineCleared();

@@ -311,8 +311,15 @@ namespace NemoSDK
         // sharing
         public void EnableRegionalCapture(bool enable) { }
         public void EnableFluentMode(bool enable) { }
-        public void StartContentSharing(bool containVoice, bool enableAnnotation) { }
-        public void StopContentSharing() { }
+        public void StartContentSharing(bool containVoice, bool enableAnnotation)
+        {
+            Raise(cb => cb.OnContentState(SDKShareState.CONTENT_SHARING));
+        }
+
+        public void StopContentSharing()
+        {
+            Raise(cb => cb.OnContentState(SDKShareState.SDKShareStateIdle));
+        }
         public void StartScreenCapture() { }
         public void StopScreenCapture() { }
         public void PauseScreenCapture() { }
@@ -382,8 +389,15 @@ namespace NemoSDK
             return info;
         }
 
-        public void StartMediaFileSharing(string path, bool canAnnotation) { }
-        public void StopMediaFileSharing() { }
+        public void StartMediaFileSharing(string path, bool canAnnotation)
+        {
+            Raise(cb => cb.OnContentState(SDKShareState.CONTENT_SHARING));
+        }
+
+        public void StopMediaFileSharing()
+        {
+            Raise(cb => cb.OnContentState(SDKShareState.SDKShareStateIdle));
+        }
 
         // annotation: own strokes come back as the server would echo them
         public void SetStartAnnotationWithClear(bool clear) { }
