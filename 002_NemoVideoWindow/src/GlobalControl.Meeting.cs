@@ -176,8 +176,8 @@ namespace NemoVideoWindow
                 return;
             }
             TipsDlg dlg = new TipsDlg(window, window.AInfo);
-            dlg.tipsBlock.Text = CommonFunc.GetLanguageText(start ? "StartCloudRecordTips" : "StopCloudRecordTips");
-            dlg.BtnOK.Content = CommonFunc.GetLanguageText(start ? "CloudRecordBtnText" : "StopRecordBtnText");
+            dlg.tipsBlock.Text = start ? CommonFunc.GetLanguageText("StartCloudRecordTips") : CommonFunc.GetLanguageText("StopCloudRecordTips");
+            dlg.BtnOK.Content = start ? CommonFunc.GetLanguageText("CloudRecordBtnText") : CommonFunc.GetLanguageText("StopRecordBtnText");
             dlg.BtnCancle.Content = CommonFunc.GetLanguageText("Cancle");
             dlg.BtnOK.Click += (sender, e) =>
             {
@@ -199,8 +199,8 @@ namespace NemoVideoWindow
             }
             bool start = !InfomationCollector.G_IsInLocalRecord;
             TipsDlg dlg = new TipsDlg(window, window.AInfo);
-            dlg.tipsBlock.Text = CommonFunc.GetLanguageText(start ? "StartLocalRecordTips" : "StopLocalRecordTips");
-            dlg.BtnOK.Content = CommonFunc.GetLanguageText(start ? "LocalRecordBtnText" : "StopRecordBtnText");
+            dlg.tipsBlock.Text = start ? CommonFunc.GetLanguageText("StartLocalRecordTips") : CommonFunc.GetLanguageText("StopLocalRecordTips");
+            dlg.BtnOK.Content = start ? CommonFunc.GetLanguageText("LocalRecordBtnText") : CommonFunc.GetLanguageText("StopRecordBtnText");
             dlg.BtnCancle.Content = CommonFunc.GetLanguageText("Cancle");
             dlg.BtnOK.Click += (sender, e) =>
             {

@@ -160,57 +160,6 @@ namespace NemoVideoWindow
         }
 
         /// <summary>
-        /// A password is needed to go on with the call of the showing pre-meeting window: a new
-        /// meeting asks for one to be set, a join asks for it and calls again with it.
-        /// </summary>
-        public void AskMeetingPassword(bool wrongPwd)
-        {
-            BackgroundWindow background = null;
-            foreach (Window window in Application.Current.Windows)
-            {
-                if (window is BackgroundWindow && ((BackgroundWindow)window).IsShowing())
-                {
-                    background = (BackgroundWindow)window;
-                }
-            }
-            if (background == null || background.ContentWin == null)
-            {
-                return;
-            }
-            StartMeetingWindowContent start = background.ContentWin as StartMeetingWindowContent;
-            if (start != null)
-            {
-                start.ForcePassword();
-                return;
-            }
-            InputPasswordDlg dlg = new InputPasswordDlg(wrongPwd, false);
-            dlg.Owner = background.ContentWin;
-            dlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            if (dlg.ShowDialog() == true)
-            {
-                background.showMask();
-                NemoManager.Instance.MakeCall(dlg.pwd.Password);
-            }
-        }
-
-        /// <summary>
-        /// A call made from a pre-meeting window ended before it connected: the masks go so the user
-        /// can try again.
-        /// </summary>
-        public void OnPreMeetingCallFailed(SDKCallStateInfo info)
-        {
-            foreach (Window window in Application.Current.Windows)
-            {
-                BackgroundWindow background = window as BackgroundWindow;
-                if (background != null && background.IsShowing())
-                {
-                    background.closeMask();
-                    background.StopMask();
-                }
-            }
-        }
-
-        /// <summary>
         /// The parent gets the meeting settings; the call is made to the number that came with the
         /// window, with the chosen title, password and type.
         /// </summary>

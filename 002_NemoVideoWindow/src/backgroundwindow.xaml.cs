@@ -543,6 +543,19 @@ namespace NemoVideoWindow
 		    }
 	    }
 
+	    /// <summary>
+	    /// A call made from the showing content that ends before it connects takes the masks away,
+	    /// so the user can try again.
+	    /// </summary>
+	    private void OnCallStateChanged(SDKCallStateInfo info)
+        {
+		    if (m_isShowing && info.callState == SDKCallState.SDKCallDisconnected)
+            {
+			    closeMask();
+			    StopMask();
+		    }
+	    }
+
 	    protected override void OnContentRendered(EventArgs e)
         {
 		    base.OnContentRendered(e);
@@ -555,6 +568,7 @@ namespace NemoVideoWindow
 			    // Subscribed here and removed in OnClosed, so hide and show cycles do not add
 			    // handlers.
 			    NemoManager.Instance.VideoStateChangedEvent += this.OnVideoStateChanged;
+			    NemoManager.Instance.Callback.CallStateEvent += this.OnCallStateChanged;
 			    if (m_content != null)
                 {
 				    m_content.Owner = this;
@@ -599,6 +613,7 @@ namespace NemoVideoWindow
 		    // Unsubscribes from the singleton so it does not keep this closed window alive or call
 		    // into it.
 		    NemoManager.Instance.VideoStateChangedEvent -= this.OnVideoStateChanged;
+		    NemoManager.Instance.Callback.CallStateEvent -= this.OnCallStateChanged;
 		    if (m_content != null)
             {
 			    m_content.Close();
