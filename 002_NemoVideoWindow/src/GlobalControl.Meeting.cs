@@ -17,7 +17,6 @@ namespace NemoVideoWindow
         private VideoFloatingFoldWindow m_floatingFoldWindow = null;
         private NetworkVeakTipWindow m_networkVeakTipWindow = null;
         private CallH323Window m_callH323Window = null;
-        private Dictionary<int, LocalRecordLimit> m_localRecordLimits = new Dictionary<int, LocalRecordLimit>();
 
         public ResolutionType CurrentResolution { get; set; }
 
@@ -227,18 +226,13 @@ namespace NemoVideoWindow
 
         /// <summary>
         /// Whether this user is in the conference's list of members allowed to record locally
-        /// (the limit PartLocalRecordLimit), as last reported by the parent.
+        /// (the limit PartLocalRecordLimit). The parent keeps that list (type_onGetLocalRecordMembers
+        /// asks it to edit it) and no message of it reaches this process, so the user is not in it
+        /// here; hosts and the "all members" limit do not need it.
         /// </summary>
         public LocalRecordLimit GetLocalRecordLimit(AppInfo appinfo, int confid)
         {
-            LocalRecordLimit limit = LocalRecordLimit.NotHaveLimit;
-            m_localRecordLimits.TryGetValue(confid, out limit);
-            return limit;
-        }
-
-        public void SetLocalRecordLimit(AppInfo appinfo, int confid, LocalRecordLimit limit)
-        {
-            m_localRecordLimits[confid] = limit;
+            return LocalRecordLimit.NotHaveLimit;
         }
 
         /// <summary>

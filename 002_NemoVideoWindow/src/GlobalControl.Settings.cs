@@ -33,7 +33,12 @@ namespace NemoVideoWindow
                 shadow.Show();
                 m_meetingSettingDlg.Owner = shadow;
             }
-            m_meetingSettingDlg.UpdateUI();
+            // The tab is filled once the dialog has rendered: the dialog hooks the engine's route and
+            // test answers on render, and the Network tab asks for routes as it is filled.
+            m_meetingSettingDlg.ContentRendered += (s, e) =>
+            {
+                (s as MeetingSettingDlg).UpdateUI();
+            };
             m_meetingSettingDlg.Show();
         }
     }
