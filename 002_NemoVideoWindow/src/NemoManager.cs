@@ -54,7 +54,7 @@ namespace NemoVideoWindow
         
         private NemoManager()
         {
-            m_NemoSDKCallbackDealer = new NemoSDKCallbackDealer();
+            m_NemoSDKCallbackDealer = new VideoConfNemoSDKCallbackDealer();
             m_NemoSDKCallbackDealer.LoginStateEvent += GlobalControl.Instance.LoginState;
             m_NemoSDKCallbackDealer.CallStateEvent += GlobalControl.Instance.CallState;
         }

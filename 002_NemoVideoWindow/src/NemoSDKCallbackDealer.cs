@@ -41,16 +41,22 @@ namespace NemoVideoWindow
         public virtual void OnRosterInfo(SDKRosterInfo rosterInfo)
         {
             NemoManager.Instance.UpdateRosterInfo(rosterInfo);
+            // (added by meet) the video grid follows the roster
+            GlobalControl.G_MeetingWindow?.RefreshAll();
         }
 
         public virtual void OnVideoStreams(SDKVideoStreamInfo[] streams, int participantNumber)
         {
             NemoManager.Instance.UpdateStreamInfo(streams, participantNumber);
+            // (added by meet) the video grid follows the streams
+            GlobalControl.G_MeetingWindow?.RefreshAll();
         }
 
         public virtual void OnLocalVideoFrameReady()
         {
             NemoManager.Instance.VideoFrameReady = true;
+            // (added by meet) the local tile fetches the camera element now that it has frames
+            GlobalControl.G_MeetingWindow?.UpdateAllVideo();
         }
 
         public virtual void OnContentState(SDKShareState state)
