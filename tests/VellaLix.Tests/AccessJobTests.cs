@@ -31,6 +31,9 @@ namespace VellaLix.Tests
             service.login(account.Name, account.Password);
             Assert.Equal(RestAPIResults.NoError, rec.Wait("onRestLoginResult")[1]);
             Assert.True(((WSConnectionStatus)rec.Wait("onAccessServerConnChanged")[0]).connected);
+            // The register frame is sent after the connection is reported: wait for it, so that the
+            // stand-in holds the connection before a test pushes or drops.
+            CloudFixture.Until(() => Registers().Length == 1);
         }
 
         public void Dispose()
@@ -53,7 +56,6 @@ namespace VellaLix.Tests
         public void FirstConnectStartsAndRegisters()
         {
             Assert.Contains("&start=true", Assert.Single(Connects()));
-            CloudFixture.Until(() => Registers().Length == 1);
             var register = Registers()[0];
             Assert.Equal("Windows", (string)register["sysType"]);
             Assert.Equal("csharp_app", (string)register["appType"]);
