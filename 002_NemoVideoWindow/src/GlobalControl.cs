@@ -283,7 +283,7 @@ namespace NemoVideoWindow
             InfomationCollector.CallState = (int)info.callState;
             AppInfo appinfo = NemoManager.Instance.GetNemoAppinfo();
             ConferenceInfo conf = NemoManager.Instance.GetCallConferenceInfo();
-            // (added by meet) an H.323 (non-Ralvozo) call shows CallH323Window while it connects
+            // An H.323 (non-Ralvozo) call shows CallH323Window while it connects
             ShowCallH323Window(appinfo, conf == null ? "" : conf.conferenceNum,
                 info.callState == SDKCallState.SDKCallConnecting && conf != null && !conf.isRalvozoMeeting);
             switch (info.callState)

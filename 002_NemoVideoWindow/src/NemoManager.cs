@@ -1493,6 +1493,9 @@ namespace NemoVideoWindow
                         }
                     }
 
+                    // The call starts with these mute states: later SetMicMute/SetVideoMute compare with them.
+                    isMicMute = micStatus != BtnStatus.Status_Open;
+                    isVideoMute = videoStatus != BtnStatus.Status_Open;
                     NemoSdk_inst.MakeCall(num, m_confinfo.conferencePwd
                         , SDKCallMode.SDKMakeCall
                         , nickname

@@ -41,22 +41,23 @@ namespace NemoVideoWindow
         public virtual void OnRosterInfo(SDKRosterInfo rosterInfo)
         {
             NemoManager.Instance.UpdateRosterInfo(rosterInfo);
-            // (added by meet) the video grid follows the roster
+            // The video grid follows the roster
             GlobalControl.G_MeetingWindow?.RefreshAll();
         }
 
         public virtual void OnVideoStreams(SDKVideoStreamInfo[] streams, int participantNumber)
         {
             NemoManager.Instance.UpdateStreamInfo(streams, participantNumber);
-            // (added by meet) the video grid follows the streams
+            // The video grid follows the streams
             GlobalControl.G_MeetingWindow?.RefreshAll();
         }
 
         public virtual void OnLocalVideoFrameReady()
         {
             NemoManager.Instance.VideoFrameReady = true;
-            // (added by meet) the local tile fetches the camera element now that it has frames
+            // The local tile and the pre-meeting preview fetch the camera element now that it has frames.
             GlobalControl.G_MeetingWindow?.UpdateAllVideo();
+            NemoManager.Instance.VideoStateChangedEvent?.Invoke(InfomationCollector.CurrentVideoStatus);
         }
 
         public virtual void OnContentState(SDKShareState state)
