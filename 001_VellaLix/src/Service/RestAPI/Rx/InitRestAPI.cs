@@ -21,7 +21,6 @@ namespace VellaLix.Service.RestAPI.Rx
 
         public IObservable<RxHttpResult<string>> GetZoneDomain(Dictionary<string, object> paramMap)
         {
-            paramMap = paramMap ?? new Dictionary<string, object>();
             var uri = uris.GetZoneDomainUrl(
                 paramMap.ContainsKey("Type") ? (WinDeviceType)paramMap["Type"] : WinDeviceType.PC_CLIENT,
                 paramMap.ContainsKey("sn") ? (string)paramMap["sn"] : "",
