@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using NemoSDK;
 using System;
 using System.Windows;
 
@@ -43,6 +44,9 @@ namespace NemoVideoWindow
                 creatorDepartments = param.departments ?? "",
                 masktype = param.justaudio ? ConfMaskType.Audio : ConfMaskType.VideoAndAudio
             };
+            // The rest of the meeting's and the account's settings come under the objects' own field names.
+            JsonConvert.PopulateObject(e.Args[3], config);
+            JsonConvert.PopulateObject(e.Args[3], info);
             GlobalControl.Instance.SetPipeName(pipeName);
             GlobalControl.Instance.SetConfigInfo(appinfo, config);
 
@@ -58,6 +62,13 @@ namespace NemoVideoWindow
                 default:
                     m_emAppRunMode = NemoVideoWindowAppRunMode.VideoConfMode;
                     break;
+            }
+            // The live modes' window is not part of this version.
+            if (m_emAppRunMode != NemoVideoWindowAppRunMode.VideoConfMode)
+            {
+                LogHelper.Info("no window for live mode : " + mode);
+                Shutdown();
+                return;
             }
 
             new ApplicationMonitor().StartMonit();
@@ -77,6 +88,14 @@ namespace NemoVideoWindow
                     break;
                 case StartUpMode.MeetingSetMode:
                     GlobalControl.Instance.showMeetingSetting(SettingTab.Setting_Normal, true, false);
+                    break;
+                case StartUpMode.JssdkStartMode:
+                case StartUpMode.JssdkJoinMode:
+                case StartUpMode.StartUpByPlugin:
+                case StartUpMode.StartUpByChat:
+                case StartUpMode.StartUpByUrlStart:
+                    // Calls started elsewhere have no pre-meeting window: the call is placed once logged in.
+                    NemoManager.Instance.Callback.LoginStateEvent += (state, error) => { if (state == SDKLoginState.SDKLoginStateLogined) NemoManager.Instance.MakeCall(appinfo, info); };
                     break;
                 default:
                     BackgroundWindow background = new BackgroundWindow(appinfo);
