@@ -50,13 +50,10 @@ namespace NemoVideoWindow
         {
             if (InfomationCollector.CurrentMicStatus != BtnStatus.Status_Disable)
             {
-                // Requests the opposite of the current state. The toast and micStateChanged read
-                // CurrentMicStatus again after this call, so they show the new state only if
-                // SetMicMute has already updated it.
                 NemoManager.Instance.SetMicMute(InfomationCollector.CurrentMicStatus == BtnStatus.Status_Open ? BtnStatus.Status_Close : BtnStatus.Status_Open,
                     StateChangeLevel.LowLevel);
 
-                showToast(CommonFunc.GetLanguageText(InfomationCollector.CurrentMicStatus == BtnStatus.Status_Open ? "BaseWinMicMute" : "BaseWinMicUnmute"));
+                showToast(CommonFunc.GetLanguageText(InfomationCollector.CurrentMicStatus == BtnStatus.Status_Open ? "BaseWinMicUnmute" : "BaseWinMicMute"));
 
                 micStateChanged(InfomationCollector.CurrentMicStatus);
             }
@@ -166,7 +163,7 @@ namespace NemoVideoWindow
             {
                 NemoManager.Instance.SetVideoMute(InfomationCollector.CurrentVideoStatus == BtnStatus.Status_Open ? BtnStatus.Status_Close : BtnStatus.Status_Open,
                     StateChangeLevel.LowLevel);
-                showToast(CommonFunc.GetLanguageText(InfomationCollector.CurrentVideoStatus == BtnStatus.Status_Open ? "BaseWinVideoMute" : "BaseWinVideoUnmute"));
+                showToast(CommonFunc.GetLanguageText(InfomationCollector.CurrentVideoStatus == BtnStatus.Status_Open ? "BaseWinVideoUnmute" : "BaseWinVideoMute"));
             }
             else
                 showToast(CommonFunc.GetLanguageText("HaveNoCameraDev"));
