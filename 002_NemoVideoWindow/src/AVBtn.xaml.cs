@@ -17,8 +17,7 @@ namespace NemoVideoWindow
             InitializeComponent();
             // Property callbacks do not run for the metadata default, so the brushes and images
             // get their first state here. This must follow InitializeComponent, because setState
-            // uses the named images. It draws the IsMute default, so a later IsMute = true that
-            // raises no change still matches what is shown.
+            // uses the named images.
             setState(IsMute);
         }
 

@@ -375,8 +375,8 @@ namespace NemoVideoWindow
 
     public enum MemberExopectVideo
     {
-        MEEV_WatchVideo = 0,
-        MEEV_DoNotWatchVideo = 1
+        MEEV_DoNotWatchVideo = 0,
+        MEEV_WatchVideo = 1
     }
 
     public enum MirrorModeType

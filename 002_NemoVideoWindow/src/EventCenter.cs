@@ -28,14 +28,6 @@ namespace NemoVideoWindow
             }
         }
 
-        public void Unregister(EventReceiver receiver)
-        {
-            lock (m_lock)
-            {
-                m_receivers.Remove(receiver);
-            }
-        }
-
         public void PublishEvent(EmEventType emEvtType, string strEvtData)
         {
             List<EventReceiver> receivers;

@@ -20,11 +20,6 @@ namespace NemoVideoWindow
 
         public ResolutionType CurrentResolution { get; set; }
 
-        /// <summary>
-        /// The meeting clock text, "mm:ss" or "h:mm:ss", updated every second by the meeting window.
-        /// </summary>
-        public string MeetingTime { get; private set; } = "";
-
         public bool IsShowFloatingWindow
         {
             get { return m_floatingWindow != null || m_floatingFoldWindow != null; }
@@ -35,10 +30,6 @@ namespace NemoVideoWindow
         /// </summary>
         public void AddWatermarkItem(WatermarkItem item)
         {
-            if (item == null)
-            {
-                return;
-            }
             // watermarkConfig has to be set before the texts, which build their fonts from it.
             item.watermarkConfig = new WatermarkConfig();
             ConfigInfo config = (item.AInfo != null) ? GetConfigInfoByAppinfo(item.AInfo) : null;
@@ -87,10 +78,6 @@ namespace NemoVideoWindow
         {
             try
             {
-                if (G_MeetingWindow == null)
-                {
-                    return;
-                }
                 // The tiles placed by the refresh get their sizes here.
                 G_MeetingWindow.UpdateLayout();
 
@@ -157,10 +144,6 @@ namespace NemoVideoWindow
         public void showCloudRecordTips(bool force)
         {
             MeetingWindow window = G_MeetingWindow;
-            if (window == null)
-            {
-                return;
-            }
             bool start = !InfomationCollector.G_IsInCloudRecord;
             if (force)
             {
@@ -192,10 +175,6 @@ namespace NemoVideoWindow
         public void showLocalRecordTips()
         {
             MeetingWindow window = G_MeetingWindow;
-            if (window == null)
-            {
-                return;
-            }
             bool start = !InfomationCollector.G_IsInLocalRecord;
             TipsDlg dlg = new TipsDlg(window, window.AInfo);
             dlg.tipsBlock.Text = start ? CommonFunc.GetLanguageText("StartLocalRecordTips") : CommonFunc.GetLanguageText("StopLocalRecordTips");
@@ -342,7 +321,6 @@ namespace NemoVideoWindow
 
         public void updateMeetingTime(string time)
         {
-            MeetingTime = time;
         }
     }
 }

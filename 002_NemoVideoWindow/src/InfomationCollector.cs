@@ -113,7 +113,7 @@ namespace NemoVideoWindow
 
     /// <summary>
     /// The state of the running meeting window, shared by every window (static form), and the member
-    /// bookkeeping of the older views (Instance() form).
+    /// bookkeeping from the roster (Instance() form).
     /// </summary>
     public class InfomationCollector
     {
@@ -204,7 +204,6 @@ namespace NemoVideoWindow
 
         private static InfomationCollector s_instance = new InfomationCollector();
         private SDKRosterInfo m_rosterInfo;
-        private Dictionary<string, Size> m_memberWndSize = new Dictionary<string, Size>();
 
         public static InfomationCollector Instance()
         {
@@ -217,18 +216,6 @@ namespace NemoVideoWindow
         public bool IsCurrentMember(MemberInfo memberInfo)
         {
             return memberInfo != null && G_Pid2Uniqid.ContainsKey(0) && memberInfo.m_strUniqId == G_Pid2Uniqid[0];
-        }
-
-        /// <summary>
-        /// Keeps the size each member's view is shown at.
-        /// </summary>
-        public void UpdateMemberWndSizeAndRequstSize(string uniqid, string name, double width, double height)
-        {
-            if (string.IsNullOrEmpty(uniqid))
-            {
-                return;
-            }
-            m_memberWndSize[uniqid] = new Size(width, height);
         }
 
         public void OnNemoRosterInfoChanged(SDKRosterInfo rosterInfo)

@@ -1836,9 +1836,9 @@ namespace NemoVideoWindow
         }
 
         /// <summary>
-        /// Beauty reset sets the selected effect to 0. Filter reset sets the stored strength to 50
-        /// but sends 0 to the SDK until the slider moves again. Both paths persist the settings at
-        /// once.
+        /// Beauty reset sets the selected effect to 0. Filter reset sends 0 to the SDK and sets the
+        /// stored strength and the popup to 50; moving the slider there sends 50, unless it stood
+        /// at 50 already. Both paths persist the settings at once.
         /// </summary>
         public void HandleResetValue(bool show)
         {
@@ -2217,8 +2217,7 @@ namespace NemoVideoWindow
 
         /// <summary>
         /// The previous filter is zeroed before switching, so only one filter is active. The new
-        /// one is sent at its stored strength, and again when its popup reports a value. Radios
-        /// without a FilterEffectType tag are ignored entirely.
+        /// one is sent at its stored strength, and again when its popup reports a value.
         /// </summary>
         private void ChangeFilterEffect(object sender, RoutedEventArgs e)
         {

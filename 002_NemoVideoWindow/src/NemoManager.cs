@@ -1478,7 +1478,6 @@ namespace NemoVideoWindow
                         videoStatus = BtnStatus.Status_Close;
                     }
 
-                    // m_appinfo, so that a call again through MakeCall(pwd) keeps the nickname.
                     ConfigInfo cfg = GlobalControl.Instance.GetConfigInfoByAppinfo(m_appinfo);
 
                     LogHelper.Info(string.Format("NemoSDK.MakeCall number : {0}, micstatus : {1}, videostatus : {2}", num, micStatus, videoStatus));

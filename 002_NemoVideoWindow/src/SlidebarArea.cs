@@ -108,50 +108,6 @@ namespace NemoVideoWindow
             }
         }
 
-        public void ClearSourceView(UIElement element)
-        {
-            foreach (UIElement child in CellsGrid.Children)
-            {
-                VideoControl control = child as VideoControl;
-                if (control != null)
-                {
-                    control.ClearSourceView(element);
-                }
-            }
-        }
-
-        public VideoControl GetVideoControl(int index)
-        {
-            foreach (UIElement child in CellsGrid.Children)
-            {
-                VideoControl control = child as VideoControl;
-                if (control != null && control.Index == index)
-                {
-                    return control;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>
-        /// 重置格子数目; bForceClear also takes every control out of the grid.
-        /// </summary>
-        public void ResetCellCount(int nCount, bool bForceClear = false)
-        {
-            try
-            {
-                if (bForceClear)
-                {
-                    CellsGrid.Children.Clear();
-                }
-                ResetLayout(nCount);
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Error(ex.ToString());
-            }
-        }
-
         private void ResetLayout(int count)
         {
             SpecifyPreviewLayoutType specifyType = m_specifyType;

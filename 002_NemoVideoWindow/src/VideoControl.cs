@@ -28,7 +28,6 @@ namespace NemoVideoWindow
         private Image m_header = new Image();
         private DpiImage m_micMute = new DpiImage();
         private TextBlock m_name = new TextBlock();
-        private Border m_selectBorder = new Border();
 
         public VideoControl(uint pid)
         {
@@ -66,27 +65,8 @@ namespace NemoVideoWindow
             info.Children.Add(m_name);
             grid.Children.Add(info);
 
-            m_selectBorder.BorderBrush = new SolidColorBrush(Color.FromRgb(52, 122, 252));
-            m_selectBorder.BorderThickness = new Thickness(0);
-            m_selectBorder.IsHitTestVisible = false;
-            grid.Children.Add(m_selectBorder);
-
             this.Content = grid;
             this.SizeChanged += (a, b) => UpdateContentSize();
-        }
-
-        public bool IsSameElement(UIElement element)
-        {
-            return m_videoBorder.Child == element;
-        }
-
-        public void ClearSourceView(UIElement element)
-        {
-            if (element != null && m_videoBorder.Child == element)
-            {
-                m_videoBorder.Child = null;
-                m_header.Visibility = Visibility.Visible;
-            }
         }
 
         /// <summary>
@@ -102,25 +82,6 @@ namespace NemoVideoWindow
             }
             m_header.Visibility = (element == null) ? Visibility.Visible : Visibility.Collapsed;
             UpdateContentSize();
-        }
-
-        public void UpdateElementInfo(SDKVideoStreamInfo streamInfo)
-        {
-            m_streamInfo = streamInfo;
-            UpdateContentSize();
-        }
-
-        public void SetMemberInfo(MemberInfo memberInfo)
-        {
-            if (memberInfo != null)
-            {
-                m_name.Text = memberInfo.m_strName;
-            }
-        }
-
-        public void SetSelect(bool bSelected)
-        {
-            m_selectBorder.BorderThickness = new Thickness(bSelected ? 2 : 0);
         }
 
         /// <summary>

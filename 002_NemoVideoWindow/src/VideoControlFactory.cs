@@ -11,15 +11,10 @@ namespace NemoVideoWindow
     /// </summary>
     public partial class VideoControlFactory
     {
-        /// <summary>
-        /// The startup mode of the meeting the controls belong to.
-        /// </summary>
-        private StartUpMode m_mode;
         private Dictionary<uint, VideoControl> m_controls = new Dictionary<uint, VideoControl>();
 
         public VideoControlFactory(StartUpMode mode)
         {
-            m_mode = mode;
         }
 
         /// <summary>

@@ -43,7 +43,6 @@ namespace NemoVideoWindow
         public event EventHandler<ColorEventArgs> ColorChanged;
         public event EventHandler<ThicknessEventArgs> ThicknessSelected;
 
-        private bool m_isAnnotation;
         private CommandType m_tool = CommandType.Pencil;
         private WhiteboardColorType m_color = WhiteboardColorType.Red;
         private ThicknessType m_thickness = ThicknessType.Thickness1;
@@ -51,13 +50,6 @@ namespace NemoVideoWindow
         public WhiteboardToolbar(bool isAnnotation)
         {
             InitializeComponent();
-            m_isAnnotation = isAnnotation;
-            // Mouse and laser only make sense over a shared screen.
-            if (!isAnnotation)
-            {
-                mouseBtn.Visibility = Visibility.Collapsed;
-                laserBtn.Visibility = Visibility.Collapsed;
-            }
         }
 
         /// <summary>
@@ -81,17 +73,15 @@ namespace NemoVideoWindow
         }
 
         /// <summary>
-        /// Back to the mouse (pen without it), red, thinnest line, and tells the listener so its
-        /// canvas matches. Over a shared screen the mouse keeps the screen usable until a pen is
-        /// picked.
+        /// Back to the mouse, red, thinnest line, and tells the listener so its canvas matches. The
+        /// mouse keeps the shared screen usable until a pen is picked.
         /// </summary>
         public void Reset()
         {
-            m_tool = m_isAnnotation ? CommandType.Mouse : CommandType.Pencil;
+            m_tool = CommandType.Mouse;
             m_color = WhiteboardColorType.Red;
             m_thickness = ThicknessType.Thickness1;
-            mouseBtn.IsChecked = m_isAnnotation;
-            pencilBtn.IsChecked = !m_isAnnotation;
+            mouseBtn.IsChecked = true;
             redBtn.IsChecked = true;
             thickness1.IsChecked = true;
             ButtonClicked?.Invoke(this, new ButtonClickEventArgs(m_tool));

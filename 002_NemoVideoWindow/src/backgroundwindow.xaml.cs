@@ -214,7 +214,7 @@ namespace NemoVideoWindow
 			    Top = (SystemParameters.PrimaryScreenHeight - Height)/2;
 			    Left = (SystemParameters.PrimaryScreenWidth - Width)/2;
 		    }
-		    // The local user (pid 0) shows behind the content until another pid is set.
+		    // The local user (pid 0) shows behind the content.
 		    SetPid(0);
 	    }
 

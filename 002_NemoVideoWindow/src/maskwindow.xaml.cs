@@ -34,8 +34,6 @@ namespace NemoVideoWindow
            
 
             closeBtn.Visibility = hasClose ? Visibility.Visible : Visibility.Collapsed;
-            // storyboard stays null if the resource is missing or not a Storyboard, and then the
-            // render and close overrides throw.
             storyboard = this.Resources["waiting"] as Storyboard;
         }
 

@@ -131,9 +131,9 @@ namespace NemoVideoWindow
 
         protected override void OnContentRendered(EventArgs e)
         {
-            // Only when updateInfo has not supplied the conference yet does the mask cover the
-            // window until data arrives (a host uniqid may never come with it).
-            if (m_confinfo == null)       
+            // Only when updateInfo has not supplied a host yet does the mask cover the window
+            // until data arrives.
+            if (string.IsNullOrEmpty(m_hostUniqid))       
             {
                 showMask();
             }

@@ -41,8 +41,6 @@ namespace NemoSDK
         private readonly Dictionary<string, List<SDKUserUploadImgInfo>> m_uploadImgs = new Dictionary<string, List<SDKUserUploadImgInfo>>();
         private readonly Dictionary<string, string> m_recordPaths = new Dictionary<string, string>();
         private readonly HashSet<string> m_records = new HashSet<string>();
-        private List<SDKWhiteboardPoint> m_drawingPoints = new List<SDKWhiteboardPoint>();
-        private int m_drawingSeq;
 
         private void Raise(Action<INemoSDKCallback> action)
         {
@@ -399,42 +397,15 @@ namespace NemoSDK
             Raise(cb => cb.OnContentState(SDKShareState.SDKShareStateIdle));
         }
 
-        // annotation: own strokes come back as the server would echo them
+        // annotation
         public void SetStartAnnotationWithClear(bool clear) { }
         public void StartAnnotation(int callIndex) { }
         public void StopAnnotation(int callIndex) { }
         public void UpdateAnnotation(SDKAnnotationStateInfo info, bool isOpenBySelf) { }
-
-        public void ClearAnnotation()
-        {
-            Raise(cb => cb.OnAnnotationLineCleared());
-        }
-
-        public void NotifyAnnotationRecved(string cid)
-        {
-            Raise(cb => cb.OnAnnotationLineRecved(new SDKNotifyRecvedCommandMetaData { cid = cid }));
-        }
-
-        public void StartAnnotationDrawing(string color, int width, List<Point> points, string cid)
-        {
-            m_drawingSeq++;
-            m_drawingPoints = points.Select(p => new SDKWhiteboardPoint { x = p.X, y = p.Y, w = width, c = color }).ToList();
-        }
-
-        public void ContinueAnnotationDrawing(List<Point> points, bool isComplete, string cid)
-        {
-            string color = m_drawingPoints.Count > 0 ? m_drawingPoints[0].c : "";
-            int width = m_drawingPoints.Count > 0 ? m_drawingPoints[0].w : 1;
-            m_drawingPoints.AddRange(points.Select(p => new SDKWhiteboardPoint { x = p.X, y = p.Y, w = width, c = color }));
-            if (!isComplete)
-            {
-                return;
-            }
-            m_drawingPoints.Add(new SDKWhiteboardPoint { x = 0, y = 0, w = 0, c = color });
-            SDKDrawLineResponseData data = new SDKDrawLineResponseData { id = m_loginInfo?.id, seq = m_drawingSeq, cid = cid, p = m_drawingPoints.ToArray() };
-            m_drawingPoints = new List<SDKWhiteboardPoint>();
-            Raise(cb => cb.OnAnnotationLineDrawed(data));
-        }
+        public void ClearAnnotation() { }
+        public void NotifyAnnotationRecved(string cid) { }
+        public void StartAnnotationDrawing(string color, int width, List<Point> points, string cid) { }
+        public void ContinueAnnotationDrawing(List<Point> points, bool isComplete, string cid) { }
 
         // whiteboard
         public void StartWhiteboard(int callIndex) { }
