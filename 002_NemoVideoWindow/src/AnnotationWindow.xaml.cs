@@ -1050,7 +1050,7 @@ namespace NemoVideoWindow
                             Thread.Sleep(2000);
                         }
 
-                        if (this.Visibility == Visibility.Visible)
+                        if (this.Dispatcher.Invoke(() => this.Visibility) == Visibility.Visible)
                         {
                             // The rectangle is read and applied on the UI thread. The lock
                             // serializes access to m_tempRc.

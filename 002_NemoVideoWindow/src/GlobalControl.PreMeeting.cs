@@ -184,6 +184,26 @@ namespace NemoVideoWindow
         }
 
         /// <summary>
+        /// The engine ended the call for its meeting password: the start window sets one and starts again; otherwise the
+        /// password is asked for (as wrong when one was given) and the call made again with it.
+        /// </summary>
+        private void AskMeetingPassword(AppInfo appinfo, ConferenceInfo conf)
+        {
+            StartMeetingWindowContent start = GetBackgroundWindow(appinfo)?.ContentWin as StartMeetingWindowContent;
+            if (start != null)
+            {
+                start.ForcePassword();
+                return;
+            }
+            InputPasswordDlg dlg = new InputPasswordDlg(!string.IsNullOrEmpty(conf.conferencePwd), false);
+            dlg.Owner = ActiveWindow();
+            if (dlg.ShowDialog() == true)
+            {
+                NemoManager.Instance.MakeCall(dlg.pwd.Password);
+            }
+        }
+
+        /// <summary>
         /// Called when a window of mode is hidden or closed: the ring stops when no invite shows, and
         /// the parent is told when nothing of this app is open any more.
         /// </summary>

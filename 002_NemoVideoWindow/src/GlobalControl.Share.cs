@@ -232,6 +232,12 @@ namespace NemoVideoWindow
                 System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.AllScreens.FirstOrDefault(x => x.DeviceName == NemoManager.Instance.GetShareMonitorName());
                 m_annotationWindow.SetWindowSize((screen ?? System.Windows.Forms.Screen.PrimaryScreen).Bounds);
             }
+            else if (InfomationCollector.G_ShareType == ShareType.Share_App)
+            {
+                Win32Api.RECT rc = new Win32Api.RECT();
+                Win32Api.GetWindowRect(InfomationCollector.G_SharingAppHwnd, ref rc);
+                m_annotationWindow.SetWindowSize(new System.Drawing.Rectangle(rc.Left, rc.Top, rc.Right - rc.Left, rc.Bottom - rc.Top));
+            }
             m_annotationWindow.Show();
             InfomationCollector.G_InAnnotation = true;
             NemoManager.Instance.SetStartAnnotationWithClear(true);

@@ -149,7 +149,8 @@ namespace NemoVideoWindow
         }
 
         /// <summary>
-        /// Leaves for good: ends a running call, tells the parent, stops the engine and ends the program.
+        /// Leaves for good: ends a running call, closes the meeting window, tells the parent, stops the engine and ends
+        /// the program.
         /// </summary>
         public void exitConference(AppInfo appinfo, StartUpMode mode, string reason)
         {
@@ -159,6 +160,9 @@ namespace NemoVideoWindow
             {
                 NemoManager.Instance.Hangup();
             }
+            MeetingWindow window = G_MeetingWindow;
+            G_MeetingWindow = null;
+            window?.Close();
             WriteToPipe(appinfo, (int)mode, EmVideoConfPipeMsgType.type_onExitConference, null, reason);
             NemoManager.Instance.Shutdown();
             lock (m_pipeLock)
@@ -275,7 +279,8 @@ namespace NemoVideoWindow
 
         /// <summary>
         /// From the engine (NemoSDKCallbackDealer): a connected call opens the meeting window, its end closes it and
-        /// ends the program; a call that ends before it connects leaves the pre-meeting window to try again.
+        /// ends the program; a call that ends before it connects leaves the pre-meeting window to try again, or asks for
+        /// the meeting password the engine wants.
         /// </summary>
         public void CallState(SDKCallStateInfo info)
         {
@@ -304,11 +309,12 @@ namespace NemoVideoWindow
                 case SDKCallState.SDKCallDisconnected:
                     if (G_MeetingWindow != null)
                     {
-                        MeetingWindow window = G_MeetingWindow;
-                        G_MeetingWindow = null;
-                        InfomationCollector.G_DoExitConference = true;
-                        window.Close();
                         exitConference(appinfo, conf == null ? NemoManager.Instance.LoginMode : conf.mode, info.disconnectReason);
+                    }
+                    else if (info.disconnectReason == "INVALID_PASSWORD")
+                    {
+                        // After the other listeners of this call state (the pre-meeting window takes its mask away)
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() => AskMeetingPassword(appinfo, conf)));
                     }
                     else if (!string.IsNullOrEmpty(info.disconnectReason))
                     {

@@ -66,6 +66,16 @@ namespace NemoVideoWindow
             GlobalControl.Instance.OnContentStateChanged(state);
         }
 
+        public virtual void OnConfManagmentState(SDKConfAudioMuteState audioState)
+        {
+            InfomationCollector.CurrentAudioState = audioState;
+        }
+
+        public virtual void OnNetworkIndicatorLevel(int level)
+        {
+            GlobalControl.G_MeetingWindow?.updateNetworkLevel(level);
+        }
+
         public virtual void OnAnnotationLineRecved(SDKNotifyRecvedCommandMetaData data)
         {
             AnnotationLineRecvedEvent?.Invoke(data);

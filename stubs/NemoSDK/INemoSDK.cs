@@ -33,6 +33,8 @@ namespace NemoSDK
         void OnVideoStreams(SDKVideoStreamInfo[] streams, int participantNumber);
         void OnLocalVideoFrameReady();
         void OnContentState(SDKShareState state);
+        void OnConfManagmentState(SDKConfAudioMuteState audioState);
+        void OnNetworkIndicatorLevel(int level);
         void OnAnnotationLineRecved(SDKNotifyRecvedCommandMetaData data);
         void OnAnnotationLineDrawed(SDKDrawLineResponseData data);
         void OnAnnotationLineCleared();

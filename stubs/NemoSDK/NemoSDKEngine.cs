@@ -1,11 +1,14 @@
 // Stand-in for the engine behind NemoSDK, the maker's managed wrapper of its native video engine, which cannot be had.
 // No media and no server: it keeps what it is told (config, mute flags, devices, volumes, settings) and raises through
-// the callback handed to Startup, on that dispatcher, what a real engine reports for login, call, hangup and roster.
+// the callback handed to Startup, on that dispatcher, what a real engine reports for login, call, hangup, roster,
+// network level and media-file play; meeting-passwords.json beside the program stands in for the server's passwords.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
+using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -34,6 +37,8 @@ namespace NemoSDK
         private string m_routePath = "";
         private string m_mediaFile;
         private long m_mediaPosition;
+        private DispatcherTimer m_mediaTimer;
+        private bool m_contentSharing;
         private readonly Dictionary<SDKMediaDevType, string> m_chosenDev = new Dictionary<SDKMediaDevType, string>();
         private readonly Dictionary<string, FrameworkElement> m_elements = new Dictionary<string, FrameworkElement>();
         private readonly Dictionary<string, int> m_videoEffects = new Dictionary<string, int>();
@@ -51,7 +56,8 @@ namespace NemoSDK
             {
                 return;
             }
-            m_dispatcher.BeginInvoke(new Action(() => action(callback)));
+            // Nothing is reported once the engine is shut down.
+            m_dispatcher.BeginInvoke(new Action(() => { if (m_callback == callback) action(callback); }));
         }
 
         private FrameworkElement Element(string key)
@@ -68,6 +74,8 @@ namespace NemoSDK
         {
             m_dispatcher = dispatcher;
             m_callback = callback;
+            m_mediaTimer = new DispatcherTimer(DispatcherPriority.Normal, dispatcher) { Interval = TimeSpan.FromSeconds(1) };
+            m_mediaTimer.Tick += MediaFileTick;
             return dispatcher != null && callback != null;
         }
 
@@ -103,10 +111,10 @@ namespace NemoSDK
 
         public void MakeCall(string number, string pwd, SDKCallMode mode, string displayName, bool videoOpen, bool micOpen, string extData)
         {
-            if (m_loginInfo == null || string.IsNullOrEmpty(number))
+            if (m_loginInfo == null || string.IsNullOrEmpty(number) || !PasswordMatches(number, pwd))
             {
                 m_callState = SDKCallState.SDKCallDisconnected;
-                string reason = m_loginInfo == null ? "not logged in" : "invalid number";
+                string reason = m_loginInfo == null ? "not logged in" : string.IsNullOrEmpty(number) ? "invalid number" : "INVALID_PASSWORD";
                 Raise(cb => cb.OnCallState(new SDKCallStateInfo { callState = SDKCallState.SDKCallDisconnected, disconnectReason = reason }));
                 return;
             }
@@ -126,18 +134,31 @@ namespace NemoSDK
                 }
                 m_callState = SDKCallState.SDKCallAcked;
                 cb.OnCallState(new SDKCallStateInfo { callState = SDKCallState.SDKCallAcked, disconnectReason = "" });
+                cb.OnConfManagmentState(SDKConfAudioMuteState.eSDKConfAudioUnmuted);
+                cb.OnNetworkIndicatorLevel(6 - (int)LinkQuality());
                 cb.OnRosterInfo(CurrentRoster());
                 cb.OnVideoStreams(new SDKVideoStreamInfo[0], 1);
             });
         }
 
         /// <summary>
-        /// With no server there is nobody else in the meeting: the roster holds no other member, no content and the
-        /// local user (pid 0) as speaker.
+        /// The server's password check: meeting-passwords.json beside the program maps meeting numbers to their
+        /// passwords; a number not in it needs none.
+        /// </summary>
+        private static bool PasswordMatches(string number, string pwd)
+        {
+            string path = Path.Combine(AppContext.BaseDirectory, "meeting-passwords.json");
+            Dictionary<string, string> passwords = File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+            return !passwords.ContainsKey(number) || passwords[number] == pwd;
+        }
+
+        /// <summary>
+        /// With no server there is nobody else in the meeting: the roster holds no other member and the local user
+        /// (pid 0) as speaker; while the user shares, the content, whose pid is one above its sender's.
         /// </summary>
         private SDKRosterInfo CurrentRoster()
         {
-            return new SDKRosterInfo { elementsMap = new Dictionary<uint, SDKRosterElement>(), contentSenderPid = 0, activeSpeakerPid = 0 };
+            return new SDKRosterInfo { elementsMap = new Dictionary<uint, SDKRosterElement>(), contentSenderPid = m_contentSharing ? 1u : 0, activeSpeakerPid = 0 };
         }
 
         public void Hangup(int reason)
@@ -311,14 +332,15 @@ namespace NemoSDK
         // sharing
         public void EnableRegionalCapture(bool enable) { }
         public void EnableFluentMode(bool enable) { }
-        public void StartContentSharing(bool containVoice, bool enableAnnotation)
-        {
-            Raise(cb => cb.OnContentState(SDKShareState.CONTENT_SHARING));
-        }
+        public void StartContentSharing(bool containVoice, bool enableAnnotation) { ContentSharing(true); }
+        public void StopContentSharing() { ContentSharing(false); }
 
-        public void StopContentSharing()
+        private void ContentSharing(bool sharing)
         {
-            Raise(cb => cb.OnContentState(SDKShareState.SDKShareStateIdle));
+            m_contentSharing = sharing;
+            Raise(cb => cb.OnContentState(sharing ? SDKShareState.CONTENT_SHARING : SDKShareState.SDKShareStateIdle));
+            // in a call, the roster changes with it
+            SubscribeRoster(null);
         }
         public void StartScreenCapture() { }
         public void StopScreenCapture() { }
@@ -328,17 +350,20 @@ namespace NemoSDK
         public void SetNotIgnoreCaptureWnd(IntPtr hwnd) { }
         public IntPtr GetAppTopmostWindow(IntPtr hwnd) { return hwnd; }
 
-        // media file: the file is opened, not played
+        // media file: no picture or sound is decoded; a file "plays" for MediaPlayTime ms, then completes
+        private const long MediaPlayTime = 10000;
+
         public void MediaFilePrepare(string path, float volume)
         {
+            MediaFileStop();
             m_mediaFile = path;
-            m_mediaPosition = 0;
-            if (!File.Exists(path))
+            SDKMediaFileType type = MediaFileType(path);
+            if (!File.Exists(path) || type == SDKMediaFileType.SDKMediaFileTypeUnKnow)
             {
                 Raise(cb => cb.OnMediaFileEvent(new SDKMediaFileEvent { eventType = SDKMediaFileEventType.SDKMediaFileEventTypeError, errorCode = SDKMediaFileErrorCode.SDKMediaFileErrorCodeOpenFailed }));
                 return;
             }
-            Raise(cb => cb.OnMediaFileEvent(new SDKMediaFileEvent { eventType = SDKMediaFileEventType.SDKMediaFileEventTypePrepared, errorCode = SDKMediaFileErrorCode.SDKMediaFileErrorCodeNone, duration = 0, hasAudio = true, hasVideo = false }));
+            Raise(cb => cb.OnMediaFileEvent(new SDKMediaFileEvent { eventType = SDKMediaFileEventType.SDKMediaFileEventTypePrepared, errorCode = SDKMediaFileErrorCode.SDKMediaFileErrorCodeNone, duration = MediaPlayTime, hasAudio = type != SDKMediaFileType.SDKMediaFileTypeImage, hasVideo = type != SDKMediaFileType.SDKMediaFileTypeAudio }));
         }
 
         public void MediaFileStart()
@@ -346,18 +371,33 @@ namespace NemoSDK
             if (m_mediaFile != null)
             {
                 Raise(cb => cb.OnMediaFileEvent(new SDKMediaFileEvent { eventType = SDKMediaFileEventType.SDKMediaFileEventTypeStarted, errorCode = SDKMediaFileErrorCode.SDKMediaFileErrorCodeNone }));
+                m_mediaTimer.Start();
             }
         }
 
-        public void MediaFilePause() { }
+        private void MediaFileTick(object sender, EventArgs e)
+        {
+            m_mediaPosition += (long)m_mediaTimer.Interval.TotalMilliseconds;
+            long position = m_mediaPosition;
+            Raise(cb => cb.OnMediaFileEvent(new SDKMediaFileEvent { eventType = SDKMediaFileEventType.SDKMediaFileEventTypePosition, position = position }));
+            if (position >= MediaPlayTime)
+            {
+                MediaFileStop();
+                Raise(cb => cb.OnMediaFileEvent(new SDKMediaFileEvent { eventType = SDKMediaFileEventType.SDKMediaFileEventTypeCompletion, errorCode = SDKMediaFileErrorCode.SDKMediaFileErrorCodeNone }));
+            }
+        }
+
+        public void MediaFilePause() { m_mediaTimer.Stop(); }
 
         public void MediaFileStop()
         {
+            m_mediaTimer.Stop();
             m_mediaPosition = 0;
         }
 
         public void MediaFileRelease()
         {
+            MediaFileStop();
             m_mediaFile = null;
         }
 
@@ -369,15 +409,34 @@ namespace NemoSDK
 
         public void MediaFileAdjustVolume(float volume) { }
 
+        /// <summary>
+        /// A media file's type, by its extension as the program's file dialog lists them.
+        /// </summary>
+        private static SDKMediaFileType MediaFileType(string path)
+        {
+            string extension = Path.GetExtension(path).ToLowerInvariant();
+            if (new[] { ".jpg", ".jpeg", ".png", ".bmp" }.Contains(extension))
+            {
+                return SDKMediaFileType.SDKMediaFileTypeImage;
+            }
+            if (new[] { ".mp3", ".wav", ".aac", ".wma" }.Contains(extension))
+            {
+                return SDKMediaFileType.SDKMediaFileTypeAudio;
+            }
+            return new[] { ".mp4", ".avi", ".mkv", ".mov", ".wmv", ".flv" }.Contains(extension) ? SDKMediaFileType.SDKMediaFileTypeVideo : SDKMediaFileType.SDKMediaFileTypeUnKnow;
+        }
+
+        /// <summary>
+        /// The type by the extension; a picture's size from the picture itself (0 x 0 when it cannot be read).
+        /// </summary>
         public SDKMediaFileInfo GetMediaFileInfo(string path)
         {
-            SDKMediaFileInfo info = new SDKMediaFileInfo { type = SDKMediaFileType.SDKMediaFileTypeUnKnow };
+            SDKMediaFileInfo info = new SDKMediaFileInfo { type = MediaFileType(path) };
             try
             {
                 using (FileStream stream = File.OpenRead(path))
                 {
                     BitmapDecoder decoder = BitmapDecoder.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
-                    info.type = SDKMediaFileType.SDKMediaFileTypeImage;
                     info.width = decoder.Frames[0].PixelWidth;
                     info.height = decoder.Frames[0].PixelHeight;
                 }
@@ -389,15 +448,8 @@ namespace NemoSDK
             return info;
         }
 
-        public void StartMediaFileSharing(string path, bool canAnnotation)
-        {
-            Raise(cb => cb.OnContentState(SDKShareState.CONTENT_SHARING));
-        }
-
-        public void StopMediaFileSharing()
-        {
-            Raise(cb => cb.OnContentState(SDKShareState.SDKShareStateIdle));
-        }
+        public void StartMediaFileSharing(string path, bool canAnnotation) { ContentSharing(true); }
+        public void StopMediaFileSharing() { ContentSharing(false); }
 
         // annotation: own strokes come back as the server would echo them
         public void SetStartAnnotationWithClear(bool clear) { }
@@ -443,22 +495,30 @@ namespace NemoSDK
         public void ContinueDrawing(List<Point> points, bool isComplete) { }
         public void ClearWhiteboard() { }
 
-        // network test and route: no route server, so only the system default route
+        // network test and route: no route server, so only the system default route, whose quality (1 best .. 5 worst,
+        // 6 failed) is whether this machine has a network up; the call's network level (5 best .. 1 weak, 0 none) follows it
+        private static uint LinkQuality()
+        {
+            return NetworkInterface.GetIsNetworkAvailable() ? 1u : 6u;
+        }
+
+        private void NetTest()
+        {
+            uint quality = LinkQuality();
+            SDKBwTestResult result = new SDKBwTestResult { detectResult = new SDKBwDetectResult { sendQualityLevel = quality, recvQualityLevel = quality, serverIp = "", serverPort = 0 } };
+            Raise(cb => cb.OnBwTestResult(result));
+            Raise(cb => cb.OnBwTestCompleted());
+            Raise(cb => cb.OnNetworkIndicatorLevel(6 - (int)quality));
+        }
+
         public void GetRouteOptions()
         {
             SDKRouteOptionsResponse response = new SDKRouteOptionsResponse { currentSitePathId = m_routePath, siteList = new List<SDKRouteSite>() };
             Raise(cb => cb.OnGetRouteOptions(response));
         }
 
-        public void NetTestStart(SDKClientParam param)
-        {
-            Raise(cb => cb.OnBwTestCompleted());
-        }
-
-        public void NetTestAllStart()
-        {
-            Raise(cb => cb.OnBwTestCompleted());
-        }
+        public void NetTestStart(SDKClientParam param) { NetTest(); }
+        public void NetTestAllStart() { NetTest(); }
 
         public void NetTestStop() { }
 

@@ -92,7 +92,9 @@ namespace NemoSDK
     {
         SDKMediaFileTypeUnKnow = 0,
         SDKMediaFileTypeImage = 1,
-        SDKMediaFileTypePic = 2
+        SDKMediaFileTypePic = 2,
+        SDKMediaFileTypeVideo = 3,
+        SDKMediaFileTypeAudio = 4
     }
 
     public enum SDKShareState
