@@ -81,5 +81,15 @@ namespace NemoVideoWindow
         EmCustom_Begin = 300,
         EmCustom_Exit,
         EmCustom_WindowResize,
+        /// <summary>
+        /// The parent's answers to the program's own requests (named after the EmVideoConfPipeMsgType they
+        /// answer) and its pushes that have no code above; README lists the parameters of each.
+        /// </summary>
+        EmCustom_ChooseContacts,
+        EmCustom_ModifyConferenceNickName,
+        EmCustom_GetLocalRecordMembers,
+        EmCustom_InviteResponse,
+        EmCustom_MeetingStart,
+        EmCustom_ApplyAudio,
     }
 }

@@ -225,14 +225,20 @@ namespace NemoVideoWindow
         }
 
         /// <summary>
+        /// The uniqids of each conference's members allowed to record locally, as the parent last sent them
+        /// (its answer to type_onGetLocalRecordMembers, GlobalControl.Pipe.cs).
+        /// </summary>
+        private Dictionary<int, List<string>> m_localRecordMembers = new Dictionary<int, List<string>>();
+
+        /// <summary>
         /// Whether this user is in the conference's list of members allowed to record locally
-        /// (the limit PartLocalRecordLimit). The parent keeps that list (type_onGetLocalRecordMembers
-        /// asks it to edit it) and no message of it reaches this process, so the user is not in it
-        /// here; hosts and the "all members" limit do not need it.
+        /// (the limit PartLocalRecordLimit); hosts and the "all members" limit do not need it.
         /// </summary>
         public LocalRecordLimit GetLocalRecordLimit(AppInfo appinfo, int confid)
         {
-            return LocalRecordLimit.NotHaveLimit;
+            List<string> members;
+            return m_localRecordMembers.TryGetValue(confid, out members) && members.Contains(GetConfigInfoByAppinfo(appinfo).extUserId)
+                ? LocalRecordLimit.HaveLimit : LocalRecordLimit.NotHaveLimit;
         }
 
         /// <summary>

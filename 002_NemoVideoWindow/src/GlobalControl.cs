@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows;
 
 namespace NemoVideoWindow
@@ -94,15 +95,35 @@ namespace NemoVideoWindow
         }
 
         /// <summary>
-        /// Where WriteToPipe sends: the pipe the parent named on the command line.
+        /// The pipe the parent named on the command line: WriteToPipe sends on it, and a background thread reads
+        /// the parent's lines from it (GlobalControl.Pipe.cs).
         /// </summary>
         public void SetPipeName(string pipeName)
         {
             m_pipeName = pipeName;
+            new Thread(ReadPipe) { IsBackground = true }.Start();
         }
 
         /// <summary>
-        /// Sends one message to the parent: a JSON line {appinfo, mode, type, data, ext}. The pipe is opened on first use.
+        /// The pipe to the parent, opened both ways on first use. Asynchronous, so that a write does not wait
+        /// for the read that the reading thread has pending on the same handle.
+        /// </summary>
+        private NamedPipeClientStream OpenPipe()
+        {
+            lock (m_pipeLock)
+            {
+                if (m_pipe == null || !m_pipe.IsConnected)
+                {
+                    m_pipe?.Dispose();
+                    m_pipe = new NamedPipeClientStream(".", m_pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+                    m_pipe.Connect(1000);
+                }
+                return m_pipe;
+            }
+        }
+
+        /// <summary>
+        /// Sends one message to the parent: a JSON line {appinfo, mode, type, data, ext}.
         /// </summary>
         public void WriteToPipe(AppInfo appinfo, int mode, EmVideoConfPipeMsgType type, object data, string ext = "")
         {
@@ -117,14 +138,8 @@ namespace NemoVideoWindow
                         LogHelper.Error("no pipe to the parent");
                         return;
                     }
-                    if (m_pipe == null || !m_pipe.IsConnected)
-                    {
-                        m_pipe?.Dispose();
-                        m_pipe = new NamedPipeClientStream(".", m_pipeName, PipeDirection.Out);
-                        m_pipe.Connect(1000);
-                    }
                     byte[] bytes = Encoding.UTF8.GetBytes(msg + "\n");
-                    m_pipe.Write(bytes, 0, bytes.Length);
+                    OpenPipe().Write(bytes, 0, bytes.Length);
                     m_pipe.Flush();
                 }
                 catch (Exception ex)

@@ -102,6 +102,24 @@ namespace NemoVideoWindow
                 CommonFunc.GetNetworkImage(InfomationCollector.G_Uniqid2Header[m_hostUniqid], this.hostHeader);
             }
         }
+
+        /// <summary>
+        /// The parent tells that the meeting has started: the call is made to it with the mic and camera
+        /// chosen here (chkMic and chkVideo set the current states that MakeCall takes), and this window
+        /// goes once the call is connected.
+        /// </summary>
+        public void StartMeeting(WaitForMeetingStartInfo start)
+        {
+            m_confinfo.conferenceNum = start.meetingNum;
+            NemoManager.Instance.Callback.CallStateEvent += (info) =>
+            {
+                if (info.callState == SDKCallState.SDKCallAcked)
+                {
+                    Hide();
+                }
+            };
+            NemoManager.Instance.MakeCall(m_appinfo, m_confinfo);
+        }
         private void showMask()
         {
             LogHelper.Info("show wait window mask");
