@@ -53,7 +53,6 @@ namespace ListRooms
             {
                 Console.WriteLine("  " + room.number + "  " + room.displayName);
             }
-            service.logout();
             service.shutdown();
             return 0;
         }

@@ -26,6 +26,7 @@ namespace CloudStub
         public const int E_NEED_NORMAL_LOGIN = 1000005;
         public const int E_BAD_CODE = 1000006;
         public const int E_NOT_REGISTERED = 1000007;
+        public const int E_ALREADY_REGISTERED = 1000008;
         public const int E_LICENCE_REFUSED = 1000403;
         public const int E_NOT_AUTHENTICATED = 40100;
         public const int E_REFRESH_TOKEN_OVERDUE = 40102;
@@ -261,7 +262,7 @@ namespace CloudStub
                 string phone = Str(body, "loginIdentifier");
                 int code;
                 int.TryParse(Str(body, "verificationCode"), out code);
-                if (Store.Accounts.Values.Any(x => x.Phone == phone)) return Fail(400, E_BAD_CODE, "already registered");
+                if (Store.Accounts.Values.Any(x => x.Phone == phone)) return Fail(400, E_ALREADY_REGISTERED, "already registered");
                 if (!Store.TakeCode(phone, code)) return Fail(400, E_BAD_CODE, "wrong verification code");
                 var a = Store.AddAccount(phone, Str(body, "password"), Str(body["user"], "displayName") ?? phone);
                 a.Phone = phone;
@@ -305,17 +306,14 @@ namespace CloudStub
                 string extId = Q(c, "extId"), extUserId = Q(c, "externalUserId"), name = Q(c, "displayName");
                 if (!Store.SdkApps.ContainsKey(extId)) return NotFound("extId");
                 var a = ExtUser(extId, string.IsNullOrEmpty(extUserId) ? name : extUserId, name);
-                return Json(new JsonObject { ["userId"] = a.Id, ["displayName"] = a.DisplayName, ["extId"] = extId, ["externalUserId"] = a.ExtUserId, ["callNumber"] = a.DeviceId.ToString() });
+                return Json(new JsonObject { ["userId"] = a.Id, ["callNumber"] = a.DeviceId.ToString() });
             });
             app.MapPost("/api/rest/v3/en/sdk/conference", async Task<IResult> (HttpContext c) =>
             {
-                var body = await Body(c) as JsonObject;
+                var body = await Body(c);
                 if (!Store.SdkApps.ContainsKey(Q(c, "extId"))) return NotFound("extId");
                 var m = Store.AddMeeting((Store.NextId() + 9000000).ToString());
-                var reply = body?.DeepClone() as JsonObject ?? new JsonObject();
-                reply["meetingNumber"] = (string)m["conferenceNo"];
-                reply["meetingId"] = (string)m["meetingId"];
-                return Json(reply);
+                return Json(new JsonObject { ["meetingId"] = (string)m["meetingId"], ["meetingNumber"] = (string)m["conferenceNo"], ["displayName"] = Str(body, "displayName") });
             });
             // The licence check stays in force: licence login and activation are always refused.
             app.MapPut("/api/rest/v3/en/sdk/license/login", async Task<IResult> (HttpContext c) => Refuse(await Body(c)));
@@ -330,7 +328,7 @@ namespace CloudStub
             app.MapGet("/api/rest/v3/contact/loadUserInfo", (HttpContext c) =>
             {
                 var s = Auth(c);
-                return s == null ? Unauthorized() : Json(new JsonObject { ["data"] = new JsonObject { ["userId"] = s.Account.Id, ["displayName"] = s.Account.DisplayName, ["callNumber"] = s.Account.DeviceId.ToString() } });
+                return s == null ? Unauthorized() : Json(new JsonObject { ["data"] = new JsonObject { ["displayName"] = s.Account.DisplayName, ["callNumber"] = s.Account.DeviceId.ToString() } });
             });
             app.MapGet("/api/rest/css/v1/client/configs", (HttpContext c) =>
             {
@@ -360,7 +358,13 @@ namespace CloudStub
             });
             app.MapGet("/api/rest/uaa/external/sysinfo", () => Json(new JsonObject { ["serverTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() }));
             app.MapGet("/api/rest/clientConfg/v3/getDefaultServerConfig", (HttpContext c) =>
-                string.IsNullOrEmpty(Q(c, "configName")) ? Fail(400, E_NOT_FOUND, "configName missing") : Json(ServerConfig(c)));
+            {
+                JsonObject config;
+                if (!Store.ServerConfigs.TryGetValue(Q(c, "configName"), out config)) return NotFound("server config");
+                var reply = ServerConfig(c);
+                foreach (var kv in config) reply[kv.Key] = kv.Value?.DeepClone();
+                return Json(reply);
+            });
 
             // ---- cloud meeting rooms
             app.MapGet("/api/rest/v3/en/user/{uid}/cloudMeetingRooms", (HttpContext c, long uid) => ListRooms(c, uid));
@@ -437,13 +441,13 @@ namespace CloudStub
                 if (!Store.Meetings.TryGetValue(Q(c, "conferenceNo"), out m) || (string)m["meetingId"] != Q(c, "meetingId") || !(bool)m["active"])
                     return NotFound("meeting");
                 m["active"] = false;
-                return Json(new JsonObject { ["meetingId"] = (string)m["meetingId"], ["conferenceNo"] = (string)m["conferenceNo"], ["callUri"] = Q(c, "callUri") });
+                return Json(new JsonObject { ["meetingId"] = (string)m["meetingId"], ["conferenceNo"] = (string)m["conferenceNo"] });
             });
             app.MapGet("/api/rest/v3/en/meetingrooms/{shareCode}/callUrlInfo", (HttpContext c, string shareCode) =>
             {
                 var room = Store.Rooms.Values.FirstOrDefault(r => (string)r["number"] == shareCode);
                 if (room == null) return NotFound("share code");
-                return Json(new JsonObject { ["callUrl"] = shareCode + "@cloud", ["number"] = shareCode, ["displayName"] = (string)room["displayName"] });
+                return Json(new JsonObject { ["callUrl"] = shareCode + "@cloud", ["displayName"] = (string)room["displayName"] });
             });
             app.MapPost("/api/rest/v3/device/states", async Task<IResult> (HttpContext c) =>
             {
@@ -466,10 +470,10 @@ namespace CloudStub
             {
                 var s = Auth(c);
                 if (s == null) return Unauthorized();
-                return Json(new JsonObject { ["callUrl"] = Q(c, "callUrl"), ["sitePathId"] = s.Account.EnterpriseId + "-auto", ["netToolServer"] = Host(c) });
+                return Json(new JsonObject { ["sitePathId"] = s.Account.EnterpriseId + "-auto", ["netToolServer"] = Host(c) });
             });
             app.MapGet("/api/rest/v3/en/netToolServer", (HttpContext c) =>
-                Auth(c) == null ? Unauthorized() : Json(new JsonObject { ["netToolServer"] = Host(c), ["port"] = c.Connection.LocalPort }));
+                Auth(c) == null ? Unauthorized() : Json(new JsonObject { ["netToolServer"] = Host(c) }));
             app.MapGet("/api/rest/v3/en/userDeviceSitePathConfig", (HttpContext c) =>
             {
                 var s = Auth(c);
@@ -488,7 +492,7 @@ namespace CloudStub
                 string key = Q(c, "customizedkey"), name;
                 if (!string.IsNullOrEmpty(key) && !Store.CustomKeys.TryGetValue(key, out name)) return NotFound("customizedkey");
                 Store.CustomKeys.TryGetValue(key, out name);
-                return Json(new JsonObject { ["customizedkey"] = key, ["appName"] = name ?? "" });
+                return Json(new JsonObject { ["appName"] = name ?? "" });
             });
             app.MapGet("/api/rest/v1/thirdAuth/authorizationUrl", (HttpContext c) =>
                 Results.Text("http://" + Host(c) + "/api/rest/v1/thirdAuth/ldap/login", "text/plain", Encoding.UTF8));

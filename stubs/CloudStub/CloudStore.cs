@@ -51,6 +51,11 @@ namespace CloudStub
     {
         public const string DemoAccount = "demo";
         public const string DemoPassword = "demo1234";
+        public const string DemoSdkApp = "demo-app";
+        public const string DemoAuthCode = "demo-auth";
+        public const string DemoExtToken = "demo-ext-token";
+        public const string DemoMeetingId = "demo-meeting";
+        public const string DemoCustomerKey = "demo-key";
 
         private long mNextId = 1000;
         private readonly object mLock = new object();
@@ -71,6 +76,11 @@ namespace CloudStub
         public readonly ConcurrentDictionary<string, string[]> ExtTokens = new ConcurrentDictionary<string, string[]>();
         public readonly ConcurrentDictionary<string, string> ZoneDomains = new ConcurrentDictionary<string, string>();
         public readonly ConcurrentDictionary<string, string> CustomKeys = new ConcurrentDictionary<string, string>();
+        // server configs by name: the fields that differ from this server's own addresses
+        public readonly ConcurrentDictionary<string, JsonObject> ServerConfigs = new ConcurrentDictionary<string, JsonObject>
+        {
+            ["default"] = new JsonObject()
+        };
         public readonly ConcurrentQueue<string> DeviceStates = new ConcurrentQueue<string>();
         public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
         public readonly ConcurrentQueue<string> LicenceRequests = new ConcurrentQueue<string>();
@@ -158,6 +168,8 @@ namespace CloudStub
         {
             int code = RandomNumberGenerator.GetInt32(100000, 1000000);
             VerificationCodes[phone] = code;
+            // the stand-in is the SMS gateway too: the code goes to its console
+            Console.WriteLine("SMS to " + phone + ": verification code " + code);
             return code;
         }
 
@@ -194,13 +206,18 @@ namespace CloudStub
         }
 
         /// <summary>
-        /// The demo account the README and the example use, with two cloud meeting rooms.
+        /// The demo account the README and the example use, with two cloud meeting rooms; an SDK app
+        /// with one ext token, a running meeting in the first room and a customer key.
         /// </summary>
         public void SeedDemo()
         {
             var demo = AddAccount(DemoAccount, DemoPassword, "Demo User");
             AddRoom(demo, "9001001", "Demo room");
             AddRoom(demo, "9001002", "Demo team room");
+            SdkApps[DemoSdkApp] = DemoAuthCode;
+            ExtTokens[DemoExtToken] = new[] { DemoSdkApp, "demo-ext-user" };
+            AddMeeting("9001001")["meetingId"] = DemoMeetingId;
+            CustomKeys[DemoCustomerKey] = "Demo Meeting";
         }
     }
 }

@@ -79,6 +79,14 @@ namespace VellaLix.Tests
         }
 
         [Fact]
+        public void LogoutClosesTheConnectionAndReportsIt()
+        {
+            service.logout();
+            Assert.False(((WSConnectionStatus)rec.Wait("onAccessServerConnChanged")[0]).connected);
+            CloudFixture.Until(() => f.Store.Sessions.Values.All(s => s.Account != account));
+        }
+
+        [Fact]
         public void RealTimeNotificationIsHandledAndAcked()
         {
             f.Cloud.Access.PushNotification("meetingInvite", new System.Text.Json.Nodes.JsonObject { ["meetingId"] = "m1" }).Wait();

@@ -21,12 +21,12 @@ namespace VellaLix.Tests
             converter.LineDrawedEvent += (s, e) => drawn = e;
 
             converter.onAnnotationOpened(640, 480);
-            var line = new DrawLineResponseData();
+            var line = new DrawLineResponseData { cid = "line-1" };
             converter.onAnnotationLineDrawed(line);
 
             Assert.Equal("Annotation", sender);
             Assert.Equal(640, opened.width);
-            Assert.Same(line, drawn.data);
+            Assert.Equal("line-1", drawn.data.cid);
             Assert.Equal(480, rec.Wait("onAnnotationOpened")[1]);
             Assert.Same(line, rec.Wait("onAnnotationLineDrawed")[0]);
         }
@@ -42,11 +42,11 @@ namespace VellaLix.Tests
             converter.LineRecvedEvent += (s, e) => received = e;
 
             converter.onWhiteboardAllLinesCleared();
-            var meta = new NotifyRecvedCommandMetaData();
+            var meta = new NotifyRecvedCommandMetaData { cid = "line-2" };
             converter.onWhiteboardNotifyRecved(meta);
 
             Assert.Equal("Whiteboard", sender);
-            Assert.Same(meta, received.data);
+            Assert.Equal("line-2", received.data.cid);
             rec.Wait("onWhiteboardAllLinesCleared");
             Assert.Same(meta, rec.Wait("onWhiteboardNotifyRecved")[0]);
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using CloudStub;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service.Types;
@@ -71,7 +72,7 @@ namespace VellaLix.Tests
             Assert.Equal(account.Name, login.indentity);
             Assert.Equal(RestAPIResults.NoError, rec.Wait("onRefreshTokenResult")[1]);
             Assert.True((bool)rec.Wait("onRestBaseInfo")[0]);
-            Assert.Equal(RestAPIResults.NoError, rec.Wait("onRestMakeCallBaseInfo")[1]);
+            Assert.Equal(account.DeviceId.ToString(), ((MakeCallBaseInfo)rec.Wait("onRestMakeCallBaseInfo")[0]).callNumber);
             Assert.Equal(account.Name, ((MultiConfig)rec.Wait("onRestMultiConfig")[0]).userId);
 
             // the timer refreshes the token with the stand-in
@@ -87,6 +88,21 @@ namespace VellaLix.Tests
             CloudFixture.Until(() => followUps.All(p => f.Store.Requests.Any(r => r.EndsWith(p))));
             CloudFixture.Until(() => api.mUris.mServerCofig != null);
             Assert.Equal("ws://" + f.Cloud.BaseUrl.Substring("http://".Length), api.mUris.mServerCofig.accessServer);
+        }
+
+        [Fact]
+        public void LogoutStopsTheTokenRefresh()
+        {
+            var rec = new Recorder();
+            var account = f.NewAccount();
+            account.TokenExpiresIn = 63; // the timer would refresh three seconds after login
+            var api = f.NewApi(rec);
+            api.Login(account.Name, account.Password, null);
+            rec.Wait("onRefreshTokenResult");
+
+            api.anonymousLogout();
+            Thread.Sleep(4000);
+            Assert.False(rec.Has("onRefreshTokenResult"));
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace VellaLix.Tests
             api.anonymousCallInfo("8001");
             var found = rec.Wait("onRestCallUrlInfo");
             Assert.Equal(CallInfoType.ANONYMOUS, found[0]);
-            Assert.NotNull(found[1]);
+            Assert.Equal("8001@cloud", ((CallUrlInfoResponse)found[1]).callUrl);
             Assert.Equal(RestAPIResults.NoError, found[2]);
 
             api.anonymousCallInfo("0000");
@@ -49,12 +49,12 @@ namespace VellaLix.Tests
             int meetings = f.Store.Meetings.Count;
 
             api.sdkGetUser("sdk-app", "Ann", "ann-1");
-            Assert.Equal(RestAPIResults.NoError, rec.Wait("onRestSDKUserResponse")[1]);
-            Assert.NotNull(f.Store.FindByExt("sdk-app", "ann-1"));
+            var user = (SDKUserResponse)rec.Wait("onRestSDKUserResponse")[0];
+            Assert.Equal(f.Store.FindByExt("sdk-app", "ann-1").Id, user.userId);
 
-            api.sdkGetConference("sdk-app", new SDKConferenceRequest());
+            api.sdkGetConference("sdk-app", new SDKConferenceRequest { displayName = "Ann's meeting" });
             var conference = rec.Wait("onRestSDKConferenceResponse");
-            Assert.NotNull(conference[0]);
+            Assert.Equal("Ann's meeting", ((SDKConferenceResponse)conference[0]).displayName);
             Assert.Equal(meetings + 1, f.Store.Meetings.Count);
         }
 
@@ -139,7 +139,7 @@ namespace VellaLix.Tests
 
             api.EndMeeting((string)meeting["meetingId"], "5001@cloud", "5001");
             var ended = rec.Wait("onRestEndMeeting");
-            Assert.NotNull(ended[0]);
+            Assert.Equal((string)meeting["meetingId"], ((EndMeetingResponse)ended[0]).meetingId);
             Assert.Equal(RestAPIResults.NoError, ended[1]);
             Assert.False((bool)meeting["active"]);
 
@@ -168,16 +168,18 @@ namespace VellaLix.Tests
 
             api.GetDefaultSite("5001@cloud");
             var site = rec.Wait("onRestGetDefaultSite");
-            Assert.NotNull(site[0]);
+            Assert.Equal(account.EnterpriseId + "-auto", ((AutonetTestServer)site[0]).sitePathId);
             Assert.Equal(RestAPIResults.NoError, site[1]);
 
             var route = CloudFixture.Run(api.InitAPI.GetRouteOptions(account.DeviceId));
             Assert.True(route.IsNoError());
-            Assert.NotNull(route.Data);
+            Assert.Equal(account.EnterpriseId + "-internet", route.Data.currentSitePathId);
             Assert.Contains(f.Store.Requests, r => r.EndsWith("/device/sitepath/config/v2"));
 
-            Assert.NotNull(CloudFixture.Run(api.AppAPI.GetNetToolServer()).Data);
-            Assert.True(CloudFixture.Run(api.AppAPI.GetCustomConfig()).IsNoError());
+            Assert.Equal(f.Cloud.BaseUrl.Substring("http://".Length), CloudFixture.Run(api.AppAPI.GetNetToolServer()).Data.netToolServer);
+            f.Store.CustomKeys["key-1"] = "App One";
+            api.setCustomerKey("key-1");
+            Assert.Equal("App One", CloudFixture.Run(api.AppAPI.GetCustomConfig()).Data.appName);
 
             f.Store.Abilities = new[] { 0b100, 0 };
             try

@@ -84,7 +84,7 @@ namespace VellaLix.Service
 
         public void shutdown()
         {
-            mAccessMgr.disconnect();
+            logout();
             IsShutdown = true;
         }
 

@@ -2,5 +2,6 @@ namespace VellaLix.Module.RestAPI
 {
     public class CustomConfigs
     {
+        public string appName;
     }
 }

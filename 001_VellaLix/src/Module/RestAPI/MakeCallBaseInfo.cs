@@ -2,5 +2,7 @@ namespace VellaLix.Module.RestAPI
 {
     public class MakeCallBaseInfo
     {
+        public string displayName;
+        public string callNumber;
     }
 }

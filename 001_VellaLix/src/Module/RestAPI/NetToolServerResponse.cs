@@ -2,5 +2,6 @@ namespace VellaLix.Module.RestAPI
 {
     public class NetToolServerResponse
     {
+        public string netToolServer;
     }
 }

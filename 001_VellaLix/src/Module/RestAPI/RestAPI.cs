@@ -491,6 +491,8 @@ namespace VellaLix.Module.RestAPI
 
             // Local identity is reset whatever the server answered, so a failed logout still
             // leaves the client signed out locally.
+            _stopRefreshToken();
+            HttpRequest.TOKEN = null;
             mProvision.uri = "@DESK";
             mProvision.displayName = "";
 

@@ -2,5 +2,6 @@ namespace VellaLix.Module.RestAPI
 {
     public class SDKConferenceRequest
     {
+        public string displayName;
     }
 }

@@ -5,5 +5,17 @@ namespace VellaLix.Module.WebSocket
     /// </summary>
     public class DrawLineResponseData
     {
+        public string id;
+        public int seq;
+        public string cid;
+        public WhiteboardPoint[] p;
+    }
+
+    public class WhiteboardPoint
+    {
+        public double x;
+        public double y;
+        public int w;
+        public string c;
     }
 }

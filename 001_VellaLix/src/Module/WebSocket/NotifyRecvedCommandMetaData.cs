@@ -5,5 +5,6 @@ namespace VellaLix.Module.WebSocket
     /// </summary>
     public class NotifyRecvedCommandMetaData
     {
+        public string cid;
     }
 }

@@ -94,6 +94,7 @@ namespace VellaLix.Module.WebSocket
             if (ws != null)
             {
                 Task.Run(() => ws.Close(CloseStatusCode.Normal));
+                onWSDisconnectedHandle(WSError.E_NOERROR, string.Empty);
             }
         }
 
