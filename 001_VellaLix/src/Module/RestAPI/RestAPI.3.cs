@@ -92,20 +92,10 @@ namespace VellaLix.Module.RestAPI
         #region logout and licence
         private void handleLogoutResponse(HttpResponse httpResponse)
         {
-            RestAPIResults result = GetRestResponseStatusCode(httpResponse);
-
             // As for the anonymous logout, the local identity and token are dropped whatever the
-            // server answered.
-            _stopRefreshToken();
-            HttpRequest.TOKEN = null;
+            // server answered; the SDK login's data goes too.
             loginData = null;
-            mProvision.uri = "@DESK";
-            mProvision.displayName = "";
-
-            mUris.mSecureKey = "";
-            mUris.userid = -1;
-
-            log.Info("handleLogoutResponse res: " + result.ToString());
+            handleAnonLogoutResponse(httpResponse);
         }
 
         /// <summary>
