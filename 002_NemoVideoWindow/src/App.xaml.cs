@@ -83,7 +83,7 @@ namespace NemoVideoWindow
             {
                 case StartUpMode.WaitForStartMode:
                     WaitForMeetingStartWindow waitWindow = new WaitForMeetingStartWindow(appinfo);
-                    waitWindow.updateInfo(info, param.displayName);
+                    waitWindow.updateInfo(info, GlobalControl.Instance.GetMemberName(info.conferenceid, info.creatorUniqid));
                     waitWindow.Show();
                     break;
                 case StartUpMode.MeetingSetMode:

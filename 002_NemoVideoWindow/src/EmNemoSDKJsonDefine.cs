@@ -91,5 +91,8 @@ namespace NemoVideoWindow
         EmCustom_InviteResponse,
         EmCustom_MeetingStart,
         EmCustom_ApplyAudio,
+        EmCustom_CloudRecordState,
+        EmCustom_AllowUnmute,
+        EmCustom_MemberHeader,
     }
 }

@@ -67,11 +67,19 @@ namespace NemoVideoWindow
                             {
                                 InfomationCollector.G_AllMembers[confid] = new Dictionary<string, MemberInfo>();
                             }
+                            string myUniqid = GetConfigInfoByAppinfo(NemoManager.Instance.GetNemoAppinfo())?.extUserId;
                             foreach (MemberInfo member in p.Skip(1).Select(JsonConvert.DeserializeObject<MemberInfo>))
                             {
                                 InfomationCollector.G_AllMembers[confid][member.uniqid] = member;
+                                // The user's own mic and camera as the host set them.
+                                if (member.uniqid == myUniqid)
+                                {
+                                    InfomationCollector.CurrentMemberMicStatus = member.m_emAudioStatus;
+                                    InfomationCollector.CurrentMemberVideoStatus = member.m_emVideoStatus;
+                                }
                             }
                         });
+                        UpdateWaitingRoomHosts();
                         break;
                     case EmNemoSDKJsonDefine.EmNemoSDK_DeleteMemberInfo:
                         ChangeMembers(stuVideoWindow, () =>
@@ -81,6 +89,7 @@ namespace NemoVideoWindow
                                 InfomationCollector.G_AllMembers[int.Parse(p[0])].Remove(uniqid);
                             }
                         });
+                        UpdateWaitingRoomHosts();
                         break;
                     case EmNemoSDKJsonDefine.EmNemoSDK_ConferenceDetailChanged:
                         ConferenceInfo info = JsonConvert.DeserializeObject<ConferenceInfo>(p[0]);
@@ -90,10 +99,10 @@ namespace NemoVideoWindow
                         {
                             background.UpdateConferenceInfo(info);
                         }
-                        // The waiting room's host comes with the conference (creatorUniqid).
+                        // The waiting room's host is the conference's creator, named as the member list names it.
                         foreach (WaitForMeetingStartWindow wait in Windows<WaitForMeetingStartWindow>())
                         {
-                            wait.updateInfo(info, wait.hostName.Text);
+                            wait.updateInfo(info, GetMemberName(info.conferenceid, info.creatorUniqid));
                         }
                         break;
                     case EmNemoSDKJsonDefine.EmCustom_InviteResponse:
@@ -128,6 +137,26 @@ namespace NemoVideoWindow
                     case EmNemoSDKJsonDefine.EmCustom_ApplyAudio:
                         stuVideoWindow?.ShowApplyAudioControl(JsonConvert.DeserializeObject<List<string>>(p[0]), JsonConvert.DeserializeObject<List<string>>(p[1]));
                         break;
+                    case EmNemoSDKJsonDefine.EmCustom_CloudRecordState:
+                        // The parent started or stopped the cloud recording on the server.
+                        InfomationCollector.G_IsInCloudRecord = bool.Parse(p[0]);
+                        stuVideoWindow?.showCloudRecordStatus(InfomationCollector.G_IsInCloudRecord);
+                        break;
+                    case EmNemoSDKJsonDefine.EmCustom_AllowUnmute:
+                        // The host allows this participant to unmute the mic and open the camera, or takes it back.
+                        if (stuVideoWindow != null)
+                        {
+                            stuVideoWindow.IsCanUnmuteAudio = bool.Parse(p[0]);
+                            stuVideoWindow.IsCanUnmuteVideo = bool.Parse(p[1]);
+                        }
+                        break;
+                    case EmNemoSDKJsonDefine.EmCustom_MemberHeader:
+                        foreach (KeyValuePair<string, string> header in JsonConvert.DeserializeObject<Dictionary<string, string>>(p[0]))
+                        {
+                            InfomationCollector.G_Uniqid2Header[header.Key] = header.Value;
+                        }
+                        HeaderChangedEvent?.Invoke();
+                        break;
                     case EmNemoSDKJsonDefine.EmCustom_Exit:
                         foreach (BackgroundWindow background in Windows<BackgroundWindow>())
                         {
@@ -140,6 +169,26 @@ namespace NemoVideoWindow
             catch (Exception ex)
             {
                 LogHelper.Error(ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// A member's name as the member list holds it, or "" while it holds none.
+        /// </summary>
+        public string GetMemberName(int confid, string uniqid)
+        {
+            lock (MemberLock)
+            {
+                Dictionary<string, MemberInfo> members;
+                return uniqid != null && InfomationCollector.G_AllMembers.TryGetValue(confid, out members) && members.ContainsKey(uniqid) ? members[uniqid].name : "";
+            }
+        }
+
+        private void UpdateWaitingRoomHosts()
+        {
+            foreach (WaitForMeetingStartWindow wait in Windows<WaitForMeetingStartWindow>())
+            {
+                wait.UpdateHostName();
             }
         }
 

@@ -9,6 +9,7 @@ namespace NemoVideoWindow
         public bool m_bIsContent;
         public MemberStatus m_emStatus = MemberStatus.MemberStatusNotJoined;
         public MemberAudioStatus m_emAudioStatus;
+        public MemberVideoStatus m_emVideoStatus;
         public string m_strUniqId = "";
         public string m_strName = "";
 
@@ -26,6 +27,7 @@ namespace NemoVideoWindow
             m_bIsContent = info.m_bIsContent;
             m_emStatus = info.m_emStatus;
             m_emAudioStatus = info.m_emAudioStatus;
+            m_emVideoStatus = info.m_emVideoStatus;
             m_strUniqId = info.m_strUniqId;
             m_strName = info.m_strName;
             name = info.name;

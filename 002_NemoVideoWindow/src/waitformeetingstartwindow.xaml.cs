@@ -95,6 +95,17 @@ namespace NemoVideoWindow
             closeMask();
         }
 
+        /// <summary>
+        /// The host's name follows the member list (code 47 and 61).
+        /// </summary>
+        public void UpdateHostName()
+        {
+            if (m_confinfo != null)
+            {
+                hostName.Text = GlobalControl.Instance.GetMemberName(m_confinfo.conferenceid, m_hostUniqid);
+            }
+        }
+
         public void MemberHeaderChanged()
         {
             if (InfomationCollector.G_Uniqid2Header.ContainsKey(m_hostUniqid))

@@ -238,7 +238,7 @@ namespace NemoSDK
 
         public SDKMonitorInfo[] GetMonitorList()
         {
-            return new SDKMonitorInfo[] { new SDKMonitorInfo { monitorName = "DISPLAY1" } };
+            return System.Windows.Forms.Screen.AllScreens.Select(screen => new SDKMonitorInfo { monitorName = screen.DeviceName }).ToArray();
         }
 
         public void SelectMonitorToShare(string monitorName) { }
