@@ -163,7 +163,17 @@ namespace CloudStub
                 ["meetingControl"] = http + "/page/meetingControl",
                 ["pcScheduledMeetingUrl"] = http + "/page/scheduledMeeting?meetingId=",
                 ["pcEditScheduledMeetingUrl"] = http + "/page/editScheduledMeeting?meetingId=",
-                ["pcMeetingDetailUrl"] = http + "/page/meetingDetail?meetingId="
+                ["pcMeetingDetailUrl"] = http + "/page/meetingDetail?meetingId=",
+                ["meetingControlMemebersUrl"] = http + "/page/meetingControlMembers",
+                ["shareCenterUrl"] = http + "/page/shareCenter",
+                ["pcclientLiveEntryUrl"] = http + "/page/live/",
+                ["pcJoinMeetingUrl"] = http + "/page/joinMeeting?meetingId=",
+                ["pcInviteMeetingUrl"] = http + "/page/inviteMeeting?meetingId=",
+                ["pcHostMeetingUrl"] = http + "/page/hostMeeting?meetingId=",
+                ["pcCalendarUrl"] = http + "/page/calendar?date=",
+                ["pcContactUrl"] = http + "/page/contact",
+                ["commandClientCurrentUrl"] = http + "/page/dispatch/",
+                ["webServerUrl"] = http + "/page/web"
             };
         }
 

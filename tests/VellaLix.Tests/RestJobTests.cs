@@ -218,6 +218,7 @@ namespace VellaLix.Tests
 
             Assert.StartsWith(f.Cloud.BaseUrl + "/page/meetingControl?conferenceNo={0}&meetingId={1}&platform=pc&version=", api.mUris.getMeetingControlUrl());
             Assert.StartsWith(f.Cloud.BaseUrl + "/page/scheduledMeeting?meetingId={0}&version=", api.mUris.getScheduledMeetingUrl());
+            Assert.StartsWith(f.Cloud.BaseUrl + "/page/meetingControlMembers?conferenceNo={0}&meetingId={1}&platform=pc&version=", api.mUris.getParticipantControlUrl());
         }
 
         [Fact]
