@@ -800,7 +800,7 @@ namespace NemoVideoWindow
                 // width here changes the entry in m_lines as well.
                 DrawingAttributes drawingAtt = m_lines[lineId];
                 double ratio = 1;
-                VideoControl videoControl = GlobalControl.G_MeetingWindow.GetVideoControl(InfomationCollector.Content.ContentSenderPid, null);
+                VideoControl videoControl = GlobalControl.G_MeetingWindow.GetVideoControl(InfomationCollector.Content.ContentSenderPid);
                 if (videoControl != null)
                 {
                    double originWidth = InfomationCollector.G_AnnotationWidth;

@@ -120,7 +120,7 @@ namespace NemoVideoWindow
         {
             try
             {
-                if (!InfomationCollector.G_IsInLocalRecord || G_MeetingWindow == null)
+                if (!InfomationCollector.G_IsInLocalRecord)
                 {
                     return;
                 }

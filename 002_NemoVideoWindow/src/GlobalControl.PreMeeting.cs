@@ -87,10 +87,6 @@ namespace NemoVideoWindow
         /// </summary>
         public bool SendAcceptInviteEvent(BackgroundWindow parent, string ext)
         {
-            if (parent == null || parent.CInfo == null)
-            {
-                return false;
-            }
             ConferenceInfo info = parent.CInfo;
             LogHelper.Info(string.Format("accept invite {0} : {1}", info.conferenceid, ext));
             WriteToPipe(parent.AInfo, (int)info.mode, EmVideoConfPipeMsgType.type_onInviteResponse, info.conferenceid, ext);

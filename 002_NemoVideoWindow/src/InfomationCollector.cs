@@ -203,7 +203,6 @@ namespace NemoVideoWindow
         public static WeChatLink WeChatLink = null;
 
         private static InfomationCollector s_instance = new InfomationCollector();
-        private SDKRosterInfo m_rosterInfo;
 
         public static InfomationCollector Instance()
         {
@@ -220,7 +219,6 @@ namespace NemoVideoWindow
 
         public void OnNemoRosterInfoChanged(SDKRosterInfo rosterInfo)
         {
-            m_rosterInfo = rosterInfo;
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace NemoVideoWindow
                 ResetLayout(count);
                 if (control.Parent != CellsGrid)
                 {
-                    VideoControlFactory.RemoveFromParent(control);
+                    CommonFunc.SetParentNull(control, null);
                     CellsGrid.Children.Add(control);
                 }
 

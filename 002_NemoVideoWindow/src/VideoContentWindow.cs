@@ -42,10 +42,6 @@ namespace NemoVideoWindow
         /// </summary>
         public void SetMainControl()
         {
-            if (GlobalControl.G_MeetingWindow == null)
-            {
-                return;
-            }
             VideoControl control = GlobalControl.G_MeetingWindow.GetVideoControl(InfomationCollector.MainPid, m_mainCell);
             if (control != null && m_mainCell.Child != control)
             {

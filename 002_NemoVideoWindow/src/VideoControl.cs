@@ -1,4 +1,3 @@
-using NemoSDK;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -21,7 +20,6 @@ namespace NemoVideoWindow
         public int Index { get; set; } = -1;
 
         private uint m_pid;
-        private SDKVideoStreamInfo m_streamInfo = null;
         private string m_headerUrl = null;
 
         private Border m_videoBorder = new Border();
@@ -72,12 +70,11 @@ namespace NemoVideoWindow
         /// <summary>
         /// A null element shows the header instead of video.
         /// </summary>
-        public void SetElement(UIElement element, SDKVideoStreamInfo streamInfo)
+        public void SetElement(UIElement element)
         {
-            m_streamInfo = streamInfo;
             if (m_videoBorder.Child != element)
             {
-                VideoControlFactory.RemoveFromParent(element as FrameworkElement);
+                CommonFunc.SetParentNull(element as FrameworkElement, null);
                 m_videoBorder.Child = element;
             }
             m_header.Visibility = (element == null) ? Visibility.Visible : Visibility.Collapsed;
@@ -114,7 +111,7 @@ namespace NemoVideoWindow
                 {
                     element = NemoManager.Instance.GetVideoElement(m_pid, m_videoBorder);
                 }
-                SetElement(element, NemoManager.Instance.GetVideoStreamByPid(m_pid));
+                SetElement(element);
             }
             catch (Exception ex)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace NemoVideoWindow
 {
@@ -31,7 +30,7 @@ namespace NemoVideoWindow
             }
             if (parent != null && control.Parent != null && control.Parent != parent)
             {
-                RemoveFromParent(control);
+                CommonFunc.SetParentNull(control, null);
             }
             return control;
         }
@@ -54,8 +53,8 @@ namespace NemoVideoWindow
             {
                 if (kv.Value.Index < 0)
                 {
-                    kv.Value.SetElement(null, null);
-                    RemoveFromParent(kv.Value);
+                    kv.Value.SetElement(null);
+                    CommonFunc.SetParentNull(kv.Value, null);
                     m_controls.Remove(kv.Key);
                 }
             }
@@ -68,26 +67,6 @@ namespace NemoVideoWindow
                 control.UpdateVideoStatus();
                 control.UpdateAudioStatus();
                 control.UpdateHeader(false);
-            }
-        }
-
-        public static void RemoveFromParent(FrameworkElement element)
-        {
-            if (element == null)
-            {
-                return;
-            }
-            if (element.Parent is Panel)
-            {
-                ((Panel)element.Parent).Children.Remove(element);
-            }
-            else if (element.Parent is Decorator)
-            {
-                ((Decorator)element.Parent).Child = null;
-            }
-            else if (element.Parent is ContentControl)
-            {
-                ((ContentControl)element.Parent).Content = null;
             }
         }
     }

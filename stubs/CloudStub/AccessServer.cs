@@ -34,8 +34,6 @@ namespace CloudStub
             mStore = store;
         }
 
-        public int ConnectionCount => mConnections.Count(c => c.Key.Socket.State == WebSocketState.Open);
-
         public async Task Handle(HttpContext context)
         {
             if (!context.WebSockets.IsWebSocketRequest)

@@ -224,7 +224,7 @@ namespace CloudStub
             {
                 string domain;
                 if (!Store.ZoneDomains.TryGetValue(Q(c, "account"), out domain))
-                    domain = string.IsNullOrEmpty(Store.DefaultZoneDomain) ? "http://" + Host(c) : Store.DefaultZoneDomain;
+                    domain = "http://" + Host(c);
                 return Json(new JsonObject { ["domain"] = domain });
             });
             app.MapGet("/api/rest/iauth/v1/en/publicKey", () => Json(new JsonObject { ["pubKey"] = Store.PublicKey }));
@@ -326,8 +326,8 @@ namespace CloudStub
                 return Json(new JsonObject { ["meetingId"] = (string)m["meetingId"], ["meetingNumber"] = (string)m["conferenceNo"], ["displayName"] = Str(body, "displayName") });
             });
             // The licence check stays in force: licence login and activation are always refused.
-            app.MapPut("/api/rest/v3/en/sdk/license/login", async Task<IResult> (HttpContext c) => Refuse(await Body(c)));
-            app.MapPost("/api/rest/v3/en/sdk/license/activation", async Task<IResult> (HttpContext c) => Refuse(await Body(c)));
+            app.MapPut("/api/rest/v3/en/sdk/license/login", () => Refuse());
+            app.MapPost("/api/rest/v3/en/sdk/license/activation", () => Refuse());
 
             // ---- post-login follow-ups
             app.MapGet("/api/rest/iauth/v5/en/user/base/info", (HttpContext c) =>
@@ -554,9 +554,8 @@ namespace CloudStub
             return Results.Ok();
         }
 
-        private IResult Refuse(JsonNode body)
+        private static IResult Refuse()
         {
-            Store.LicenceRequests.Enqueue(body?.ToJsonString() ?? "");
             return Fail(403, E_LICENCE_REFUSED, "licence refused");
         }
 

@@ -58,7 +58,6 @@ namespace CloudStub
         public const string DemoCustomerKey = "demo-key";
 
         private long mNextId = 1000;
-        private readonly object mLock = new object();
         private readonly RSA mRsa = RSA.Create(2048);
 
         public readonly ConcurrentDictionary<string, Account> Accounts = new ConcurrentDictionary<string, Account>();
@@ -83,11 +82,9 @@ namespace CloudStub
         };
         public readonly ConcurrentQueue<string> DeviceStates = new ConcurrentQueue<string>();
         public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
-        public readonly ConcurrentQueue<string> LicenceRequests = new ConcurrentQueue<string>();
 
         // abilities: word 0 bit 2 = gateway, bit 30 = secure api; word 1 bit 3
         public int[] Abilities = new int[] { 0, 0 };
-        public string DefaultZoneDomain = "";
         public int DeviceStateFailures;       // the next N device-state reports fail with 500
 
         // access server

@@ -1,6 +1,6 @@
 // Stand-in for NemoSDK, the maker's managed wrapper of its native video engine, which cannot be had.
 // The factory, the engine interface with the members the program calls, and the callback interface the engine raises
-// (on the dispatcher handed to Startup). No media: the stand-in keeps what it is told and reports it back.
+// (on the dispatcher handed to Startup). No media: the stand-in raises on that callback what a real engine reports.
 using System;
 using System.Collections.Generic;
 using System.Windows;

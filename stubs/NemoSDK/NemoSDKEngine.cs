@@ -1,5 +1,5 @@
 // Stand-in for the engine behind NemoSDK, the maker's managed wrapper of its native video engine, which cannot be had.
-// No media and no server: it keeps what it is told (config, mute flags, devices, volumes, settings) and raises through
+// No media and no server: it gives back the volumes, route and background settings it is told, and raises through
 // the callback handed to Startup, on that dispatcher, what a real engine reports for login, call, hangup, roster,
 // network level and media-file play; meeting-passwords.json beside the program stands in for the server's passwords.
 using System;
@@ -21,31 +21,19 @@ namespace NemoSDK
     {
         private Dispatcher m_dispatcher;
         private INemoSDKCallback m_callback;
-        private SDKConfig m_config;
         private SDKLoginInfo m_loginInfo;
         private SDKCallState m_callState = SDKCallState.SDKCallDisconnected;
-        private string m_displayName;
-        private bool m_videoMute;
-        private bool m_micMute;
-        private bool m_speakerMute;
         private bool m_cameraStarted;
-        private bool m_flipping;
         private int m_micVolume = 100;
         private int m_speakerVolume = 100;
-        private SDKVirtualBackgroundMode m_virtualMode;
-        private string m_virtualImg;
         private string m_routePath = "";
         private string m_mediaFile;
         private long m_mediaPosition;
         private DispatcherTimer m_mediaTimer;
         private bool m_contentSharing;
-        private readonly Dictionary<SDKMediaDevType, string> m_chosenDev = new Dictionary<SDKMediaDevType, string>();
         private readonly Dictionary<string, FrameworkElement> m_elements = new Dictionary<string, FrameworkElement>();
-        private readonly Dictionary<string, int> m_videoEffects = new Dictionary<string, int>();
         private readonly Dictionary<string, string> m_beautyFilterInfo = new Dictionary<string, string>();
         private readonly Dictionary<string, List<SDKUserUploadImgInfo>> m_uploadImgs = new Dictionary<string, List<SDKUserUploadImgInfo>>();
-        private readonly Dictionary<string, string> m_recordPaths = new Dictionary<string, string>();
-        private readonly HashSet<string> m_records = new HashSet<string>();
 
         private void Raise(Action<INemoSDKCallback> action)
         {
@@ -83,7 +71,7 @@ namespace NemoSDK
             m_elements.Clear();
         }
 
-        public void SetConfig(SDKConfig config) { m_config = config; }
+        public void SetConfig(SDKConfig config) { }
         public void SetSOCKS5ProxyParm(string host, int port, string user, string pwd) { }
         public void SetupCrashHandler(string path) { }
         public void SetVideoBkColor(int r, int g, int b) { }
@@ -91,7 +79,6 @@ namespace NemoSDK
         // login and call
         public void LoginExternalAccount(string extId, string extUserId, string displayName)
         {
-            m_displayName = displayName;
             m_loginInfo = new SDKLoginInfo
             {
                 id = extUserId,
@@ -115,12 +102,6 @@ namespace NemoSDK
                 string reason = m_loginInfo == null ? "not logged in" : string.IsNullOrEmpty(number) ? "invalid number" : "INVALID_PASSWORD";
                 Raise(cb => cb.OnCallState(new SDKCallStateInfo { callState = SDKCallState.SDKCallDisconnected, disconnectReason = reason }));
                 return;
-            }
-            m_videoMute = !videoOpen;
-            m_micMute = !micOpen;
-            if (!string.IsNullOrEmpty(displayName))
-            {
-                m_displayName = displayName;
             }
             m_callState = SDKCallState.SDKCallConnecting;
             Raise(cb => cb.OnCallState(new SDKCallStateInfo { callState = SDKCallState.SDKCallConnecting, disconnectReason = "" }));
@@ -205,12 +186,12 @@ namespace NemoSDK
         }
 
         public void StopCamera(SDKCameraOrdinal ordinal, bool a) { m_cameraStarted = false; }
-        public void SetVideoMute(bool mute) { m_videoMute = mute; }
-        public void SetLocalPreviewFlipping(SDKCameraOrdinal ordinal, bool flipping) { m_flipping = flipping; }
+        public void SetVideoMute(bool mute) { }
+        public void SetLocalPreviewFlipping(SDKCameraOrdinal ordinal, bool flipping) { }
 
         // audio
-        public void SetMicMute(bool mute) { m_micMute = mute; }
-        public void SetSpeakerMute(bool mute) { m_speakerMute = mute; }
+        public void SetMicMute(bool mute) { }
+        public void SetSpeakerMute(bool mute) { }
         public float GetCapturePeakMeter(SDKAudioEndPointOrdinal ordinal) { return 0; }
         public float GetRenderPeakMeter() { return 0; }
         public int GetMicEndPointVolume() { return m_micVolume; }
@@ -234,7 +215,7 @@ namespace NemoSDK
             };
         }
 
-        public void ChooseDev(SDKMediaDevType type, SDKCameraOrdinal ordinal, string devId) { m_chosenDev[type] = devId; }
+        public void ChooseDev(SDKMediaDevType type, SDKCameraOrdinal ordinal, string devId) { }
 
         public SDKMonitorInfo[] GetMonitorList()
         {
@@ -277,8 +258,8 @@ namespace NemoSDK
         public void SetCustomLayout(SDKCustomLayoutInfo info) { }
 
         // virtual background
-        public void SetVirtualBgMode(SDKVirtualBackgroundMode mode) { m_virtualMode = mode; }
-        public void SetVirtualBgImg(string path) { m_virtualImg = path; }
+        public void SetVirtualBgMode(SDKVirtualBackgroundMode mode) { }
+        public void SetVirtualBgImg(string path) { }
 
         public string GetUserVirBgBeautyFilterInfo(string userid)
         {
@@ -319,13 +300,7 @@ namespace NemoSDK
             return userid != null && m_uploadImgs.ContainsKey(userid) && m_uploadImgs[userid].RemoveAll(i => i.imgGuid == guid) > 0;
         }
 
-        public void SetVideoEffect(string effectType, int effectLevel)
-        {
-            if (effectType != null)
-            {
-                m_videoEffects[effectType] = effectLevel;
-            }
-        }
+        public void SetVideoEffect(string effectType, int effectLevel) { }
 
         // sharing
         public void EnableRegionalCapture(bool enable) { }
@@ -506,9 +481,9 @@ namespace NemoSDK
         }
 
         // local recording: no media, so nothing is written
-        public void SetRecordingsFilePath(string path, string resPath) { m_recordPaths[path] = resPath; }
-        public void StartLocalRecord(string biz, SDKLocalRecordType type, SDKLocalRecordMode mode, SDKVideoResolution resolution, bool a, SDKLocalRecordBusinessInfo info) { m_records.Add(biz); }
-        public void StopLocalRecord(string biz) { m_records.Remove(biz); }
+        public void SetRecordingsFilePath(string path, string resPath) { }
+        public void StartLocalRecord(string biz, SDKLocalRecordType type, SDKLocalRecordMode mode, SDKVideoResolution resolution, bool a, SDKLocalRecordBusinessInfo info) { }
+        public void StopLocalRecord(string biz) { }
         public void UpdateLocalRecordLayout(SDKRecordLayout layout) { }
     }
 }

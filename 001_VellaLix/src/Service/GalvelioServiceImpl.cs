@@ -113,32 +113,107 @@ namespace VellaLix.Service
             mObserver.onRestLoginResult(data, result);
         }
 
-        void IRestAPICallBacks.onRestResponseWith401Error() { mObserver.onRestResponseWith401Error(); }
+        void IRestAPICallBacks.onRestResponseWith401Error()
+        {
+            mObserver.onRestResponseWith401Error();
+        }
+
         void IRestAPICallBacks.onRestUserProfileChanged(UserProfile userProfile, object userInEnterprise, UserDevice userDevice, string securityKey, bool admin, bool isUpdate)
         {
             mObserver.onRestUserProfileChanged(userProfile, userInEnterprise, userDevice, securityKey, admin, isUpdate);
         }
-        void IRestAPICallBacks.onRestCallUrlInfo(CallInfoType type, CallUrlInfoResponse info, RestAPIResults result) { mObserver.onRestCallUrlInfo(type, info, result); }
-        void IRestAPICallBacks.onRestSDKUserResponse(SDKUserResponse response, RestAPIResults result) { mObserver.onRestSDKUserResponse(response, result); }
-        void IRestAPICallBacks.onRestSDKConferenceResponse(SDKConferenceResponse response, RestAPIResults result) { mObserver.onRestSDKConferenceResponse(response, result); }
-        void IRestAPICallBacks.onRestGetDefaultSite(AutonetTestServer server, RestAPIResults result) { mObserver.onRestGetDefaultSite(server, result); }
-        void IRestAPICallBacks.onRestGetMeetingNum(CloudMeetingNum meetingNum, RestAPIResults result) { mObserver.onRestGetMeetingNum(meetingNum, result); }
-        void IRestAPICallBacks.onRestGetZoneDomain(string domain, RestAPIResults result) { mObserver.onRestGetZoneDomain(domain, result); }
-        void IRestAPICallBacks.onRestEndMeeting(EndMeetingResponse response, RestAPIResults result) { mObserver.onRestEndMeeting(response, result); }
-        void IRestAPICallBacks.onRestMultiConfig(MultiConfig config, RestAPIResults result) { mObserver.onRestMultiConfig(config, result); }
-        void IRestAPICallBacks.onRestEnhancePasswordConfig(bool enhancePassword) { mObserver.onRestEnhancePasswordConfig(enhancePassword); }
-        void IRestAPICallBacks.onRestDeviceStateResponse(RestAPIResults result) { mObserver.onRestDeviceStateResponse(result); }
-        void IRestAPICallBacks.onRestBaseInfo(bool virtualCellPhone) { mObserver.onRestBaseInfo(virtualCellPhone); }
-        void IRestAPICallBacks.onRestMakeCallBaseInfo(MakeCallBaseInfo baseInfo, RestAPIResults result) { mObserver.onRestMakeCallBaseInfo(baseInfo, result); }
-        void IRestAPICallBacks.onRefreshTokenResult(object token, RestAPIResults result) { mObserver.onRefreshTokenResult(token, result); }
+
+        void IRestAPICallBacks.onRestCallUrlInfo(CallInfoType type, CallUrlInfoResponse info, RestAPIResults result)
+        {
+            mObserver.onRestCallUrlInfo(type, info, result);
+        }
+
+        void IRestAPICallBacks.onRestSDKUserResponse(SDKUserResponse response, RestAPIResults result)
+        {
+            mObserver.onRestSDKUserResponse(response, result);
+        }
+
+        void IRestAPICallBacks.onRestSDKConferenceResponse(SDKConferenceResponse response, RestAPIResults result)
+        {
+            mObserver.onRestSDKConferenceResponse(response, result);
+        }
+
+        void IRestAPICallBacks.onRestGetDefaultSite(AutonetTestServer server, RestAPIResults result)
+        {
+            mObserver.onRestGetDefaultSite(server, result);
+        }
+
+        void IRestAPICallBacks.onRestGetMeetingNum(CloudMeetingNum meetingNum, RestAPIResults result)
+        {
+            mObserver.onRestGetMeetingNum(meetingNum, result);
+        }
+
+        void IRestAPICallBacks.onRestGetZoneDomain(string domain, RestAPIResults result)
+        {
+            mObserver.onRestGetZoneDomain(domain, result);
+        }
+
+        void IRestAPICallBacks.onRestEndMeeting(EndMeetingResponse response, RestAPIResults result)
+        {
+            mObserver.onRestEndMeeting(response, result);
+        }
+
+        void IRestAPICallBacks.onRestMultiConfig(MultiConfig config, RestAPIResults result)
+        {
+            mObserver.onRestMultiConfig(config, result);
+        }
+
+        void IRestAPICallBacks.onRestEnhancePasswordConfig(bool enhancePassword)
+        {
+            mObserver.onRestEnhancePasswordConfig(enhancePassword);
+        }
+
+        void IRestAPICallBacks.onRestDeviceStateResponse(RestAPIResults result)
+        {
+            mObserver.onRestDeviceStateResponse(result);
+        }
+
+        void IRestAPICallBacks.onRestBaseInfo(bool virtualCellPhone)
+        {
+            mObserver.onRestBaseInfo(virtualCellPhone);
+        }
+
+        void IRestAPICallBacks.onRestMakeCallBaseInfo(MakeCallBaseInfo baseInfo, RestAPIResults result)
+        {
+            mObserver.onRestMakeCallBaseInfo(baseInfo, result);
+        }
+
+        void IRestAPICallBacks.onRefreshTokenResult(object token, RestAPIResults result)
+        {
+            mObserver.onRefreshTokenResult(token, result);
+        }
         #endregion
 
         #region IAccessMgrCallbacks
-        void IAccessMgrCallbacks.onAccessServerConnChanged(WSConnectionStatus status) { mObserver.onAccessServerConnChanged(status); }
-        void IAccessMgrCallbacks.onAccessServerCallMsgReceived(byte[] data, bool isSurv) { mObserver.onAccessServerCallMsgReceived(data, isSurv); }
-        void IAccessMgrCallbacks.onAccessServerUnmuteQuery(UnmuteQuery query) { mObserver.onAccessServerUnmuteQuery(query); }
-        void IAccessMgrCallbacks.onAccessServerNotification(string subtype, string content) { mObserver.onAccessServerNotification(subtype, content); }
-        void IAccessMgrCallbacks.onNetWorkisAvailable() { mObserver.onNetWorkisAvailable(); }
+        void IAccessMgrCallbacks.onAccessServerConnChanged(WSConnectionStatus status)
+        {
+            mObserver.onAccessServerConnChanged(status);
+        }
+
+        void IAccessMgrCallbacks.onAccessServerCallMsgReceived(byte[] data, bool isSurv)
+        {
+            mObserver.onAccessServerCallMsgReceived(data, isSurv);
+        }
+
+        void IAccessMgrCallbacks.onAccessServerUnmuteQuery(UnmuteQuery query)
+        {
+            mObserver.onAccessServerUnmuteQuery(query);
+        }
+
+        void IAccessMgrCallbacks.onAccessServerNotification(string subtype, string content)
+        {
+            mObserver.onAccessServerNotification(subtype, content);
+        }
+
+        void IAccessMgrCallbacks.onNetWorkisAvailable()
+        {
+            mObserver.onNetWorkisAvailable();
+        }
         #endregion
     }
 }

@@ -1,6 +1,5 @@
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
-using VellaLix.Service.Types;
 
 namespace VellaLix.Service
 {
@@ -8,20 +7,7 @@ namespace VellaLix.Service
     /// What the service reports to the program: the REST results, the access server's events and
     /// the drawing-board (annotation and whiteboard) events.
     /// </summary>
-    public interface IGalvelioServiceObserver : IRestAPICallBacks, IAccessMgrCallbacks
+    public interface IGalvelioServiceObserver : IRestAPICallBacks, IAccessMgrCallbacks, IAnnotationMgrCallbacks, IWhiteboardMgrCallbacks
     {
-        void onAnnotationServerConnChanged(WSConnectionStatus status);
-        void onAnnotationOpened(int width, int height);
-        void onAnnotationClosed();
-        void onAnnotationLineDrawed(DrawLineResponseData data);
-        void onAnnotationAllLinesCleared();
-        void onAnnotationNotifyLineRecved(NotifyRecvedCommandMetaData data);
-
-        void onWhiteboardServerConnChanged(WSConnectionStatus status);
-        void onWhiteboardOpened(int width, int height);
-        void onWhiteboardClosed();
-        void onWhiteboardLineDrawed(DrawLineResponseData data);
-        void onWhiteboardAllLinesCleared();
-        void onWhiteboardNotifyRecved(NotifyRecvedCommandMetaData data);
     }
 }

@@ -42,12 +42,9 @@ namespace VellaLix.Module.RestAPI
         /// </summary>
         public string deviceType;
 
-        private readonly CPUSpec mCpuSpec;
-
         public Provision(WinDeviceType type, CPUSpec cpuSpec)
         {
             deviceType = type == WinDeviceType.BRUCE ? "7" : "5";
-            mCpuSpec = cpuSpec;
         }
     }
 }

@@ -133,7 +133,7 @@ namespace VellaLix.Module.RestAPI
 
         private ErrorResponse ParseErrorResponse(HttpResponse httpResponse)
         {
-            return httpResponse != null && httpResponse.hasData()
+            return httpResponse.hasData()
                 ? JsonUtil.toObject<ErrorResponse>(Encoding.UTF8.GetString(httpResponse.Data))
                 : null;
         }

@@ -17,16 +17,12 @@ namespace VellaLix.Module.WebSocket
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(NotificationMgr));
 
-        private readonly RestAPI.RestAPI mRestAPI;
         private readonly IAccessMgrCallbacks mCallbacks;
-        private readonly LogUploader mLogUploader;
         private readonly IDatabaseMgr mDbMgr;
 
         public NotificationMgr(RestAPI.RestAPI restAPI, IAccessMgrCallbacks callbacks, LogUploader logUploader, IDatabaseMgr dbMgr)
         {
-            mRestAPI = restAPI;
             mCallbacks = callbacks;
-            mLogUploader = logUploader;
             mDbMgr = dbMgr;
         }
 
