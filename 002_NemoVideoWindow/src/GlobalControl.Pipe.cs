@@ -172,18 +172,6 @@ namespace NemoVideoWindow
             }
         }
 
-        /// <summary>
-        /// A member's name as the member list holds it, or "" while it holds none.
-        /// </summary>
-        public string GetMemberName(int confid, string uniqid)
-        {
-            lock (MemberLock)
-            {
-                Dictionary<string, MemberInfo> members;
-                return uniqid != null && InfomationCollector.G_AllMembers.TryGetValue(confid, out members) && members.ContainsKey(uniqid) ? members[uniqid].name : "";
-            }
-        }
-
         private void UpdateWaitingRoomHosts()
         {
             foreach (WaitForMeetingStartWindow wait in Windows<WaitForMeetingStartWindow>())

@@ -72,13 +72,10 @@ namespace NemoVideoWindow
             {
                 return RoleType.RoleUnkwon;
             }
-            lock (MemberLock)
+            MemberInfo member = FindMember(confid, uniqid);
+            if (member != null)
             {
-                Dictionary<string, MemberInfo> members;
-                if (InfomationCollector.G_AllMembers.TryGetValue(confid, out members) && members.ContainsKey(uniqid))
-                {
-                    return members[uniqid].role;
-                }
+                return member.role;
             }
             ConferenceInfo conf = NemoManager.Instance.GetCallConferenceInfo();
             if (conf != null && conf.conferenceid == confid && conf.creatorUniqid == uniqid)
@@ -86,6 +83,24 @@ namespace NemoVideoWindow
                 return RoleType.RoleJoinhost;
             }
             return RoleType.RoleUnkwon;
+        }
+
+        /// <summary>
+        /// A member's name as the member list holds it, or "" while it holds none.
+        /// </summary>
+        public string GetMemberName(int confid, string uniqid)
+        {
+            MemberInfo member = uniqid == null ? null : FindMember(confid, uniqid);
+            return member == null ? "" : member.name;
+        }
+
+        private MemberInfo FindMember(int confid, string uniqid)
+        {
+            lock (MemberLock)
+            {
+                Dictionary<string, MemberInfo> members;
+                return InfomationCollector.G_AllMembers.TryGetValue(confid, out members) && members.ContainsKey(uniqid) ? members[uniqid] : null;
+            }
         }
 
         public RoleType GetMyRole(AppInfo appinfo, int confid)
