@@ -8,7 +8,7 @@ using System.Net.NetworkInformation;
 
 namespace System.Management
 {
-    public class ManagementClass
+    public class ManagementClass : IDisposable
     {
         private readonly string mClassName;
 
@@ -37,9 +37,13 @@ namespace System.Management
             }
             return new ManagementObjectCollection(objects);
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> mObjects;
 
@@ -52,9 +56,13 @@ namespace System.Management
         {
             return mObjects.GetEnumerator();
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObject
+    public class ManagementObject : IDisposable
     {
         private readonly Dictionary<string, object> mValues;
 
@@ -70,6 +78,10 @@ namespace System.Management
                 object value;
                 return mValues.TryGetValue(propertyName, out value) ? value : null;
             }
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

@@ -34,6 +34,9 @@ namespace VellaLix.Tests
             Assert.StartsWith("http://127.0.0.1:5080/api/rest/iauth/v5/en/login?", uris.getLogin(false).ToString());
             Assert.StartsWith("http://127.0.0.1:5080/api/rest/v3/en/user/42/cloudMeetingRooms?securityKey=sk&deviceType=5&all=true&tid=",
                 uris.getCloudMettingRoomsList().ToString());
+            Assert.StartsWith("http://127.0.0.1:5080/api/rest/v3/contact/getAllLimitByEnterpriseId?enterpriseId=e1&",
+                uris.getMemberByParamUrl("sk", "e1", "ann", 20).ToString());
+            Assert.StartsWith("http://127.0.0.1:5080/api/rest/v1/en/vote/sign/faceScanEnd?", uris.getSlienceSignFinishUrl("c1", "d1").ToString());
         }
 
         [Fact]
@@ -147,11 +150,17 @@ namespace VellaLix.Tests
         public void AnonymousLogin()
         {
             var rec = new Recorder();
-            f.NewApi(rec).anonymousLogin("Guest");
+            var account = f.NewAccount();
+            var api = f.NewApi(rec);
+            api.Login(account.Name, account.Password, null);
+            rec.Wait("onRestLoginResult");
+            api.anonymousLogin("Guest");
 
             var result = rec.Wait("onRestLoginResult");
             Assert.Equal(RestAPIResults.NoError, result[1]);
             Assert.Equal("Guest", ((LoginResponse)result[0]).userProfile.displayName);
+            // the earlier login's account is not sent with the anonymous one
+            Assert.Equal("", ((LoginResponse)result[0]).indentity);
         }
 
         [Fact]

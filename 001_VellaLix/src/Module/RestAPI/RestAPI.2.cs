@@ -67,19 +67,18 @@ namespace VellaLix.Module.RestAPI
             httpRequest.setData(msgBody);
             log.Info("restVerifyCodeLogin  loginRequest account:" + cellphone);
 
-            HttpConnector.postExecute(httpRequest, handlePhoneVerifyCodeLogin, 3, null, true);
+            HttpConnector.postExecute(httpRequest, response => handlePhoneVerifyCodeLogin(response, cellphone), 3, null, true);
         }
 
-        private void handlePhoneVerifyCodeLogin(HttpResponse httpResponse)
+        private void handlePhoneVerifyCodeLogin(HttpResponse httpResponse, string account)
         {
             RestAPIResults result = GetRestResponseStatusCode(httpResponse);
             LoginResponse response = null;
             if (result == RestAPIResults.NoError)
             {
-                // phoneRequest is read here, after the asynchronous response arrives. A new
-                // restVerifyCodeLogin started in between replaces it, so a different account would
-                // be recorded.
-                LoginResponseProcess(httpResponse, ref result, ref response, phoneRequest.account);
+                // The account is the one this request was sent for, even when a later
+                // restVerifyCodeLogin or a registration has replaced phoneRequest since.
+                LoginResponseProcess(httpResponse, ref result, ref response, account);
                 mCallbacks.onRestLoginResult(response, result);
             }
             else
@@ -483,9 +482,9 @@ namespace VellaLix.Module.RestAPI
                     string buff = Encoding.UTF8.GetString(response.Data);
                     log.Info($"GetMultiConfig buff:" + buff);
                     multiConfig = JsonUtil.toObject<MultiConfig>(buff);
-                    // This throws if the body does not parse to an object, and the exception
-                    // escapes the response callback.
-                    multiConfig.userId = indentity;
+                    // A body that does not parse is reported as a null config.
+                    if (multiConfig != null)
+                        multiConfig.userId = indentity;
                 }
                 mCallbacks.onRestMultiConfig(multiConfig, result);
             }, 3, null, true);
@@ -804,13 +803,14 @@ namespace VellaLix.Module.RestAPI
         private void handleRefreshToken(HttpResponse response)
         {
             RestAPIResults result = GetRestResponseStatusCode(response);
-            // On failure, or on an empty body, TOKEN keeps its previous value and that value is
+            // On failure, or on an empty or unparsable body, TOKEN keeps its previous value and that value is
             // still passed to HandleRefreshTokenResult.
             if (result == RestAPIResults.NoError && response.hasData())
             {
                 RefreshToken access_tokenRet = JsonUtil.toObject<RefreshToken>(System.Text.Encoding.UTF8.GetString(response.Data));
-                // access_tokenRet is not null-checked, so an unparsable body throws here.
-                HttpRequest.TOKEN = access_tokenRet.data;
+                // A body that does not parse is handled like an empty one.
+                if (access_tokenRet != null)
+                    HttpRequest.TOKEN = access_tokenRet.data;
             }
 
             HandleRefreshTokenResult(HttpRequest.TOKEN, result);
@@ -841,15 +841,13 @@ namespace VellaLix.Module.RestAPI
 
         private void RefreshtokenTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // The refresh request runs asynchronously, so this returns before handleRefreshToken
-            // runs. Stopping the timer on the next line still leaves the field null when the
-            // success handler later calls _startRefreshToken.
+            // The timer is one-shot in effect. It is disposed before the refresh is sent, so the
+            // field is already null whenever handleRefreshToken runs, and a new one is only
+            // started when the refresh succeeds in HandleRefreshTokenResult. A failed refresh
+            // therefore leaves no timer running.
+            _stopRefreshToken();
             refreshToken();
             log.Info("RefreshtokenTimer===> refreshToken()");
-            // The timer is one-shot in effect. It is disposed right after it fires, and a new one
-            // is only started when the refresh succeeds in HandleRefreshTokenResult. A failed
-            // refresh therefore leaves no timer running.
-            _stopRefreshToken();
         }
 
         private void _stopRefreshToken()

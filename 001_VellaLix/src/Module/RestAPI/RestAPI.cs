@@ -204,13 +204,10 @@ namespace VellaLix.Module.RestAPI
                         // system clock changes, because it depends on the local time matching the
                         // server.
                         GetServerSignatureInfo();
-                        // A handler is added every time an ability answer enables the gateway, so
-                        // calling setServerAddress repeatedly stacks handlers and a clock change
-                        // triggers the signature fetch once per handler.
-                        SystemEvents.TimeChanged += (sender, e) =>
-                        {
-                            GetServerSignatureInfo();
-                        };
+                        // The handler is removed before it is added, so calling setServerAddress
+                        // repeatedly keeps one handler and a clock change fetches once.
+                        SystemEvents.TimeChanged -= SystemEvents_TimeChanged;
+                        SystemEvents.TimeChanged += SystemEvents_TimeChanged;
                     }
                 }
                 else
@@ -223,6 +220,11 @@ namespace VellaLix.Module.RestAPI
                 }
                 log.Info(string.Format("ability: gateway={0}, sec={1},hvv={2}", HttpRequest.api_gateway, isUseSecApi, isHvv240329));
             });
+        }
+
+        private void SystemEvents_TimeChanged(object sender, EventArgs e)
+        {
+            GetServerSignatureInfo();
         }
 
         /// <summary>
@@ -363,6 +365,9 @@ namespace VellaLix.Module.RestAPI
 
             log.Info("<--anonymousLogin--> displayName :" + displayName);
             loginRequest.deviceDisplayName = displayName;
+            // An earlier login's account and password are not sent with an anonymous one.
+            loginRequest.account = "";
+            loginRequest.password = "";
 
             string params1 = JsonUtil.toJson(loginRequest);
             Uri uri = mUris.getAnonymousLoginUrl();
@@ -390,21 +395,18 @@ namespace VellaLix.Module.RestAPI
                 {
                     login = (LoginResponse)JsonUtil.toObject(buf, typeof(LoginResponse));
                     // The identity comes from the shared login request, which is blank for
-                    // anonymous sign-in unless an earlier login set the account.
+                    // anonymous sign-in.
                     login.indentity = loginRequest.account;
                     loginData = login;
                     // 保存登录时候的基本信息
                     mUris.mSecureKey = login.securityKey;
-                    // This assumes userProfile is present; if it is null an exception is thrown
-                    // here, so the null check further down never takes effect and the whole result
-                    // becomes ServerError.
-                    mUris.userid = login.userProfile.id;
 
                     mProvision.deviceId = login.userDevice.id;
 
                     var userProfile = login.userProfile;
                     if (null != userProfile)
                     {
+                        mUris.userid = userProfile.id;
                         mProvision.id = userProfile.id.ToString();
                         // The call URI from the server is preferred; when it is missing it is
                         // built as "id@deviceType", for example "1234@5".

@@ -495,7 +495,7 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getSlienceSignFinishUrl(string checkInId,string deviceId)
         {
-            string path = string.Format(mPathPrefixV1 + "/vote/sign/faceScanEnd");
+            string path = string.Format(mPathPrefixV1 + "vote/sign/faceScanEnd");
             string query = string.Format("checkInId={0}&deviceId={1}", checkInId,deviceId);
             return httpUri(mServer, path, query);
         }
@@ -876,7 +876,7 @@ namespace VellaLix.Module.RestAPI
         }
 
         public Uri getContactInfo(string phoneNumber) {
-            var queryString = string.Format("phone={0}&securityKey={1}", phoneNumber, mSecureKey);
+            var queryString = string.Format("phone={0}&securityKey={1}", System.Web.HttpUtility.UrlEncode(phoneNumber), mSecureKey);
             return httpUri(mServer, mPathPrefix + "users/query", queryString);
         }
 
@@ -892,7 +892,7 @@ namespace VellaLix.Module.RestAPI
 		/// </summary>
 		public Uri getIncomingCallUriInfo(string callUrl,bool isUseSecApi = false) {
 			if (isUseSecApi) {
-				var queryString = string.Format("securityKey={0}&callUrl={1}&version=v4&tid={2}", mSecureKey, callUrl, RestApidtid()) + mUrlDeviceType;
+				var queryString = string.Format("securityKey={0}&callUrl={1}&version=v4", mSecureKey, callUrl) + mUrlDeviceType;
 				return httpUri(mServer, "/api/rest/uss/external/sec/incomingcallUrlInfo/v1", queryString);
 			} else {
 				var queryString = string.Format("securityKey={0}&callUrl={1}&version=v4", mSecureKey, callUrl) + mUrlDeviceType;
@@ -973,7 +973,7 @@ namespace VellaLix.Module.RestAPI
                 return httpUri(mServer, mPathPrefix + "cloudmeeting/validation", query);
             } else {
 			    if (isUseSecApi) {
-				    string query = string.Format("securityKey={0}&deviceType={1}&tid={2}", mSecureKey, "5",RestApidtid());
+				    string query = string.Format("securityKey={0}&deviceType={1}", mSecureKey, "5");
 				    return httpUri(mServer, "/api/rest/uss/external/sec/validation/v1", query);
 			    } else {
 				    string query = string.Format("securityKey={0}", mSecureKey);
@@ -1210,10 +1210,10 @@ namespace VellaLix.Module.RestAPI
         }
 
         public Uri getSDKUser(string extId, string displayName, string extUserId) {
-            // The identifiers are formatted into the path without escaping. httpUri adds the tid
-            // after them with "&".
+            // The display name is escaped, the other identifiers go into the path as they are.
+            // httpUri adds the tid after them with "&".
             string path = "/api/rest/v3/en/sdk/user?extId={0}&displayName={1}";
-            var url = string.Format(path, extId, displayName);
+            var url = string.Format(path, extId, System.Web.HttpUtility.UrlEncode(displayName));
             if( extUserId != null && extUserId.Length > 0 ) {
                 url += "&externalUserId="+extUserId;
             }
@@ -1714,7 +1714,7 @@ namespace VellaLix.Module.RestAPI
 		}
 
 		public Uri getMemberByParamUrl(string securityKey, string enterpriseId, string condition, int pageSize){
-			var path = string.Format("{0}contact/getAllLimitByEnterpriseId?e?enterpriseId={1}&securityKey={2}&showParentPath=true&param={3}&page=0&size={4}"
+			var path = string.Format("{0}contact/getAllLimitByEnterpriseId?enterpriseId={1}&securityKey={2}&showParentPath=true&param={3}&page=0&size={4}"
 				,mApiRestV3Prefix,enterpriseId,securityKey,condition,pageSize);
 			return httpUri(mServer, path);
 		}

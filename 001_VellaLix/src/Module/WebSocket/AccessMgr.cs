@@ -228,20 +228,23 @@ namespace VellaLix.Module.WebSocket
         /// </summary>
         private string GetMacAddress(string ip)
         {
-            ManagementClass mac = new ManagementClass("Win32_NetworkAdapterConfiguration");
-            ManagementObjectCollection moc = mac.GetInstances();
+            using ManagementClass mac = new ManagementClass("Win32_NetworkAdapterConfiguration");
+            using ManagementObjectCollection moc = mac.GetInstances();
             foreach (ManagementObject mo in moc)
             {
-                if ((bool)mo["IPEnabled"] == true)
+                using (mo)
                 {
-                    string[] adds = mo["IPAddress"] as string[];
-                    if(adds!= null)
+                    if ((bool)mo["IPEnabled"] == true)
                     {
-                        foreach(string add in adds)
+                        string[] adds = mo["IPAddress"] as string[];
+                        if(adds!= null)
                         {
-                            if (add == ip)
+                            foreach(string add in adds)
                             {
-                                return mo["MacAddress"].ToString();
+                                if (add == ip)
+                                {
+                                    return mo["MacAddress"].ToString();
+                                }
                             }
                         }
                     }
