@@ -472,8 +472,8 @@ namespace NemoVideoWindow
                         try
                         {
                             // The toolbar is hidden during capture so the screenshot taken from
-                            // the screen does not include it. It is shown again afterwards, but
-                            // not if an exception skips that line.
+                            // the screen does not include it. It is shown again afterwards, or
+                            // in the catch when saving fails.
                             m_toolbar.Hide();
                             System.Windows.Forms.SaveFileDialog saveDialog = new System.Windows.Forms.SaveFileDialog();
                             saveDialog.DefaultExt = "png";
@@ -540,12 +540,14 @@ namespace NemoVideoWindow
                         catch (Exception e1)
                         {
                             LogHelper.Error(e1.ToString());
+                            m_toolbar.Show();
                         }
                     }
                     break;
                 default:
                     this.SetInkCanvasBackground(false);
                     this.SetColorForInkCanvas();
+                    this.ToolbarThicknessChanged(this, null);
                     inkCanvas.EditingMode = InkCanvasEditingMode.Ink;
                     break;
             }
@@ -796,9 +798,9 @@ namespace NemoVideoWindow
 
             if (alreadyExisted == false)
             {
-                // This is the stored DrawingAttributes object itself, not a copy. Dividing its
-                // width here changes the entry in m_lines as well.
-                DrawingAttributes drawingAtt = m_lines[lineId];
+                // A copy of the stored DrawingAttributes, so dividing its width here leaves the
+                // entry in m_lines unchanged.
+                DrawingAttributes drawingAtt = m_lines[lineId].Clone();
                 double ratio = 1;
                 VideoControl videoControl = GlobalControl.G_MeetingWindow.GetVideoControl(InfomationCollector.Content.ContentSenderPid);
                 if (videoControl != null)

@@ -376,6 +376,7 @@ namespace NemoVideoWindow
                 using (MemoryStream ms = new MemoryStream())
                 {
                     bitmap.Save(ms, bitmap.RawFormat);
+                    ms.Position = 0;
                     bitMapImage.BeginInit();
                     bitMapImage.StreamSource = ms;
                     // OnLoad makes the decoder read the whole stream inside EndInit. This is
@@ -406,13 +407,14 @@ namespace NemoVideoWindow
                 System.Drawing.Bitmap resultBMP = DeepClone(background);
                 using(System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(resultBMP))
                 {
-                    System.Drawing.StringFormat sf = new System.Drawing.StringFormat(System.Drawing.StringFormatFlags.DirectionRightToLeft); 
+                    using System.Drawing.StringFormat sf = new System.Drawing.StringFormat(System.Drawing.StringFormatFlags.DirectionRightToLeft); 
+                    using System.Drawing.Font font = new System.Drawing.Font(strFontName, nFontSize);
                     // A 1 by 1 scratch bitmap is enough to get a Graphics for measuring the text.
                     // The text is measured right-to-left with a layout width of 500, so longer
                     // text wraps in the measurement.
                     System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(1, 1);
                     var g1 = System.Drawing.Graphics.FromImage(bitmap);
-                    var sizef = g1.MeasureString(strText, new System.Drawing.Font(strFontName, nFontSize), 500, sf);
+                    var sizef = g1.MeasureString(strText, font, 500, sf);
                     int nWidth = (int)sizef.Width;
                     int nHeight = (int)sizef.Height;
                     // Centers by half the leftover space. For a 200 by 100 picture and text
@@ -422,7 +424,8 @@ namespace NemoVideoWindow
                     int nPosY = (resultBMP.Height - nHeight) / 2;
                     bitmap.Dispose();
                     g1.Dispose();
-                    g.DrawString(strText, new System.Drawing.Font(strFontName, nFontSize), new System.Drawing.SolidBrush(clFontColor), new System.Drawing.Point(nPosX, nPosY));
+                    using System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(clFontColor);
+                    g.DrawString(strText, font, brush, new System.Drawing.Point(nPosX, nPosY));
                 }
                 return resultBMP;
             }

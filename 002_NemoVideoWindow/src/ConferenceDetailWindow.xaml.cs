@@ -122,9 +122,9 @@ namespace NemoVideoWindow
             contentStr += "\n";
 
             contentStr += CommonFunc.GetLanguageText("ConferenceTime");
-            // Uses only whole hours of the base offset, so a +5:30 zone is labelled "(UTC +5)" and
-            // daylight saving is ignored.
-            int tmOffset = TimeZoneInfo.Local.BaseUtcOffset.Hours;
+            // Uses only whole hours of the offset in force at the start time, so a +5:30 zone is
+            // labelled "(UTC +5)".
+            int tmOffset = TimeZoneInfo.Local.GetUtcOffset(DateTimeOffset.FromUnixTimeSeconds(m_confInfo.startTime)).Hours;
             string gmtStr = "";
             if (tmOffset >= 0)
             {
@@ -136,10 +136,10 @@ namespace NemoVideoWindow
 
             }
 
-            // Start and end times are Unix seconds; adding them to the local-time epoch gives
-            // local time, e.g. 3600 becomes 01:00 UTC moved by the local offset.
-            DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            DateTime timeStart = dtStart.AddSeconds(m_confInfo.startTime);//会议开始时间 加上时区
+            // Start and end times are Unix seconds; they are added to the UTC epoch and then
+            // moved to local time with the offset of that date, e.g. 3600 becomes 01:00 UTC.
+            DateTime dtStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            DateTime timeStart = dtStart.AddSeconds(m_confInfo.startTime).ToLocalTime();//会议开始时间 加上时区
             string starttimeFormat = CommonFunc.GetLanguageText("ConferenceTimeFormat");
             contentStr += timeStart.ToString(starttimeFormat);
             contentStr += gmtStr;
@@ -148,7 +148,7 @@ namespace NemoVideoWindow
             if (m_confInfo.type == ConferenceType.Ordered)
             {
                 contentStr += "-";
-                DateTime timeEnd = dtStart.AddSeconds(m_confInfo.endTime);//会议结束时间 加上时区
+                DateTime timeEnd = dtStart.AddSeconds(m_confInfo.endTime).ToLocalTime();//会议结束时间 加上时区
                 // DayOfYear ignores the year, so meetings exactly one year apart count as the same
                 // day.
                 if (timeStart.DayOfYear == timeEnd.DayOfYear)

@@ -227,6 +227,8 @@ namespace NemoVideoWindow
             {
                 more.Visibility = System.Windows.Visibility.Visible;
             }
+            // Headers already cached fire no later event, so they are shown for the ids just filled.
+            MemberHeaderChanged();
         }
 
         public void videoStateChanged()

@@ -131,10 +131,11 @@ namespace NemoVideoWindow
         private void enterMeeting_Click(object sender, RoutedEventArgs e)
         {
             String confNum = meetingNumBox.Text;
-            m_parent.CInfo.conferenceNum = confNum;
+            if (m_parent.CInfo != null)
+                m_parent.CInfo.conferenceNum = confNum;
             LogHelper.Info(string.Format("join meeting enter clicked {0}", confNum));
             //入会获取的用户昵称为从姓名获取的（1.登录时候输入的昵称2.setting中昵称设置）
-            String nickName = nickNameBox.Text;
+            String nickName = nickNameBox.Text.Trim();
             // An empty box falls back to the configured name held by the placeholder.
             if (String.IsNullOrEmpty(nickName))
                 nickName = NameTbxPlaceHolder.Text;
@@ -157,10 +158,12 @@ namespace NemoVideoWindow
         private void nickNameBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Deferred so the text is rewritten after the current change finishes. Each rewrite
-            // raises TextChanged again, which stops once the text no longer changes.
+            // raises TextChanged again, which stops once the text no longer changes. Only leading
+            // spaces are trimmed here, so a space can be typed between words; the trailing ones
+            // are trimmed on enter.
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                String nickName = nickNameBox.Text.Trim();
+                String nickName = nickNameBox.Text.TrimStart();
                 // Only word characters, whitespace, Han characters, backslash, slash and hyphen
                 // are kept.
                 if (Regex.IsMatch(nickName, @"[^\w\s\u4e00-\u9fa5\\\/\-]"))

@@ -97,7 +97,7 @@ namespace NemoVideoWindow
         private void enterBtn_Click(object sender, RoutedEventArgs e)
         {
             LogHelper.Info("join meeting with number enter clicked");
-            string nickname = nickNameBox.Text;
+            string nickname = nickNameBox.Text.Trim();
             if(string.IsNullOrEmpty(nickname))
             {
                 nickname = NameTbxPlaceHolder.Text;
@@ -114,7 +114,7 @@ namespace NemoVideoWindow
                new Action(
                    () =>
                    {
-                       string text = nickNameBox.Text.Trim();
+                       string text = nickNameBox.Text.TrimStart();
                        // Only word characters, whitespace, CJK ideographs, backslash, slash and
                        // hyphen are kept.
                        if (System.Text.RegularExpressions.Regex.IsMatch(text, @"[^\w\s\u4e00-\u9fa5\\\/\-]"))
@@ -126,8 +126,9 @@ namespace NemoVideoWindow
                        }
                        else
                        {
-                           // Assigning the trimmed text drops leading and trailing spaces even
-                           // when no character was removed.
+                           // Assigning the trimmed text drops leading spaces even when no
+                           // character was removed. Trailing ones stay, so a space can be typed
+                           // between words; they are trimmed on enter.
                            nickNameBox.Text = text;
                        }
                        // The limit of 64 is checked after cleaning, so removed characters do not

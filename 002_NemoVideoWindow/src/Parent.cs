@@ -77,7 +77,7 @@ namespace NemoVideoWindow
             for (var index = 0; index < processesByName.Length; index++)
             {
                 processIndexdName = index == 0 ? processName : processName + "#" + index;
-                var processId = new PerformanceCounter("Process", "ID Process", processIndexdName);
+                using var processId = new PerformanceCounter("Process", "ID Process", processIndexdName);
                 if ((int)processId.NextValue() == pid)
                 {
                     return processIndexdName;
@@ -89,7 +89,7 @@ namespace NemoVideoWindow
         private static Process FindPidFromIndexedProcessName(string indexedProcessName)
         {
             // "Creating Process ID" gives the id of the process that started this instance.
-            var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName);
+            using var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName);
             return Process.GetProcessById((int)parentId.NextValue());
         }
 

@@ -46,7 +46,7 @@ namespace NemoVideoWindow
                                 int width = (int)(this.Width * dpi);
                                 int height = (int)(this.Height * dpi);
 
-                                System.Drawing.Bitmap mbmp = new System.Drawing.Bitmap(width, height);
+                                using System.Drawing.Bitmap mbmp = new System.Drawing.Bitmap(width, height);
                                 using (System.Drawing.Graphics gh = System.Drawing.Graphics.FromImage(mbmp))
                                 {
                                     System.Drawing.Size size = new System.Drawing.Size(width, height);
@@ -64,7 +64,7 @@ namespace NemoVideoWindow
                                 TimeSpan ts = DateTime.Now - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
                                 str += Convert.ToString(ts.TotalSeconds);
                                 str += ".jpg";
-                                mbmp.Save(str);
+                                mbmp.Save(str, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                                 // The window closes only when saving succeeds; on failure it stays
                                 // open with the popup hidden.

@@ -49,11 +49,10 @@ namespace NemoVideoWindow
                 GlobalControl.Instance.RemoveWatermarkItem(watermark);
             };
 
-            // tmpConfig is dereferenced on the next statement, before the null check below, so a
-            // null config fails here and not at that check.
+            // With no config, the default record flag is left unset, which reads as not recording.
             ConfigInfo tmpConfig = GlobalControl.Instance.GetConfigInfoByAppinfo(m_parent.AInfo);
             //在切换成视频模式时需要这些信息
-            InfomationCollector.G_DefaultRecord = tmpConfig.defaultRecord;
+            InfomationCollector.G_DefaultRecord = tmpConfig?.defaultRecord;
 
             if (tmpConfig != null)
             {
@@ -239,7 +238,7 @@ namespace NemoVideoWindow
         private void enterBtn_Click(object sender, RoutedEventArgs e)
         {
             //先获取昵称
-            var nicktmp = nickNameBox.Text;
+            var nicktmp = nickNameBox.Text.Trim();
             if (string.IsNullOrEmpty(nicktmp))
             {
                 nicktmp = this.NameTbxPlaceHolder.Text;
@@ -293,9 +292,10 @@ namespace NemoVideoWindow
         /// <param name="e"></param>
         private void titleBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // An empty title disables starting. Titles longer than 200 characters are cut back;
+            // An empty title, or a startup not yet done (moreSet is enabled only by
+            // OnStartupSucess), disables starting. Titles longer than 200 characters are cut back;
             // assigning Text raises this handler again, and the second pass sees exactly 200.
-            enterBtn.IsEnabled = (titleBox.Text.Length > 0);
+            enterBtn.IsEnabled = (titleBox.Text.Length > 0) && moreSet.IsEnabled;
             if (titleBox.Text.Length > MaxLength)
             {
                 titleBox.Text = titleBox.Text.Substring(0, MaxLength);
@@ -489,10 +489,11 @@ namespace NemoVideoWindow
             // running; each rewrite queues one more pass, which finds nothing left to change.
             System.Windows.Application.Current.Dispatcher.BeginInvoke((Action)(() =>
             {
-                var text = nickNameBox.Text.Trim();
+                var text = nickNameBox.Text.TrimStart();
                 // Keeps word characters, whitespace, CJK ideographs in U+4E00 to U+9FA5,
-                // backslash, slash and hyphen, and drops everything else. Trimming also removes
-                // trailing spaces while the user is typing.
+                // backslash, slash and hyphen, and drops everything else. Only leading spaces are
+                // trimmed while the user is typing, so a space can be typed between words; the
+                // trailing ones are trimmed when the meeting starts.
                 if (System.Text.RegularExpressions.Regex.IsMatch(text, @"[^\w\s\u4e00-\u9fa5\\\/\-]"))
                 {
                     text = System.Text.RegularExpressions.Regex.Replace(text, @"[^\w\s\u4e00-\u9fa5\\\/\-]", "");
