@@ -24,11 +24,10 @@ namespace NemoVideoWindow
             if (ci != null)
             {
                 recordGrid.Visibility = ci.allowrecord ? Visibility.Visible : Visibility.Collapsed;
-                // Recording starts checked only when the stored default is true and configuration
-                // allows it.
-                chkRecord.IsChecked = InfomationCollector.G_DefaultRecord == true && ci.allowrecord ? true : false;
-                // When recording is forced the box stays in its preset state and cannot be
-                // changed.
+                // Recording starts checked only when the stored default is true or recording is
+                // forced, and configuration allows it.
+                chkRecord.IsChecked = (InfomationCollector.G_DefaultRecord == true || ci.forceRecord) && ci.allowrecord ? true : false;
+                // When recording is forced the box stays checked and cannot be changed.
                 chkRecord.IsEnabled = !ci.forceRecord;
             }
            

@@ -111,10 +111,12 @@ namespace NemoVideoWindow
 
         /// <summary>
         /// The value popup is closed before the window goes away, and isIniting is set back so late
-        /// events from it change nothing.
+        /// events from it change nothing. Both sound tests are stopped however the window closes.
         /// </summary>
         private void VirtualBgAndBeautySettingWin_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            stopMicTest_Click(null, null);
+            stopSpeakerTest_Click(null, null);
             Uninit();
         }
 
@@ -681,21 +683,21 @@ namespace NemoVideoWindow
                         if (item.enterpriseId.Equals("default"))
                         {
                             string display = CommonFunc.GetLanguageText("PublicNetLine") + item.displayName;
-                            // The name is built once per site and extended per path, never reset
-                            // inside the loop.
+                            // The site name is built once and each path row adds its own suffix.
                             if (item.pathList.Count > 0)
                             {
                                 foreach (var site in item.pathList)
                                 {
+                                    string pathDisplay;
                                     if (site.networkType.Equals("0"))
                                     {
-                                        display = display + CommonFunc.GetLanguageText("IntranetNetLine");
+                                        pathDisplay = display + CommonFunc.GetLanguageText("IntranetNetLine");
                                     }
                                     else
                                     {
-                                        display = display + CommonFunc.GetLanguageText("ExternalNetLine");
+                                        pathDisplay = display + CommonFunc.GetLanguageText("ExternalNetLine");
                                     }
-                                    addRouteItem2Ui(display, string.IsNullOrEmpty(site.sitePathId) ? "" : site.sitePathId, string.IsNullOrEmpty(site.netToolServer) ? "" : site.netToolServer, sitePath);
+                                    addRouteItem2Ui(pathDisplay, string.IsNullOrEmpty(site.sitePathId) ? "" : site.sitePathId, string.IsNullOrEmpty(site.netToolServer) ? "" : site.netToolServer, sitePath);
                                 }
                             }
                         }
@@ -2308,7 +2310,7 @@ namespace NemoVideoWindow
         {
             Application.Current.Dispatcher.BeginInvoke((Action)(() =>
             {
-                string text = SettingConferenceNameTbx.Text.Trim();
+                string text = SettingConferenceNameTbx.Text.TrimStart();
                 if (Regex.IsMatch(text, @"[^\w\s\u4e00-\u9fa5\\\/\-]"))
                 {
                     text = Regex.Replace(text, @"[^\w\s\u4e00-\u9fa5\\\/\-]", "");

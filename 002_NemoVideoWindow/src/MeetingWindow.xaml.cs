@@ -1784,6 +1784,10 @@ namespace NemoVideoWindow
             {
                 endMeeting.Visibility = Visibility.Hidden;
             }
+            else
+            {
+                endMeeting.Visibility = Visibility.Visible;
+            }
             endMeetingControl.IsOpen = true;
         }
 
@@ -1834,8 +1838,8 @@ namespace NemoVideoWindow
                             LogHelper.Info("show send speaking request tips");
                             TipsDlg dlg = new TipsDlg(this, this.m_appinfo);
                             dlg.tipsBlock.Text = CommonFunc.GetLanguageText("ApplyUnmuteMic");
-                            dlg.BtnCancle.Content = CommonFunc.GetLanguageText("UnmuteMic");
-                            dlg.BtnOK.Content = CommonFunc.GetLanguageText("KeepMuteMic");
+                            dlg.BtnCancle.Content = CommonFunc.GetLanguageText("KeepMuteMic");
+                            dlg.BtnOK.Content = CommonFunc.GetLanguageText("UnmuteMic");
                             dlg.BtnOK.Click += (s, a) =>
                             {//“我还是想发言”发送发言请求
                                 SpeakingRequestStatus = 1;
@@ -2314,7 +2318,7 @@ namespace NemoVideoWindow
 
         /// <summary>
         /// Moving to host-only, or from all to partial, asks the host process for the member list
-        /// first. Partial coming from host-only, and every other click, is sent straight as a limit
+        /// first. Partial coming from host-only, and choosing "all", are sent straight as a limit
         /// change. Choosing "all" is sent even when it is already the current limit.
         /// </summary>
         private void RadioButton_Click(object sender, RoutedEventArgs e)
@@ -2334,7 +2338,7 @@ namespace NemoVideoWindow
             {
                 GlobalControl.Instance.WriteToPipe(m_appinfo, (int)m_confinfo.mode, EmVideoConfPipeMsgType.type_onGetLocalRecordMembers, (int)ConferenceDetailRecordLimit.HostLocalRecordLimit, "");
             }
-            else
+            else if (sender.Equals(this.allCan))
             {
                 GlobalControl.Instance.WriteToPipe(m_appinfo, (int)m_confinfo.mode, EmVideoConfPipeMsgType.type_onLocalRecordLimitChange, "", ((int)ConferenceDetailRecordLimit.AllLocalRecordLimit).ToString());
             }
@@ -2446,6 +2450,10 @@ namespace NemoVideoWindow
             if (role != RoleType.RoleAdmin && role != RoleType.RoleJoinhost)
             {
                 endMeeting.Visibility = Visibility.Hidden;
+            }
+            else
+            {
+                endMeeting.Visibility = Visibility.Visible;
             }
             endMeetingControl.IsOpen = true;
         }

@@ -432,10 +432,9 @@ namespace NemoVideoWindow
 
         private void process_MouseLeftUp(object sender, MouseButtonEventArgs e)
         {
-            // The slider runs 0–100, so it is read as a percentage of the duration. The cast
-            // truncates before multiplying: a value of 37.8 on a 200000 ms file seeks to 37 *
-            // 200000 / 100 = 74000 ms.
-            long seekTime = (long)((Slider)sender).Value * m_mediaDueation / 100;
+            // The slider runs 0–100, so it is read as a percentage of the duration: a value of
+            // 37.8 on a 200000 ms file seeks to 37.8 * 200000 / 100 = 75600 ms.
+            long seekTime = (long)(((Slider)sender).Value * m_mediaDueation / 100);
             NemoManager.Instance.MediaFileSeek(seekTime);
             m_isProcessMouseDown = false;
         }

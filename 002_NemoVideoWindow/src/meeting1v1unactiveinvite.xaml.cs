@@ -239,10 +239,10 @@ namespace NemoVideoWindow
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                // DragMove blocks until the button is released, so m_isMoving is set only after
-                // the drag has ended.
-                DragMove();
+                // DragMove blocks until the button is released, so m_isMoving is set before it
+                // for the location changes during the drag.
                 m_isMoving = true;
+                DragMove();
             }
             else
             {

@@ -296,6 +296,7 @@ namespace NemoVideoWindow
                     AddItem(networkOfPart, "otherCell", "----", 2, 1);
                     AddItem(networkOfPart, "otherCell", "----", 3, 1);
                     AddItem(networkOfPart, "otherCell", "----", 4, 1);
+                    AddItem(networkOfPart, "otherCell", "----", 5, 1);
                 }
             }));
         }

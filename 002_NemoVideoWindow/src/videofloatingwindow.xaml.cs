@@ -137,9 +137,13 @@ namespace NemoVideoWindow
         }
         private void timeout(object sender)
         {
-            currValue++;
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
+                // Counted on the UI thread, where stopping resets it; a tick queued before the
+                // stop is dropped.
+                if (m_timer == null)
+                    return;
+                currValue++;
                 // With MaxHeight 12 and a tick every 100 ms, the bar grows 0..11, then shrinks
                 // 12..1, a 2.4 s cycle. For example, currValue 15 gives count 1 and offset 3, so
                 // the height is 9.
