@@ -1290,14 +1290,12 @@ namespace NemoVideoWindow
             }
         }
         /// <summary>
-        /// Both sound tests are stopped before closing, so the ring and listen test do not keep
-        /// running.
+        /// Both sound tests are stopped by the Closing handler, so the ring and listen test do not
+        /// keep running.
         /// </summary>
         private void closeBtn_Click(object sender, RoutedEventArgs e)
         {
             LogHelper.Info("meeting setting window close btn click");
-            stopMicTest_Click(null, null);
-            stopSpeakerTest_Click(null, null);
             Close();
         }
 
