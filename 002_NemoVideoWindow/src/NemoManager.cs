@@ -491,12 +491,12 @@ namespace NemoVideoWindow
             }
         }
 
-        void initSetting(StartUpMode m, AppInfo appinfo)
+        void initSetting(StartUpMode mode, AppInfo appinfo)
         {
-            string vmatrix = CommonFunc.GetBeautyFilterInfo(m_appinfo);
-            if (!string.IsNullOrEmpty(vmatrix))
+            string beautyFilterInfo = CommonFunc.GetBeautyFilterInfo(m_appinfo);
+            if (!string.IsNullOrEmpty(beautyFilterInfo))
             {
-                UserVirBgSettingInfo loadedSettingInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<UserVirBgSettingInfo>(vmatrix);
+                UserVirBgSettingInfo loadedSettingInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<UserVirBgSettingInfo>(beautyFilterInfo);
                 if (loadedSettingInfo != null)
                 {
                     loadedSettingInfo.TransDbValuesToEffectValue();
@@ -506,7 +506,7 @@ namespace NemoVideoWindow
 
             // Start-up modes below StartUpByPlugin restore the user's saved settings; plugin and
             // later modes force mic and video open and clear every effect.
-            if (m < StartUpMode.StartUpByPlugin)
+            if (mode < StartUpMode.StartUpByPlugin)
             {
                 InfomationCollector.ShowFloatingWindow = CommonFunc.GetNormalSetting(appinfo, Normal_Set.Type_Float);
                 // When the saved setting allows it, the current (possibly Disabled) status is
@@ -1779,14 +1779,14 @@ namespace NemoVideoWindow
                 ConfigInfo configInfo = GlobalControl.Instance.GetConfigInfoByAppinfo(m_appinfo);
                 if (configInfo != null)
                 {
-                    string uniqid1 = configInfo.extUserId;
-                    if (!string.IsNullOrEmpty(uniqid1))
+                    string uniqid = configInfo.extUserId;
+                    if (!string.IsNullOrEmpty(uniqid))
                     {
                         foreach (KeyValuePair<int, Dictionary<string,MemberInfo>> member_kv in InfomationCollector.G_AllMembers)
                         {
-                            if (member_kv.Value.ContainsKey(uniqid1))
+                            if (member_kv.Value.ContainsKey(uniqid))
                             {
-                                displayName = member_kv.Value[uniqid1].name;
+                                displayName = member_kv.Value[uniqid].name;
                                 break;
                             }
                         }
@@ -1995,8 +1995,8 @@ namespace NemoVideoWindow
                         {
                             if (HasContentPreview())
                             {
-                                uint pid123 = InfomationCollector.Content.ContentSenderPid;
-                                if (PidListTool.AddPidToListNoDuplicate(ref lsDispPid, ref pid123, winCount))
+                                uint contentPid = InfomationCollector.Content.ContentSenderPid;
+                                if (PidListTool.AddPidToListNoDuplicate(ref lsDispPid, ref contentPid, winCount))
                                 {
                                     return lsDispPid;
                                 }
@@ -2238,7 +2238,7 @@ namespace NemoVideoWindow
                 InfomationCollector.G_LocalRecordBiz = Guid.NewGuid().ToString();
                 
                 ConfigInfo cfg = GlobalControl.Instance.GetConfigInfoByAppinfo(m_appinfo);
-                string respath4 = cfg.resourcePath;
+                string recordPath = cfg.resourcePath;
 
                 // startTime is stored in seconds, so it is multiplied by 1000 to get milliseconds
                 // for the folder date.
@@ -2247,14 +2247,14 @@ namespace NemoVideoWindow
                 // Characters that Windows forbids in file names are replaced with "_", e.g. a
                 // title "A/B" gives "A_B".
                 folder = System.Text.RegularExpressions.Regex.Replace(folder, @"[\\/:*?""<>|]", "_");
-                respath4 = string.Format("{0}\\{1}", respath4, folder);
+                recordPath = string.Format("{0}\\{1}", recordPath, folder);
                 
-                if (!Directory.Exists(respath4))
+                if (!Directory.Exists(recordPath))
                 {
-                    Directory.CreateDirectory(respath4);
+                    Directory.CreateDirectory(recordPath);
                 }
                 
-                SetRecordingsFilePath(respath4, System.AppDomain.CurrentDomain.BaseDirectory + "LocalRecord");
+                SetRecordingsFilePath(recordPath, System.AppDomain.CurrentDomain.BaseDirectory + "LocalRecord");
                 LogHelper.Info(string.Format("StartLocalRecord {0}", InfomationCollector.G_LocalRecordBiz));
 
                 ConferenceLocalRecordInfo info = new ConferenceLocalRecordInfo();
