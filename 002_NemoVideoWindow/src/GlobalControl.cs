@@ -224,7 +224,7 @@ namespace NemoVideoWindow
         {
             try
             {
-                Window parent = owner ?? (Window)G_MeetingWindow ?? ActiveWindow();
+                Window parent = owner ?? G_MeetingWindow ?? ActiveWindow();
                 if (parent == null)
                 {
                     LogHelper.Info("toast without window : " + msg);
@@ -280,7 +280,7 @@ namespace NemoVideoWindow
         /// </summary>
         public double GetWindowDpi()
         {
-            Window window = (Window)G_MeetingWindow ?? ActiveWindow();
+            Window window = G_MeetingWindow ?? ActiveWindow();
             return window == null ? 1.0 : CommonFunc.GetDpiFromVisual(window);
         }
 

@@ -114,7 +114,7 @@ namespace NemoVideoWindow
                 if (cfg != null && cfg.proxy != null)
                 {
                     LogHelper.Info(string.Format("socks proxy : {0}, {1}", cfg.proxy.udpProxy, cfg.proxy.udpPort));
-                    NemoSdk_inst.SetSOCKS5ProxyParm(cfg.proxy.udpProxy, (int)cfg.proxy.udpPort, "", "");
+                    NemoSdk_inst.SetSOCKS5ProxyParm(cfg.proxy.udpProxy, cfg.proxy.udpPort, "", "");
                 }
                 LogHelper.Info("end setconfig");
             }
@@ -511,8 +511,8 @@ namespace NemoVideoWindow
                 InfomationCollector.ShowFloatingWindow = CommonFunc.GetNormalSetting(appinfo, Normal_Set.Type_Float);
                 // When the saved setting allows it, the current (possibly Disabled) status is
                 // kept; otherwise the device starts closed.
-                SetMicMute((BtnStatus)(CommonFunc.GetNormalSetting(appinfo, Normal_Set.Type_Mic) ? InfomationCollector.CurrentMicStatus : BtnStatus.Status_Close), StateChangeLevel.HighLevel);
-                SetVideoMute((BtnStatus)(CommonFunc.GetNormalSetting(appinfo, Normal_Set.Type_Video) ? InfomationCollector.CurrentVideoStatus : BtnStatus.Status_Close), StateChangeLevel.HighLevel);
+                SetMicMute(CommonFunc.GetNormalSetting(appinfo, Normal_Set.Type_Mic) ? InfomationCollector.CurrentMicStatus : BtnStatus.Status_Close, StateChangeLevel.HighLevel);
+                SetVideoMute(CommonFunc.GetNormalSetting(appinfo, Normal_Set.Type_Video) ? InfomationCollector.CurrentVideoStatus : BtnStatus.Status_Close, StateChangeLevel.HighLevel);
                 
                 SetLocalPreviewFlipping(CommonFunc.GetVideoMirrorMode(appinfo) == 1);
                 int virmode = CommonFunc.GetVideoVirtualMode(appinfo);
@@ -1453,8 +1453,7 @@ namespace NemoVideoWindow
                         // 1970 00:01 local time gives 60.
                         DateTime dt = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
                         TimeSpan tempSpan = DateTime.Now - dt;
-                        long timeStamp = Convert.ToInt64(tempSpan.TotalSeconds);
-                        m_confinfo.startTime = timeStamp;
+                        m_confinfo.startTime = Convert.ToInt64(tempSpan.TotalSeconds);
                     }
 
 
