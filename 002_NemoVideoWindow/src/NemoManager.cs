@@ -190,7 +190,7 @@ namespace NemoVideoWindow
                 bool mute = (status != BtnStatus.Status_Open);
                 // The SDK mute is applied only while CallState is 0; a repeated LowLevel request
                 // with the same value is dropped, while HighLevel requests are always sent again.
-                if (InfomationCollector.CallState != 0 || (mute == isVideoMute && type == StateChangeLevel.LowLevel))
+                if (InfomationCollector.CallState != (int)SDKCallState.SDKCallAcked || (mute == isVideoMute && type == StateChangeLevel.LowLevel))
                 {
                     return;
                 }
@@ -301,7 +301,7 @@ namespace NemoVideoWindow
                 }
 
                 bool mute = (status != BtnStatus.Status_Open);
-                if (InfomationCollector.CallState != 0 || (mute == isMicMute && type == StateChangeLevel.LowLevel))
+                if (InfomationCollector.CallState != (int)SDKCallState.SDKCallAcked || (mute == isMicMute && type == StateChangeLevel.LowLevel))
                 {
                     return;
                 }
@@ -514,7 +514,7 @@ namespace NemoVideoWindow
                 SetMicMute(CommonFunc.GetNormalSetting(appinfo, Normal_Set.Type_Mic) ? InfomationCollector.CurrentMicStatus : BtnStatus.Status_Close, StateChangeLevel.HighLevel);
                 SetVideoMute(CommonFunc.GetNormalSetting(appinfo, Normal_Set.Type_Video) ? InfomationCollector.CurrentVideoStatus : BtnStatus.Status_Close, StateChangeLevel.HighLevel);
                 
-                SetLocalPreviewFlipping(CommonFunc.GetVideoMirrorMode(appinfo) == 1);
+                SetLocalPreviewFlipping(CommonFunc.GetVideoMirrorMode(appinfo) == (int)MirrorModeType.MIRROR_MODE_FLIPPING);
                 int virmode = CommonFunc.GetVideoVirtualMode(appinfo);
                 // A custom-image background falls back to no background when the saved image file
                 // no longer exists.
@@ -820,7 +820,7 @@ namespace NemoVideoWindow
         public void SetLocalPreviewFlipping(bool flipping)
         {
             LogHelper.Info(string.Format("NemoSDK.SetLocalPreviewFlipping flipping:{0}", flipping));
-            CommonFunc.SetVideoMirrorMode(m_appinfo, flipping ? 1 : 0);
+            CommonFunc.SetVideoMirrorMode(m_appinfo, flipping ? (int)MirrorModeType.MIRROR_MODE_FLIPPING : (int)MirrorModeType.MIRROR_MODE_NONE);
             NemoSdk_inst.SetLocalPreviewFlipping(SDKCameraOrdinal.SDKCameraOrdinalHD, flipping);
         }
 
