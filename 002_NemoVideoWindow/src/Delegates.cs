@@ -10,10 +10,7 @@ namespace NemoVideoWindow
 
     public delegate void CallStateEventHandler(SDKCallStateInfo info);
 
-    /// <summary>
-    /// The parameter is named routeOptions but carries a net-tool server response.
-    /// </summary>
-    public delegate void GetNetTestEventHandler(SDKNetToolServerResponse routeOptions);
+    public delegate void GetNetTestEventHandler(SDKNetToolServerResponse response);
 
     public delegate void GetRouteEventHandler(SDKRouteOptionsResponse routeOptions);
 
