@@ -700,7 +700,7 @@ namespace NemoVideoWindow
                                 colorRGBAString = WhiteboardToolbar.ColorType2ColorData[WhiteboardColorType.White].RgbaStr;
                             }
                             Int32 width = inkCanvas.EditingMode == InkCanvasEditingMode.EraseByPoint ? (int)WhiteboardToolbar.ERASER_WIDTH : m_toolbar.CurrentThickness;
-                            NemoManager.Instance.StartAnnotationDrawing(colorRGBAString, (int)width, _drawingPointList, string.Empty);
+                            NemoManager.Instance.StartAnnotationDrawing(colorRGBAString, width, _drawingPointList, string.Empty);
                             m_firstSended = true;
                         }
                         else
@@ -955,13 +955,11 @@ namespace NemoVideoWindow
         private string ConvertToRGBAColorString(Color color)
         {
             string retStr = "";
-            bool found = false;
             foreach (var itr in WhiteboardToolbar.ColorType2ColorData)
             {
                 if (itr.Value.Color == color)
                 {
                     retStr = itr.Value.RgbaStr;
-                    found = true;
                     break;
                 }
             }
@@ -1012,8 +1010,7 @@ namespace NemoVideoWindow
         /// </summary>
         private Point ConvertToRatioPoint(Point point)
         {
-            double ratio = 1;
-            return new Point(point.X * 1000 * ratio / (this.inkCanvas.Width), point.Y * 1000 * ratio / (this.inkCanvas.Height)); ;
+            return new Point(point.X * 1000 / (this.inkCanvas.Width), point.Y * 1000 / (this.inkCanvas.Height));
         }
         private Point ConvertToCanvasPoint(Point point)
         {
@@ -1114,7 +1111,7 @@ namespace NemoVideoWindow
             }
             else
             {
-                Owner = (Window)GlobalControl.G_MeetingWindow;
+                Owner = GlobalControl.G_MeetingWindow;
                 Topmost = false;
             }
             #endregion

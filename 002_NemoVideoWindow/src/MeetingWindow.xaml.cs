@@ -906,7 +906,7 @@ namespace NemoVideoWindow
                 for (int index = 0; index < m_currentDispPids.Count; index++)
                 {
                     uint pid = m_currentDispPids[index];
-                    VideoControl ctl = Factory.GetVideoControl(pid, (FrameworkElement)area.CellsGrid);
+                    VideoControl ctl = Factory.GetVideoControl(pid, area.CellsGrid);
                     ctl.Index = index;
                     area.AddVideoControlToGrid(ctl, m_currentDispPids.Count);
                 }
@@ -1722,7 +1722,6 @@ namespace NemoVideoWindow
         {
             try
             {
-                var _hWnd = CommonFunc.getWndHandle(this);
                 if (!IsFullScreen)
                 {
                     if(WindowState == WindowState.Maximized)
