@@ -2295,7 +2295,7 @@ namespace NemoVideoWindow
 
                 ModifyConferenceNicknameData data = new ModifyConferenceNicknameData();
                 data.nickName = nickname;
-                GlobalControl.Instance.WriteToPipe(m_appinfo, 1, EmVideoConfPipeMsgType.type_ModifyConferenceNickName, data, "");
+                GlobalControl.Instance.WriteToPipe(m_appinfo, (int)StartUpMode.MeetingSetMode, EmVideoConfPipeMsgType.type_ModifyConferenceNickName, data, "");
             }
         }
 
