@@ -133,12 +133,12 @@ namespace NemoVideoWindow
             {
                 passwordbox.Password = text;
                 // PasswordBox has no public caret API, so its non-public Select is found by
-                // reflection; if a framework update removes or renames it, mm is null and the next
+                // reflection; if a framework update removes or renames it, selectMethod is null and the next
                 // line throws.
-                var mm = passwordbox.GetType().GetMethod("Select", BindingFlags.Instance | BindingFlags.NonPublic);
+                var selectMethod = passwordbox.GetType().GetMethod("Select", BindingFlags.Instance | BindingFlags.NonPublic);
                 // Moves the caret to the end of the pasted text with a zero-length selection, e.g.
                 // after pasting "12-34-56" as "123456" the caret sits at index 6.
-                mm.Invoke(passwordbox, new object[] { text.Length, 0 });
+                selectMethod.Invoke(passwordbox, new object[] { text.Length, 0 });
             }
                 
         }

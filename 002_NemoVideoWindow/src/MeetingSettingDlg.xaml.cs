@@ -1712,10 +1712,10 @@ namespace NemoVideoWindow
                 picExampleWindow.Owner = this;
 
                 double dpi = CommonFunc.GetDpiFromVisual(this);
-                System.Windows.Point transformToAncestor = new System.Windows.Point(0, 0);
-                transformToAncestor = picExample.PointToScreen(transformToAncestor);
-                picExampleWindow.Top = transformToAncestor.Y / dpi - picExampleWindow.Height - 8.0 / dpi;
-                picExampleWindow.Left = transformToAncestor.X / dpi - picExampleWindow.Width / 2 + picExample.ActualWidth / 2;
+                System.Windows.Point screenPoint = new System.Windows.Point(0, 0);
+                screenPoint = picExample.PointToScreen(screenPoint);
+                picExampleWindow.Top = screenPoint.Y / dpi - picExampleWindow.Height - 8.0 / dpi;
+                picExampleWindow.Left = screenPoint.X / dpi - picExampleWindow.Width / 2 + picExample.ActualWidth / 2;
                 picExampleWindow.Show();
             }
         }
@@ -1800,8 +1800,8 @@ namespace NemoVideoWindow
                 parentWin.IsVisibleChanged += VirtualBgAndBeautySettingWin_IsVisibleChanged;
             }
 
-            string characterpath = CommonFunc.GetLanguageText($"{tag}");
-            effectValueWin.SetEffectValue(characterpath, value);
+            string effectName = CommonFunc.GetLanguageText(tag);
+            effectValueWin.SetEffectValue(effectName, value);
             UpdateEffectValueWinPos();
             effectValueWin.Show();
         }

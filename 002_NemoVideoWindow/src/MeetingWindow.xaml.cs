@@ -687,7 +687,7 @@ namespace NemoVideoWindow
         {
             // Every comparison must run before m_confinfo is replaced, because each one reads the
             // old object.
-            Boolean BMLevelChanged = (info.masktype != m_confinfo.masktype);
+            Boolean maskTypeChanged = (info.masktype != m_confinfo.masktype);
             info.mode = m_confinfo.mode;
             Boolean typeChanged = (info.type != m_confinfo.type);
             Boolean localRecordLimitChange = info.cLocalRecordLimit != m_confinfo.cLocalRecordLimit;
@@ -734,7 +734,7 @@ namespace NemoVideoWindow
             {
                 VideoStateChanged(InfomationCollector.CurrentVideoStatus);
             }
-            if (BMLevelChanged)
+            if (maskTypeChanged)
             {
                 RefreshAll();
             }
