@@ -687,7 +687,7 @@ namespace NemoVideoWindow
         {
             // Every comparison must run before m_confinfo is replaced, because each one reads the
             // old object.
-            Boolean BMLevelChanged = (info.masktype != m_confinfo.masktype);
+            Boolean maskTypeChanged = (info.masktype != m_confinfo.masktype);
             info.mode = m_confinfo.mode;
             Boolean typeChanged = (info.type != m_confinfo.type);
             Boolean localRecordLimitChange = info.cLocalRecordLimit != m_confinfo.cLocalRecordLimit;
@@ -734,7 +734,7 @@ namespace NemoVideoWindow
             {
                 VideoStateChanged(InfomationCollector.CurrentVideoStatus);
             }
-            if (BMLevelChanged)
+            if (maskTypeChanged)
             {
                 RefreshAll();
             }
@@ -906,7 +906,7 @@ namespace NemoVideoWindow
                 for (int index = 0; index < m_currentDispPids.Count; index++)
                 {
                     uint pid = m_currentDispPids[index];
-                    VideoControl ctl = Factory.GetVideoControl(pid, (FrameworkElement)area.CellsGrid);
+                    VideoControl ctl = Factory.GetVideoControl(pid, area.CellsGrid);
                     ctl.Index = index;
                     area.AddVideoControlToGrid(ctl, m_currentDispPids.Count);
                 }
@@ -1722,7 +1722,6 @@ namespace NemoVideoWindow
         {
             try
             {
-                var _hWnd = CommonFunc.getWndHandle(this);
                 if (!IsFullScreen)
                 {
                     if(WindowState == WindowState.Maximized)
