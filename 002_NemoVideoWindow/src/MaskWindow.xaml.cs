@@ -6,7 +6,7 @@ using System.Windows.Media.Animation;
 namespace NemoVideoWindow
 {
     /// <summary>
-    /// maskwindow.xaml 的交互逻辑
+    /// MaskWindow.xaml 的交互逻辑
     /// </summary>
     public partial class MaskWindow : Window
     {

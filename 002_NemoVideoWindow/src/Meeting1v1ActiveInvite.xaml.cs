@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace NemoVideoWindow
 {
     /// <summary>
-    /// meeting1v1activeinvite.xaml 的交互逻辑
+    /// Meeting1v1ActiveInvite.xaml 的交互逻辑
     /// </summary>
     public partial class Meeting1v1ActiveInvite : WindowContentBase
     {

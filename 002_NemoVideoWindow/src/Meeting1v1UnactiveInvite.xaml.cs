@@ -8,7 +8,7 @@ using System.Windows.Media;
 namespace NemoVideoWindow
 {
     /// <summary>
-    /// meeting1v1unactiveinvite.xaml 的交互逻辑
+    /// Meeting1v1UnactiveInvite.xaml 的交互逻辑
     /// </summary>
     public partial class Meeting1v1UnactiveInvite : Window
     {
