@@ -35,7 +35,7 @@ namespace NemoVideoWindow
 		    get
 		    { return m_bRendered;}
 	    }
-        uint m_pid = 0xffffffff;
+        uint m_pid = UInt32.MaxValue;
         bool m_hasMask = true;
 	    bool m_isShowing;
 	    bool m_doClose;

@@ -87,7 +87,7 @@ namespace NemoVideoWindow
             
             // Audio-only when the conference is voice or the user expects no video; this decides
             // both the buttons shown and the accept mode.
-            m_bAudioType = m_parent.CInfo.IsVoice() || (GlobalControl.Instance.MyExpectVideo == 0);
+            m_bAudioType = m_parent.CInfo.IsVoice() || (GlobalControl.Instance.MyExpectVideo == (int)MemberExopectVideo.MEEV_DoNotWatchVideo);
             int confId = m_parent.CInfo.conferenceid;
             string departName = m_parent.CInfo.creatorDepartments;
             // Only the first line of the creator's departments is shown.

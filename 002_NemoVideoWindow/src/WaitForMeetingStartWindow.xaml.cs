@@ -174,7 +174,7 @@ namespace NemoVideoWindow
             GlobalControl.Instance.HeaderChangedEvent -= MemberHeaderChanged;
 
             // m_confinfo is still null here if updateInfo never received data.
-            GlobalControl.Instance.WriteToPipe(m_appinfo, 8, EmVideoConfPipeMsgType.type_onWindowClosed, m_confinfo, "waitwindow");
+            GlobalControl.Instance.WriteToPipe(m_appinfo, (int)StartUpMode.WaitForStartMode, EmVideoConfPipeMsgType.type_onWindowClosed, m_confinfo, "waitwindow");
             base.OnClosed(e);
         }
 
