@@ -379,7 +379,7 @@ namespace NemoVideoWindow
 
             }
 
-            control.Child = (UIElement)element;
+            control.Child = element;
             // The border is collapsed when no element exists, so the header image behind it shows
             // through.
             control.Visibility = element != null ? Visibility.Visible : Visibility.Collapsed;

@@ -477,9 +477,7 @@ namespace NemoVideoWindow
         /// </summary>
         public System.Drawing.Bitmap DeepClone(System.Drawing.Bitmap bitmap)
         {
-            System.Drawing.Bitmap newBMP = null;
-            newBMP = (System.Drawing.Bitmap)bitmap.Clone();
-            return newBMP;
+            return (System.Drawing.Bitmap)bitmap.Clone();
         }
 
         private static BackimgManager _SingletonLog = new BackimgManager();

@@ -383,7 +383,7 @@ namespace NemoVideoWindow
                 // overwritten. A zero duration would make the ratio infinite or NaN.
                 if (m_mediaDueation != 0 && !m_isProcessMouseDown)
                 {
-                    process.Value = (double)(time * 100.0 / m_mediaDueation);
+                    process.Value = time * 100.0 / m_mediaDueation;
                 }
                 currentProcessText.Text = FormatProgressTime(time);
             }

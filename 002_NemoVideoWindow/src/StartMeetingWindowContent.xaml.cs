@@ -441,9 +441,8 @@ namespace NemoVideoWindow
                             item.Value = bmMeta.levelid.ToString();
                             items.Add(item);
                         }
-                        var tmpLevel = m_SelectLevel.ToString();
                         var tmpSelectLevel = 0;
-                        m_bmDlg.BmBox.Init(items, tmpLevel, false, delegate (string key, string value)
+                        m_bmDlg.BmBox.Init(items, m_SelectLevel.ToString(), false, delegate (string key, string value)
                         {
                             if (!string.IsNullOrEmpty(key))
                             {

@@ -75,8 +75,7 @@ namespace NemoVideoWindow
                         // The stored key and default flag are updated only after the callback
                         // runs, so the callback still sees the previous selection in the fields.
                         m_curKey = key;
-                        bool tmpIsDefault = (value == CommonFunc.GetLanguageText("DefaultDevice"));
-                        m_isDefault = tmpIsDefault;
+                        m_isDefault = (value == CommonFunc.GetLanguageText("DefaultDevice"));
                     });
                 }
                 // The list is slightly wider than the button, by 20 device-independent units

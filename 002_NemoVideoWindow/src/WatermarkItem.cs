@@ -193,16 +193,13 @@ namespace NemoVideoWindow
                 {                  
                     for (int col = 0; col < cols; col++)
                     {
-                        var col1 = (double) col;
-                        var row1 = (double) row;
-
-                        var dx1 = col1 * intervalX;
+                        var dx1 = col * intervalX;
                         // Odd columns drop half a row so the tiles stagger; the first row starts
                         // offset down so the rotated text is not cut off at the top.
-                        var dy1 = offset + h / 2 + row1 * h;
+                        var dy1 = offset + h / 2 + row * h;
                         if (col % 2 == 0)
                         {
-                            dy1 = offset + row1 * h;
+                            dy1 = offset + row * h;
                         }
 
                         // Both lines rotate by -30 degrees about the same anchor, so the second
