@@ -38,10 +38,10 @@ namespace NemoVideoWindow
         /// </summary>
         private static void OnOpenTextChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
-            MeetingControlBtn myslider = (MeetingControlBtn)target;
-            if (myslider.Status == BtnStatus.Status_Open && !String.IsNullOrEmpty(myslider.OpenText))
+            MeetingControlBtn btn = (MeetingControlBtn)target;
+            if (btn.Status == BtnStatus.Status_Open && !String.IsNullOrEmpty(btn.OpenText))
             {
-                myslider.BtnText = myslider.OpenText;
+                btn.BtnText = btn.OpenText;
             }
         }
 
@@ -60,10 +60,10 @@ namespace NemoVideoWindow
         /// </summary>
         private static void OnCloseTextChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
-            MeetingControlBtn myslider = (MeetingControlBtn)target;
-            if (myslider.Status != BtnStatus.Status_Open && !String.IsNullOrEmpty(myslider.CloseText))
+            MeetingControlBtn btn = (MeetingControlBtn)target;
+            if (btn.Status != BtnStatus.Status_Open && !String.IsNullOrEmpty(btn.CloseText))
             {
-                myslider.BtnText = myslider.CloseText;
+                btn.BtnText = btn.CloseText;
             }
         }
 
@@ -78,10 +78,10 @@ namespace NemoVideoWindow
 
         private static void OnOpenImageChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
-            MeetingControlBtn myslider = (MeetingControlBtn)target;
-            if (myslider.Status == BtnStatus.Status_Open)
+            MeetingControlBtn btn = (MeetingControlBtn)target;
+            if (btn.Status == BtnStatus.Status_Open)
             {
-                myslider.Content = myslider.OpenImg;
+                btn.Content = btn.OpenImg;
             }
         }
 
@@ -100,10 +100,10 @@ namespace NemoVideoWindow
         /// </summary>
         private static void OnCloseImageChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
-            MeetingControlBtn myslider = (MeetingControlBtn)target;
-            if (myslider.Status == BtnStatus.Status_Close)
+            MeetingControlBtn btn = (MeetingControlBtn)target;
+            if (btn.Status == BtnStatus.Status_Close)
             {
-                myslider.Content = myslider.CloseImg;
+                btn.Content = btn.CloseImg;
             }
         }
 
@@ -121,10 +121,10 @@ namespace NemoVideoWindow
         /// </summary>
         private static void OnWarningImageChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
-            MeetingControlBtn myslider = (MeetingControlBtn)target;
-            if (myslider.Status == BtnStatus.Status_Warning || myslider.Status == BtnStatus.Status_Disable)
+            MeetingControlBtn btn = (MeetingControlBtn)target;
+            if (btn.Status == BtnStatus.Status_Warning || btn.Status == BtnStatus.Status_Disable)
             {
-                myslider.Content = myslider.WarningImg;
+                btn.Content = btn.WarningImg;
             }
         }
 
@@ -149,26 +149,26 @@ namespace NemoVideoWindow
         /// </summary>
         private static void OnStatusChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
-            MeetingControlBtn myslider = (MeetingControlBtn)target;
-            switch (myslider.Status)
+            MeetingControlBtn btn = (MeetingControlBtn)target;
+            switch (btn.Status)
             {
                 case BtnStatus.Status_Open:
                     {
-                        myslider.Visibility = Visibility.Visible;
-                        myslider.Content = myslider.OpenImg;
-                        if (!String.IsNullOrEmpty(myslider.OpenText))
+                        btn.Visibility = Visibility.Visible;
+                        btn.Content = btn.OpenImg;
+                        if (!String.IsNullOrEmpty(btn.OpenText))
                         {
-                            myslider.BtnText = myslider.OpenText;
+                            btn.BtnText = btn.OpenText;
                         }
                     }
                     break;
                 case BtnStatus.Status_Close:
                     {
-                        myslider.Visibility = Visibility.Visible;
-                        myslider.Content = myslider.CloseImg;
-                        if (!String.IsNullOrEmpty(myslider.CloseText))
+                        btn.Visibility = Visibility.Visible;
+                        btn.Content = btn.CloseImg;
+                        if (!String.IsNullOrEmpty(btn.CloseText))
                         {
-                            myslider.BtnText = myslider.CloseText;
+                            btn.BtnText = btn.CloseText;
                         }
                     }
                     break;
@@ -177,11 +177,11 @@ namespace NemoVideoWindow
                 case BtnStatus.Status_Disable:
                 case BtnStatus.Status_Warning:
                     {
-                        myslider.Visibility = Visibility.Visible;
-                        myslider.Content = myslider.WarningImg;
-                        if (!String.IsNullOrEmpty(myslider.CloseText))
+                        btn.Visibility = Visibility.Visible;
+                        btn.Content = btn.WarningImg;
+                        if (!String.IsNullOrEmpty(btn.CloseText))
                         {
-                            myslider.BtnText = myslider.CloseText;
+                            btn.BtnText = btn.CloseText;
                         }
                     }
                     break;
@@ -189,7 +189,7 @@ namespace NemoVideoWindow
                 // shift; Content and text are left as they were.
                 case BtnStatus.Status_Hidden:
                     {
-                        myslider.Visibility = Visibility.Hidden;
+                        btn.Visibility = Visibility.Hidden;
                     }
                     break;
                 // ForceClose changes nothing; the button keeps whatever icon, label and visibility
