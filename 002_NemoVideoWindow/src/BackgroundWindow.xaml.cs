@@ -111,7 +111,7 @@ namespace NemoVideoWindow
             }
 		    UpdateConferenceInfo(info);
             UpdateAppinfo(appinfo);
-            bool revert = false;
+            bool keepLocation = false;
 		    // Switching on m_info, already replaced by info above, so the new mode decides the
 		    // content type.
 		    switch(m_info.mode)
@@ -132,9 +132,9 @@ namespace NemoVideoWindow
                     {
 					    startupSucess -= content.UpdateUI;
 				    };
-				    // Invite-style contents set revert, which skips centering on the primary
+				    // Invite-style contents set keepLocation, which skips centering on the primary
 				    // screen below; their position comes from UpdateLocation instead.
-				    revert = true;
+				    keepLocation = true;
 			    }
 			    break;
 			    case StartUpMode.Meeting1v1ActiveMode:{
@@ -159,7 +159,7 @@ namespace NemoVideoWindow
 				    m_content.Closed += (sender, args) => {
 					    startupSucess -= content.UpdateUI;
 				    };
-				    revert = true;
+				    keepLocation = true;
 			    }
 			    break;
                 case StartUpMode.JoinMeetingMode:{
@@ -208,7 +208,7 @@ namespace NemoVideoWindow
 			    m_content.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 		    }
 		    Title = m_content.Title;
-		    if (!revert) {
+		    if (!keepLocation) {
 			    // Centers on the primary screen, e.g. a 1920x1080 screen and a 400x300 window give
 			    // Left 760 and Top 390.
 			    Top = (SystemParameters.PrimaryScreenHeight - Height)/2;
@@ -222,9 +222,9 @@ namespace NemoVideoWindow
         {
 		    // The warning shows and accepting ends the current call when a call is already
 		    // running, a site conference exists, or a meeting is active.
-		    bool hide = (InfomationCollector.CallState == 0) || haveSiteConference || haveMeetingActive;
+		    bool showWarning = (InfomationCollector.CallState == 0) || haveSiteConference || haveMeetingActive;
             StartUpMode mode = StartUpMode.UnknownMode;
-            if (hide)
+            if (showWarning)
             {
                 if (InfomationCollector.CallState == 0)
                 {
@@ -243,7 +243,7 @@ namespace NemoVideoWindow
                 warning.Visibility = System.Windows.Visibility.Hidden;
             }
 		    string acceptString = "";
-            if (hide)
+            if (showWarning)
             {
                 if ((mode == StartUpMode.LiveDirectorMode) || (mode == StartUpMode.LiveOutMode))
                 {
@@ -262,13 +262,13 @@ namespace NemoVideoWindow
                     acceptString = CommonFunc.GetLanguageText("AcceptAndLeveMeetingTips");
                 }
             }
-		    InviteWindowContent test = m_content as InviteWindowContent;
-		    if (test != null) {
-			    test.UpdateCallState(hide, acceptString);
+		    InviteWindowContent content = m_content as InviteWindowContent;
+		    if (content != null) {
+			    content.UpdateCallState(showWarning, acceptString);
 		    }
-		    Meeting1v1UnactiveInvite test2 = m_content as Meeting1v1UnactiveInvite;
-		    if (test2 != null) {
-			    test2.UpdateCallState(hide, acceptString);
+		    Meeting1v1UnactiveInvite content2 = m_content as Meeting1v1UnactiveInvite;
+		    if (content2 != null) {
+			    content2.UpdateCallState(showWarning, acceptString);
 		    }
 		    // Height is read again because UpdateCallState on the content may change its height.
 		    this.Height = m_content.Height;

@@ -81,8 +81,8 @@ namespace NemoVideoWindow
                 // display name with the localized default-device text.
                 if(btn.item.IsChecked == true)
                 {
-                    DevSelectedEventArgs e1 = new DevSelectedEventArgs(key, devType, name == CommonFunc.GetLanguageText("DefaultDevice"));
-                    DevSelectedEvent(this, e1);
+                    DevSelectedEventArgs args = new DevSelectedEventArgs(key, devType, name == CommonFunc.GetLanguageText("DefaultDevice"));
+                    DevSelectedEvent(this, args);
                 }
             };
 

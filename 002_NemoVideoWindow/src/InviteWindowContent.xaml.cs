@@ -271,32 +271,32 @@ namespace NemoVideoWindow
             }
             if (m_partids.Count > 0)
             {
-                string guid1 = m_partids[0];
-                if (InfomationCollector.G_Uniqid2Header.ContainsKey(guid1) && !m_headerStatus.Contains(guid1))
+                string uniqid1 = m_partids[0];
+                if (InfomationCollector.G_Uniqid2Header.ContainsKey(uniqid1) && !m_headerStatus.Contains(uniqid1))
                 {
-                    LogHelper.Info(String.Format("invite window begin request header 1 : {0}", InfomationCollector.G_Uniqid2Header[guid1]));
-                    m_headerStatus.Add(guid1);
-                    CommonFunc.GetNetworkImage(InfomationCollector.G_Uniqid2Header[guid1], user1Header);
+                    LogHelper.Info(String.Format("invite window begin request header 1 : {0}", InfomationCollector.G_Uniqid2Header[uniqid1]));
+                    m_headerStatus.Add(uniqid1);
+                    CommonFunc.GetNetworkImage(InfomationCollector.G_Uniqid2Header[uniqid1], user1Header);
                 }
             }
             if (m_partids.Count > 1)
             {
-                string guid2 = m_partids[1];
-                if (InfomationCollector.G_Uniqid2Header.ContainsKey(guid2) && !m_headerStatus.Contains(guid2))
+                string uniqid2 = m_partids[1];
+                if (InfomationCollector.G_Uniqid2Header.ContainsKey(uniqid2) && !m_headerStatus.Contains(uniqid2))
                 {
-                    LogHelper.Info(String.Format("invite window begin request header 2 : {0}", InfomationCollector.G_Uniqid2Header[guid2]));
-                    m_headerStatus.Add(guid2);
-                    CommonFunc.GetNetworkImage(InfomationCollector.G_Uniqid2Header[guid2], user2Header);
+                    LogHelper.Info(String.Format("invite window begin request header 2 : {0}", InfomationCollector.G_Uniqid2Header[uniqid2]));
+                    m_headerStatus.Add(uniqid2);
+                    CommonFunc.GetNetworkImage(InfomationCollector.G_Uniqid2Header[uniqid2], user2Header);
                 }
             }
             if (m_partids.Count > 2)
             {
-                string guid3 = m_partids[2];
-                if (InfomationCollector.G_Uniqid2Header.ContainsKey(guid3) && !m_headerStatus.Contains(guid3))
+                string uniqid3 = m_partids[2];
+                if (InfomationCollector.G_Uniqid2Header.ContainsKey(uniqid3) && !m_headerStatus.Contains(uniqid3))
                 {
-                    LogHelper.Info(String.Format("invite window begin request header 3 : {0}", InfomationCollector.G_Uniqid2Header[guid3]));
-                    m_headerStatus.Add(guid3);
-                    CommonFunc.GetNetworkImage(InfomationCollector.G_Uniqid2Header[guid3], user3Header);
+                    LogHelper.Info(String.Format("invite window begin request header 3 : {0}", InfomationCollector.G_Uniqid2Header[uniqid3]));
+                    m_headerStatus.Add(uniqid3);
+                    CommonFunc.GetNetworkImage(InfomationCollector.G_Uniqid2Header[uniqid3], user3Header);
                 }
             }
         }

@@ -72,12 +72,12 @@ namespace NemoVideoWindow
             {
                 if (InfomationCollector.G_AllMembers != null && InfomationCollector.G_AllMembers.ContainsKey(confId))
                 {
-                    foreach (var x in InfomationCollector.G_AllMembers[confId])
+                    foreach (var member in InfomationCollector.G_AllMembers[confId])
                     {
-                        if (x.Value.role != RoleType.RoleAdmin)
+                        if (member.Value.role != RoleType.RoleAdmin)
                         {
-                            hostName.Text = x.Value.name;
-                            m_otherUniqid = x.Value.uniqid;
+                            hostName.Text = member.Value.name;
+                            m_otherUniqid = member.Value.uniqid;
                             department.Visibility = Visibility.Visible;
                             break;
                         }
@@ -133,9 +133,9 @@ namespace NemoVideoWindow
                 UpdateUI();
                 GlobalControl.Instance.PlayInviteMusic(m_parent);
             }
-            catch(Exception ss)
+            catch(Exception ex)
             {
-                LogHelper.Error(ss.ToString());
+                LogHelper.Error(ex.ToString());
             }
             base.OnContentRendered(e);
         }

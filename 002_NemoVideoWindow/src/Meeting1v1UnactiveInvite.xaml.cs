@@ -134,12 +134,12 @@ namespace NemoVideoWindow
                 {
                     // In a one-to-one call the admin member is taken as the caller whose name and
                     // avatar are shown.
-                    foreach (var x in InfomationCollector.G_AllMembers[confId])
+                    foreach (var member in InfomationCollector.G_AllMembers[confId])
                     {
-                        if (x.Value.role == RoleType.RoleAdmin)
+                        if (member.Value.role == RoleType.RoleAdmin)
                         {
-                           hostName.Text = x.Value.name;
-                           m_hostUniqid = x.Value.uniqid;
+                           hostName.Text = member.Value.name;
+                           m_hostUniqid = member.Value.uniqid;
                            break;
                         }
                     }
@@ -186,9 +186,9 @@ namespace NemoVideoWindow
                 UpdateUI();
                 GlobalControl.Instance.PlayInviteMusic(m_parent);
             }
-            catch(Exception ss)
+            catch(Exception ex)
             {
-                LogHelper.Error(ss.ToString());
+                LogHelper.Error(ex.ToString());
             }
             base.OnContentRendered(e);
         }

@@ -126,9 +126,9 @@ namespace NemoVideoWindow
             }
             select.AddSplitLine(false);
             height += 4;
-            DevSetItem testraph = select.AddDevSet("../../image/settingdlg/mic-100.png", CommonFunc.GetLanguageText("BaseWinAudioTest"));
-            testraph.DataContext = SettingTab.Setting_Audio;
-            testraph.DevSetEvent += (s, tab) =>
+            DevSetItem testItem = select.AddDevSet("../../image/settingdlg/mic-100.png", CommonFunc.GetLanguageText("BaseWinAudioTest"));
+            testItem.DataContext = SettingTab.Setting_Audio;
+            testItem.DevSetEvent += (s, tab) =>
                     {
                         GlobalControl.Instance.showMeetingSetting(tab, true, true);
                     };
@@ -151,10 +151,10 @@ namespace NemoVideoWindow
         /// </summary>
         public virtual void videoStateChanged(BtnStatus status)
         {
-            ConfigInfo cInfo = GlobalControl.Instance.GetConfigInfoByAppinfo(m_parent.AInfo);
-            if (cInfo == null)
+            ConfigInfo config = GlobalControl.Instance.GetConfigInfoByAppinfo(m_parent.AInfo);
+            if (config == null)
                 return;
-            NemoManager.Instance.CheckAndSetVideoState(m_guid, status == BtnStatus.Status_Open, m_parent.CInfo.mode != StartUpMode.JoinWithNumMode && cInfo.meetingtype != MeetingType.Audio);
+            NemoManager.Instance.CheckAndSetVideoState(m_guid, status == BtnStatus.Status_Open, m_parent.CInfo.mode != StartUpMode.JoinWithNumMode && config.meetingtype != MeetingType.Audio);
         }
         //摄像头
         protected void video_BtnClick(object sender, RoutedEventArgs e)
