@@ -19,7 +19,7 @@ namespace NemoVideoWindow
         /// </summary>
         public static BackimgManager Instance()
         {
-            return _SingletonLog;
+            return _instance;
         }
         private BackimgManager()
         {
@@ -480,7 +480,7 @@ namespace NemoVideoWindow
             return (System.Drawing.Bitmap)bitmap.Clone();
         }
 
-        private static BackimgManager _SingletonLog = new BackimgManager();
+        private static BackimgManager _instance = new BackimgManager();
 
     }
 

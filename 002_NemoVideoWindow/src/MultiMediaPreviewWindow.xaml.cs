@@ -25,7 +25,7 @@ namespace NemoVideoWindow
         /// Starts at 50 to match the volume slider's initial value.
         /// </summary>
         private double m_unmuteVolume = 50.0;
-        private HashSet<int> CheckArray = new HashSet<int>();
+        private HashSet<int> m_playedIndices = new HashSet<int>();
         private Random rdm = new Random();
 
         private PlayRepeatType m_repeatType = PlayRepeatType.PlayRepeatTypeList;
@@ -204,7 +204,7 @@ namespace NemoVideoWindow
                 LogHelper.Info(string.Format("play media : {0}", InfomationCollector.G_CurrentMediaSharingItem.mediaFilePath));
                 if (!File.Exists(InfomationCollector.G_CurrentMediaSharingItem.mediaFilePath))
                 {
-                    string strerr = InfomationCollector.G_CurrentMediaSharingItem.mediaFilePath;
+                    string missingFilePath = InfomationCollector.G_CurrentMediaSharingItem.mediaFilePath;
                     //文件不存在
                     GlobalControl.Instance.showToast(CommonFunc.GetLanguageText("MediaFileNotExists"), this);
                     // PlayNext runs while the missing file is still in the list, so it can find
@@ -214,7 +214,7 @@ namespace NemoVideoWindow
                     PlayNext();
                     for (int i = 0; i < InfomationCollector.G_MultiMediaSharingList.Count; i++)
                     {
-                        if (InfomationCollector.G_MultiMediaSharingList[i].mediaFilePath == strerr)
+                        if (InfomationCollector.G_MultiMediaSharingList[i].mediaFilePath == missingFilePath)
                         {
                             InfomationCollector.G_MultiMediaSharingList.RemoveAt(i);
                             break;
@@ -281,25 +281,25 @@ namespace NemoVideoWindow
 
         private void RandomPlay()
         {
-            // CheckArray holds the indices already played in the current random round. Indices
+            // m_playedIndices holds the indices already played in the current random round. Indices
             // past the end are dropped after removals, and a used-up round is reset so that a
             // fresh index always exists.
-            CheckArray.RemoveWhere(x => x >= InfomationCollector.G_MultiMediaSharingList.Count);
-            if (CheckArray.Count >= InfomationCollector.G_MultiMediaSharingList.Count)
+            m_playedIndices.RemoveWhere(x => x >= InfomationCollector.G_MultiMediaSharingList.Count);
+            if (m_playedIndices.Count >= InfomationCollector.G_MultiMediaSharingList.Count)
             {
-                CheckArray.Clear();
+                m_playedIndices.Clear();
             }
             // Callers reach here only with a non-empty list; PlayNext returns on an empty one.
             // With zero items, Next(0, 0) returns 0, and indexing the list would throw.
             int id = rdm.Next(0, InfomationCollector.G_MultiMediaSharingList.Count);
-            if (!CheckArray.Contains(id))
+            if (!m_playedIndices.Contains(id))
             {
-                CheckArray.Add(id);
+                m_playedIndices.Add(id);
                 // Once the last unplayed index is taken, the round resets at once. With a one-item
                 // list, every call therefore picks index 0.
-                if (CheckArray.Count == InfomationCollector.G_MultiMediaSharingList.Count)
+                if (m_playedIndices.Count == InfomationCollector.G_MultiMediaSharingList.Count)
                 {
-                    CheckArray.Clear();
+                    m_playedIndices.Clear();
                 }
 
                 LogHelper.Info("random play");

@@ -53,7 +53,7 @@ namespace NemoVideoWindow
         /// Places the popup horizontally centred on locationEle and mOffsetY below its top, in
         /// screen coordinates based on owner.
         /// </summary>
-        public void UpdatePosition(Window owner, FrameworkElement locationEle,bool mIsParentFullScreen=false)
+        public void UpdatePosition(Window owner, FrameworkElement locationEle,bool isParentFullScreen=false)
         {
             if (owner != null)
             {
@@ -70,7 +70,7 @@ namespace NemoVideoWindow
                 {
                     IntPtr handle = new System.Windows.Interop.WindowInteropHelper(owner).Handle;
                     WinForms.Screen screens = WinForms.Screen.FromHandle(handle);
-                    if (!mIsParentFullScreen)
+                    if (!isParentFullScreen)
                     {
                         windowPosition = screens.WorkingArea;
                     }
@@ -96,15 +96,15 @@ namespace NemoVideoWindow
 
                 }
 
-                Point toShare=new Point(0,0);
+                Point elementPosition=new Point(0,0);
                 // If the element is not connected to owner, TryTransform fails and the popup is
                 // anchored at owner's origin.
-                locationEle?.TransformToVisual(owner).TryTransform(new Point(0, 0), out toShare);
+                locationEle?.TransformToVisual(owner).TryTransform(new Point(0, 0), out elementPosition);
 
-                int y = (int)toShare.Y + mOffsetY;
+                int y = (int)elementPosition.Y + mOffsetY;
                 // Centring: an element at X 100 with width 40 and the 470-wide popup gives x = 100
                 // + 20 - 235 = -115.
-                double x = (int)toShare.X + locationEle.ActualWidth / 2 - this.Width / 2;
+                double x = (int)elementPosition.X + locationEle.ActualWidth / 2 - this.Width / 2;
                 left = windowPosition.Left;
                 top = windowPosition.Top;
                 Left = left + x;
@@ -114,16 +114,16 @@ namespace NemoVideoWindow
 
         private void EffectValueSlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            var TextScaleSlider = sender as Slider;
-            if (TextScaleSlider != null)
+            var slider = sender as Slider;
+            if (slider != null)
             {
-                log.Info($"EffectValueSlider_OnValueChanged,value:{TextScaleSlider.Value}");
+                log.Info($"EffectValueSlider_OnValueChanged,value:{slider.Value}");
                 // Viewing the original image only makes sense while the effect is above 0.
-                ViewImgBtn.IsEnabled = TextScaleSlider.Value > 0d;
+                ViewImgBtn.IsEnabled = slider.Value > 0d;
 
                 // Fractional slider values are truncated, so 37.9 is reported and shown as 37.
-                OnSelectValueChanged?.Invoke((int)TextScaleSlider.Value);
-                effectValue.Text = ((int)TextScaleSlider.Value).ToString();
+                OnSelectValueChanged?.Invoke((int)slider.Value);
+                effectValue.Text = ((int)slider.Value).ToString();
             }
         }
         /// <summary>

@@ -50,21 +50,21 @@ namespace NemoVideoWindow
                                 using (System.Drawing.Graphics gh = System.Drawing.Graphics.FromImage(mbmp))
                                 {
                                     System.Drawing.Size size = new System.Drawing.Size(width, height);
-                                    Win32Api.RECT m = new Win32Api.RECT();
-                                    Win32Api.GetWindowRect(CommonFunc.getWndHandle(this), ref m);
+                                    Win32Api.RECT rect = new Win32Api.RECT();
+                                    Win32Api.GetWindowRect(CommonFunc.getWndHandle(this), ref rect);
                                     // Copies whatever is on screen at the window's position,
                                     // including anything overlapping it.
-                                    gh.CopyFromScreen(m.Left, m.Top, 0, 0, size, System.Drawing.CopyPixelOperation.SourceCopy);
+                                    gh.CopyFromScreen(rect.Left, rect.Top, 0, 0, size, System.Drawing.CopyPixelOperation.SourceCopy);
                                 }
 
-                                string str = System.IO.Path.GetTempPath();
-                                str += "video_";
+                                string filePath = System.IO.Path.GetTempPath();
+                                filePath += "video_";
                                 // Fractional seconds since 1970 in local time make the file name
                                 // unique per snapshot.
                                 TimeSpan ts = DateTime.Now - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-                                str += Convert.ToString(ts.TotalSeconds);
-                                str += ".jpg";
-                                mbmp.Save(str, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                filePath += Convert.ToString(ts.TotalSeconds);
+                                filePath += ".jpg";
+                                mbmp.Save(filePath, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                                 // The window closes only when saving succeeds; on failure it stays
                                 // open with the popup hidden.

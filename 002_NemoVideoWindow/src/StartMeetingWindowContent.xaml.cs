@@ -421,20 +421,20 @@ namespace NemoVideoWindow
                 if (m_info.bmLevel > 0)
                 {
                     LogHelper.Info("BmMeta:" + JsonConvert.SerializeObject(m_info.vBmMeta));
-                    List<BmMeta> m_BmMetaList = m_info.vBmMeta;
-                    if (m_BmMetaList != null)
+                    List<BmMeta> bmMetaList = m_info.vBmMeta;
+                    if (bmMetaList != null)
                     {
                         // Levels are sorted in descending levelid order, e.g. 3, 2, 1, and the
                         // shared list is sorted in place.
-                        m_BmMetaList.Sort(delegate (BmMeta p1, BmMeta p2)
+                        bmMetaList.Sort(delegate (BmMeta p1, BmMeta p2)
                         {
                             return -p1.levelid.CompareTo(p2.levelid);
                         });
-                        var m_bmDlg = new BmDlg(m_parent.AInfo);
-                        m_bmDlg.Owner = this;
-                        m_bmDlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        var bmDlg = new BmDlg(m_parent.AInfo);
+                        bmDlg.Owner = this;
+                        bmDlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                         var items = new List<DevInfo>();
-                        foreach (var bmMeta in m_BmMetaList)
+                        foreach (var bmMeta in bmMetaList)
                         {
                             var item = new DevInfo();
                             item.Name = bmMeta.name;
@@ -442,11 +442,11 @@ namespace NemoVideoWindow
                             items.Add(item);
                         }
                         var tmpSelectLevel = 0;
-                        m_bmDlg.BmBox.Init(items, m_SelectLevel.ToString(), false, delegate (string key, string value)
+                        bmDlg.BmBox.Init(items, m_SelectLevel.ToString(), false, delegate (string key, string value)
                         {
                             if (!string.IsNullOrEmpty(key))
                             {
-                                m_bmDlg.BmBox.btn.Content = value;
+                                bmDlg.BmBox.btn.Content = value;
                                 // The callback updates only these locals; m_SelectLevel changes
                                 // only after OK, and then only when the chosen value differs.
                                 tmpSelectLevel = Int32.Parse(key);
@@ -455,9 +455,9 @@ namespace NemoVideoWindow
                         });
                         if (m_SelectLevel == 0)
                         {
-                            m_bmDlg.BmBox.btn.Content = CommonFunc.GetLanguageText("select");
+                            bmDlg.BmBox.btn.Content = CommonFunc.GetLanguageText("select");
                         }
-                        if (m_bmDlg.ShowDialog() == true)
+                        if (bmDlg.ShowDialog() == true)
                         {
                             if (m_SelectLevel != tmpSelectLevel)
                             {

@@ -50,27 +50,27 @@ namespace NemoVideoWindow
         public void UpdateVideoInfo(uint pid)
         {
             string uniqid ="";
-            uint tmpPid = pid;
+            uint memberPid = pid;
             if (pid == InfomationCollector.Content.ContentSenderPid)
             {
-                tmpPid = pid - 1;
+                memberPid = pid - 1;
             }
-            if (InfomationCollector.G_Pid2Uniqid.ContainsKey(tmpPid))
+            if (InfomationCollector.G_Pid2Uniqid.ContainsKey(memberPid))
             {
-                uniqid = InfomationCollector.G_Pid2Uniqid[tmpPid];
+                uniqid = InfomationCollector.G_Pid2Uniqid[memberPid];
             }
-            var type = GlobalControl.Instance.GetRoleType(NemoManager.Instance.GetCallConferenceInfo().conferenceid, uniqid);
-            hostIdentity.Visibility = (type == RoleType.RoleAdmin) ? Visibility.Visible : Visibility.Collapsed;
-            subHostIdentity.Visibility = (type == RoleType.RoleJoinhost) ? Visibility.Visible : Visibility.Collapsed;
+            var role = GlobalControl.Instance.GetRoleType(NemoManager.Instance.GetCallConferenceInfo().conferenceid, uniqid);
+            hostIdentity.Visibility = (role == RoleType.RoleAdmin) ? Visibility.Visible : Visibility.Collapsed;
+            subHostIdentity.Visibility = (role == RoleType.RoleJoinhost) ? Visibility.Visible : Visibility.Collapsed;
 
 
             // The mute icon is shown when IsLocalMicMute reports 0 (muted). The speaking
             // animation runs only when the icon is hidden.
-            bool micmute = NemoManager.Instance.IsLocalMicMute(tmpPid) == 0;
+            bool micmute = NemoManager.Instance.IsLocalMicMute(memberPid) == 0;
             micMute.Visibility = (micmute) ? Visibility.Visible : Visibility.Collapsed;
-            bool activeIn = (InfomationCollector.ActiveSpeakerPid == tmpPid && !micmute);
-            activeSpeaker.Visibility = (activeIn) ? Visibility.Visible : Visibility.Collapsed;
-            updateMicValue(activeIn);
+            bool isActiveSpeaker = (InfomationCollector.ActiveSpeakerPid == memberPid && !micmute);
+            activeSpeaker.Visibility = (isActiveSpeaker) ? Visibility.Visible : Visibility.Collapsed;
+            updateMicValue(isActiveSpeaker);
             
 
             string name = NemoManager.Instance.GetMemberName(pid, true);
