@@ -124,7 +124,7 @@ namespace NemoVideoWindow
 				    startupSucess += content.UpdateUI;
 				    // CallState 0 means a call is already running: the warning strip is shown and
 				    // the content grows by its height so nothing is hidden.
-				    if (InfomationCollector.CallState == 0) {
+				    if (InfomationCollector.CallState == (int)SDKCallState.SDKCallAcked) {
 					    content.warning.Visibility = System.Windows.Visibility.Visible;
 					    content.Height += content.warning.Height;
 				    }
@@ -151,7 +151,7 @@ namespace NemoVideoWindow
 				    Meeting1v1UnactiveInvite content = new Meeting1v1UnactiveInvite(this);
 				    m_content = content;
 				    startupSucess += content.UpdateUI;
-				    if (InfomationCollector.CallState == 0) 
+				    if (InfomationCollector.CallState == (int)SDKCallState.SDKCallAcked) 
                     {
 					    content.warning.Visibility = System.Windows.Visibility.Visible;
 					    content.Height += content.warning.Height;
@@ -194,7 +194,7 @@ namespace NemoVideoWindow
 			    }
 			    break;
 		    }
-		    if (InfomationCollector.CallState == 0) {
+		    if (InfomationCollector.CallState == (int)SDKCallState.SDKCallAcked) {
 			    warning.Visibility = System.Windows.Visibility.Visible;
 		    }
 		    // The background window takes the content's size so the content sits exactly over it.
@@ -222,11 +222,11 @@ namespace NemoVideoWindow
         {
 		    // The warning shows and accepting ends the current call when a call is already
 		    // running, a site conference exists, or a meeting is active.
-		    bool showWarning = (InfomationCollector.CallState == 0) || haveSiteConference || haveMeetingActive;
+		    bool showWarning = (InfomationCollector.CallState == (int)SDKCallState.SDKCallAcked) || haveSiteConference || haveMeetingActive;
             StartUpMode mode = StartUpMode.UnknownMode;
             if (showWarning)
             {
-                if (InfomationCollector.CallState == 0)
+                if (InfomationCollector.CallState == (int)SDKCallState.SDKCallAcked)
                 {
                     // With a call running, the current call's mode picks which live, 1v1 or
                     // meeting text the accept button explains.
