@@ -55,12 +55,9 @@ namespace NemoVideoWindow
         /// </summary>
         static ButtonImageDependencyObject()
         {
-            var normalimage = new FrameworkPropertyMetadata((object)null);
-            NormalImageProperty = DependencyProperty.RegisterAttached("NormalImage", typeof(ImageSource), typeof(ButtonImageDependencyObject), normalimage);
-            var hoverimage = new FrameworkPropertyMetadata((object)null);
-            HoverImageProperty = DependencyProperty.RegisterAttached("HoverImage", typeof(ImageSource), typeof(ButtonImageDependencyObject), hoverimage);
-            var clickimage = new FrameworkPropertyMetadata((object)null);
-            ClickImageProperty = DependencyProperty.RegisterAttached("ClickImage", typeof(ImageSource), typeof(ButtonImageDependencyObject), clickimage);
+            NormalImageProperty = DependencyProperty.RegisterAttached("NormalImage", typeof(ImageSource), typeof(ButtonImageDependencyObject), new FrameworkPropertyMetadata((object)null));
+            HoverImageProperty = DependencyProperty.RegisterAttached("HoverImage", typeof(ImageSource), typeof(ButtonImageDependencyObject), new FrameworkPropertyMetadata((object)null));
+            ClickImageProperty = DependencyProperty.RegisterAttached("ClickImage", typeof(ImageSource), typeof(ButtonImageDependencyObject), new FrameworkPropertyMetadata((object)null));
         }
     }
 }

@@ -57,9 +57,6 @@ namespace NemoVideoWindow
         {
             if (owner != null)
             {
-                double left;
-                double top;
-
                 // For a normal window, owner.Left/Top are already device-independent units, so no
                 // conversion is needed.
                 System.Drawing.Rectangle windowPosition = new System.Drawing.Rectangle((int)owner.Left, (int)owner.Top, (int)owner.Width, (int)owner.Height);
@@ -105,10 +102,8 @@ namespace NemoVideoWindow
                 // Centring: an element at X 100 with width 40 and the 470-wide popup gives x = 100
                 // + 20 - 235 = -115.
                 double x = (int)elementPosition.X + locationEle.ActualWidth / 2 - this.Width / 2;
-                left = windowPosition.Left;
-                top = windowPosition.Top;
-                Left = left + x;
-                Top = top + y;
+                Left = windowPosition.Left + x;
+                Top = windowPosition.Top + y;
             }
         }
 
