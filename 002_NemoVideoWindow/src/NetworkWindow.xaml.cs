@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using System.Threading;
 using System.Windows.Threading;
 using System.Drawing.Imaging;
 using System.Security.Principal;
