@@ -19,7 +19,7 @@ namespace NemoVideoWindow
         /// </summary>
         public static BackimgManager Instance()
         {
-            return _SingletonLog;
+            return _instance;
         }
         private BackimgManager()
         {
@@ -477,12 +477,10 @@ namespace NemoVideoWindow
         /// </summary>
         public System.Drawing.Bitmap DeepClone(System.Drawing.Bitmap bitmap)
         {
-            System.Drawing.Bitmap newBMP = null;
-            newBMP = (System.Drawing.Bitmap)bitmap.Clone();
-            return newBMP;
+            return (System.Drawing.Bitmap)bitmap.Clone();
         }
 
-        private static BackimgManager _SingletonLog = new BackimgManager();
+        private static BackimgManager _instance = new BackimgManager();
 
     }
 

@@ -8,7 +8,7 @@ using System.Windows.Media;
 namespace NemoVideoWindow
 {
     /// <summary>
-    /// meeting1v1unactiveinvite.xaml 的交互逻辑
+    /// Meeting1v1UnactiveInvite.xaml 的交互逻辑
     /// </summary>
     public partial class Meeting1v1UnactiveInvite : Window
     {
@@ -87,7 +87,7 @@ namespace NemoVideoWindow
             
             // Audio-only when the conference is voice or the user expects no video; this decides
             // both the buttons shown and the accept mode.
-            m_bAudioType = m_parent.CInfo.IsVoice() || (GlobalControl.Instance.MyExpectVideo == 0);
+            m_bAudioType = m_parent.CInfo.IsVoice() || (GlobalControl.Instance.MyExpectVideo == (int)MemberExopectVideo.MEEV_DoNotWatchVideo);
             int confId = m_parent.CInfo.conferenceid;
             string departName = m_parent.CInfo.creatorDepartments;
             // Only the first line of the creator's departments is shown.
@@ -134,12 +134,12 @@ namespace NemoVideoWindow
                 {
                     // In a one-to-one call the admin member is taken as the caller whose name and
                     // avatar are shown.
-                    foreach (var x in InfomationCollector.G_AllMembers[confId])
+                    foreach (var member in InfomationCollector.G_AllMembers[confId])
                     {
-                        if (x.Value.role == RoleType.RoleAdmin)
+                        if (member.Value.role == RoleType.RoleAdmin)
                         {
-                           hostName.Text = x.Value.name;
-                           m_hostUniqid = x.Value.uniqid;
+                           hostName.Text = member.Value.name;
+                           m_hostUniqid = member.Value.uniqid;
                            break;
                         }
                     }
@@ -186,9 +186,9 @@ namespace NemoVideoWindow
                 UpdateUI();
                 GlobalControl.Instance.PlayInviteMusic(m_parent);
             }
-            catch(Exception ss)
+            catch(Exception ex)
             {
-                LogHelper.Error(ss.ToString());
+                LogHelper.Error(ex.ToString());
             }
             base.OnContentRendered(e);
         }
