@@ -324,7 +324,7 @@ namespace VellaLix.Module.WebSocket
         {
             byte[] data = args.RawData;
             int component = (data[0] & 0xFF);
-            if ( component == 0xE1 || component == 1) //extend flag, audio, video
+            if ( component == 0xE1 || component == WS_MESSAGE_SIGNALING) //extend flag, audio, video
             {
                 // 音视频传输比较敏感
                 mCallbacks.onAccessServerCallMsgReceived(data, false);
