@@ -17,8 +17,8 @@ namespace VellaLix.Utils
             }
             // A negative index already returned 0; an index of 31 sets the sign bit, so the shift
             // below keeps it as -1 rather than 1.
-            int hex = 1 << index;
-            int result = ability & (hex);
+            int mask = 1 << index;
+            int result = ability & (mask);
             // Moves the selected bit down to position 0, so the result is 0 or 1, e.g. ability 6,
             // index 2 gives 1.
             result = result >> index;
@@ -34,9 +34,8 @@ namespace VellaLix.Utils
                 return 0;
             }
 
-            int hex = 1 << index;
-            int result = bitValue | hex;
-            return result;
+            int mask = 1 << index;
+            return bitValue | mask;
         }
 
         public static decimal ConvertBytes(string b, int iteration)
