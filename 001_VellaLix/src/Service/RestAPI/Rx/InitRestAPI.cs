@@ -35,13 +35,13 @@ namespace VellaLix.Service.RestAPI.Rx
             return GetObjectResultObservable<Dictionary<string, string>>(request, 10).Retry(3)
                 .Select<RxHttpResult<Dictionary<string, string>>, RxHttpResult<string>>(result =>
                 {
-                    RxHttpResult<string> result1 = new RxHttpResult<string>() { Code = result.Code };
+                    RxHttpResult<string> domainResult = new RxHttpResult<string>() { Code = result.Code };
                     if (result.IsNoError() && result.Data.ContainsKey("domain"))
                     {
                         string domain = result.Data["domain"];
-                        result1.Data = domain;
+                        domainResult.Data = domain;
                     }
-                    return result1;
+                    return domainResult;
                 });
         }
 
@@ -135,12 +135,10 @@ namespace VellaLix.Service.RestAPI.Rx
                         var deviceStr = SignatureUtilsV2.GenerateStringMD5(devId.ToString());
                         var decryptResponse = AesEncryption.Decrypt(result2.Data, deviceStr);
                         Log.Info("handleGetRouteOptionsResponseV2: " + decryptResponse);
-                        var object2 = (RouteOptionsResponse)JsonUtil.toObject(decryptResponse,
+                        var routeOptions = (RouteOptionsResponse)JsonUtil.toObject(decryptResponse,
                             typeof(RouteOptionsResponse));
 
-                        RxHttpResult<RouteOptionsResponse> result =
-                            new RxHttpResult<RouteOptionsResponse>() { Code = result2.Code, Data = object2 };
-                        return result;
+                        return new RxHttpResult<RouteOptionsResponse>() { Code = result2.Code, Data = routeOptions };
                     }
                     else if (result1?.IsNoError() ?? false)
                     {
