@@ -369,11 +369,11 @@ namespace VellaLix.Module.RestAPI
             loginRequest.account = "";
             loginRequest.password = "";
 
-            string params1 = JsonUtil.toJson(loginRequest);
+            string body = JsonUtil.toJson(loginRequest);
             Uri uri = mUris.getAnonymousLoginUrl();
 
             HttpRequest httpRequest = new HttpPut(uri);
-            httpRequest.setData(params1);
+            httpRequest.setData(body);
 
             HttpConnector.postExecute(httpRequest, handlAnonymouseLoginResponse);
         }
@@ -592,9 +592,9 @@ namespace VellaLix.Module.RestAPI
         {
             Uri uri = mUris.getSDKConference(extId);
 
-            string params1 = JsonUtil.toJson(request);
+            string body = JsonUtil.toJson(request);
             HttpRequest httpRequest = new HttpPost(uri);
-            httpRequest.setData(params1);
+            httpRequest.setData(body);
 
             HttpConnector.postExecute(httpRequest, handleSDKConferenceResponse);
         }
