@@ -198,8 +198,7 @@ namespace CloudStub
         public static string AesEncrypt(string plain, string key)
         {
             using var aes = Aes.Create();
-            byte[] k = Encoding.UTF8.GetBytes(key);
-            aes.Key = k;
+            aes.Key = Encoding.UTF8.GetBytes(key);
             return Convert.ToBase64String(aes.EncryptEcb(Encoding.UTF8.GetBytes(plain), PaddingMode.PKCS7));
         }
 
